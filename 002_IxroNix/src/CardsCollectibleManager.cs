@@ -1,0 +1,7 @@
+public class CardsCollectibleManager : CardsManager<CardsCollectibleManager, CardCollectible> {
+    protected override string assetPath {
+        get {
+            return string.Empty;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members and does nothing when added to an object.
+/// </summary>
+public class EditorPlayInitializer : MonoBehaviour
+{
+
+}

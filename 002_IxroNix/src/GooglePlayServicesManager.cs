@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Init has an empty body.
+/// </summary>
+public class GooglePlayServicesManager : MonoBehaviour {
+
+    public void Init()
+    {
+    }
+}

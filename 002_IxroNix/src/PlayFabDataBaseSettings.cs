@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Asset that holds the PlayFab title ID.
+/// </summary>
+[CreateAssetMenu(fileName = "PlayFabDataBaseSettings", menuName = "IxroNix/PlayFabDataBaseSettings")]
+class PlayFabDataBaseSettings : ScriptableObject
+{
+    public string TitleID;
+}
