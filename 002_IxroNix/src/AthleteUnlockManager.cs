@@ -1,5 +1,5 @@
 using IxroNix;
-using IxroNix.UtilityTG;
+using static IxroNix.UtilityTG;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Purchasing;
@@ -17,8 +17,8 @@ internal class AthleteUnlockManager : SingletonBehaviour<AthleteUnlockManager> {
 	/*	Used as a callback when processing an IAP purchase */
 	System.Action<int, string> pendingError;
 	/// <summary>
-	/// Both pending callbacks are only ever null-checked and invoked here, so IAP results reach the
-	/// caller only if these are set.
+	/// Both pending callbacks are set from the caller's callbacks when a purchase starts, so IAP
+	/// results reach that caller.
 	/// </summary>
 	System.Action pendingSuccess;
 
@@ -112,6 +112,8 @@ internal class AthleteUnlockManager : SingletonBehaviour<AthleteUnlockManager> {
 		// Price is read before the request, and the request states it; a price of 0 is still sent
 		// when no PM price is found.
 		int storePrice = GetStorePMPrice (athlete);
+		pendingSuccess = onSuccess;
+		pendingError = onError;
 		var request = new PurchaseItemRequest ();
 		request.CatalogVersion = "Main";
 		request.Price = storePrice;
