@@ -44,6 +44,10 @@ static class Program
         {
             var entry = new GameObject("EighttoGloryInitializer");
             entry.AddComponent<EighttoGloryInitializer>().splashScreenBGprefab = splashPrefab;
+            // The scene's loading screen: the overlay fades the CanvasGroup on its own object.
+            var loading = new GameObject("LoadingScreenUI");
+            loading.AddComponent<CanvasGroup>();
+            loading.AddComponent<LoadingScreenUI>();
         });
 
         var seen = new List<GameState>();

@@ -1,4 +1,4 @@
-using System.Collections.Generic; using cakeslice; using Holoville.HOTween; using UnityEngine.EventSystems; using UnityEngine; namespace IxroNix {
+using System.Collections.Generic; using UnityEngine.EventSystems; using UnityEngine; namespace IxroNix {
     public class EntityData {
 
      protected JSONObject source;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using IxroNix;
-using IxroNix.Easing;
 using UnityEngine;
 using UnityEngine.UI;
 using Mode = IxroNix.Easing.Mode;
@@ -174,7 +173,7 @@ public class GenericToastManager : SimpleSingletonBehaviour<GenericToastManager>
         // plus a fade out and in. With 3 toasts, hold 2 and anim 0.5, that is 9 seconds of drift
         // across the linger width.
         var approxTimeToLinger = pendingToasts.Count * (holdTime + animTime*2);
-        toastHolder.TweenTo(RectTransformVector2.AnchoredPosition, lingerEnd, -approxTimeToLinger, Mode.QuadInOut);
+        toastHolder.TweenTo(RectTransformVector2.AnchoredPosition, lingerEnd, -approxTimeToLinger, Mode.EaseInOutQuad);
         
         // Counting starts at 1 so the counter reads "1/3", not "0/3".
         processingBatchIndex = 1;

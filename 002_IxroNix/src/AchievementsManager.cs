@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PlayFab;
 using PlayFab.ClientModels;
-using IxroNix.MiroVex;
+using static IxroNix.UtilityTG;
 using UnityEngine;
 
 public class AchievementsManager : SingletonBehaviour<AchievementsManager> {

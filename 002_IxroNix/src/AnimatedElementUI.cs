@@ -1,6 +1,6 @@
 using UnityEngine;
 using IxroNix;
-using IxroNix.Easing;
+using static IxroNix.Easing;
 
 /// <summary>
 /// Serializable so its fields are filled in the inspector of the component that holds it.
@@ -71,11 +71,11 @@ public class AnimatedElementUI
 
         if (fromOffset)
         {
-            return TweenTG.Tween(transform, RectTransformVector2.anchoredPosition, defaultAnchoredPosition + AnchoredDelta, defaultAnchoredPosition, -time, mode);
+            return TweenTG.Tween(transform, RectTransformVector2.AnchoredPosition, defaultAnchoredPosition + AnchoredDelta, defaultAnchoredPosition, -time, mode);
         }
         else
         {
-            return TweenTG.Tween(transform, RectTransformVector2.anchoredPosition, defaultAnchoredPosition, defaultAnchoredPosition + AnchoredDelta, -time, mode);
+            return TweenTG.Tween(transform, RectTransformVector2.AnchoredPosition, defaultAnchoredPosition, defaultAnchoredPosition + AnchoredDelta, -time, mode);
         }
     }
 }

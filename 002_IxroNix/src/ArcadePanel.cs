@@ -139,8 +139,8 @@ public class ArcadePanel : BasePanelUI
         rideButton.interactable = true;
 
         // ButtonBounceIn.
-        TweenTG.Tween(rideButton.transform, TransformVector3.Scale, Vector3.zero, Vector3.one * 1.1f, 0.3f, Easing.Mode.EaseOutBack, () => {
-            TweenTG.Tween(rideButton.transform, TransformVector3.Scale, Vector3.one * 1.1f, Vector3.one, 0.3f, Easing.Mode.EaseInOutSine);
+        TweenTG.Tween(rideButton.transform, TransformVector3.Scale, Vector3.zero, Vector3.one * 1.1f, 0.3f, Easing.Mode.BackEaseOut, () => {
+            TweenTG.Tween(rideButton.transform, TransformVector3.Scale, Vector3.one * 1.1f, Vector3.one, 0.3f, Easing.Mode.SineInOut);
         });
 
         // Three bull grunts follow, each 0.5–2 s apart.

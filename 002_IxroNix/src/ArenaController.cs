@@ -228,7 +228,7 @@ public class ArenaController : MonoBehaviour, ISetupable
         }
         else
         {
-            float holdTime = 0.5f + EasingUtility.Interpolate(0f, 1f, Random.Range(0f, 1f), Easing.Mode.InCubic) * 6f;
+            float holdTime = 0.5f + EasingUtility.Interpolate(0f, 1f, Random.Range(0f, 1f), Easing.Mode.easeInCubic) * 6f;
             bullController.RiderFelloff();
             riderController.RiderFelloff(holdTime);
             Debug.Log("holdTime: " + holdTime);

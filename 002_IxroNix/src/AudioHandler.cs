@@ -76,7 +76,7 @@ public class AudioHandler : SingletonBehaviour<AudioHandler>
     /// <summary>
     /// Same start/stop rules as the special-move sound, applied to the attack sound.
     /// </summary>
-    public void PlaySoundReferenceAttack(bool play)
+    public void PlaySoundReferenceAttack(bool play = true)
     {
         if(!play)
         {
@@ -99,7 +99,7 @@ public class AudioHandler : SingletonBehaviour<AudioHandler>
     /// <summary>
     /// Same start/stop rules as the special-move sound, applied to the counter sound.
     /// </summary>
-    public void PlaySoundReferenceCounter(bool play)
+    public void PlaySoundReferenceCounter(bool play = true)
     {
         if(!play)
         {

@@ -120,10 +120,10 @@ public class BalanceControllerUI : GameplayControllerUI
 
     private IEnumerator DoCompletionSequence()
     {
-        tweenGroup.Add(TweenTG.Tween(joyHighlight.Image,Channel.alpha, 1f, 0f, -0.2f, Easing.Mode.linear, delegate () {
+        tweenGroup.Add(TweenTG.Tween(joyHighlight.Image,Channel.alpha, 1f, 0f, -0.2f, Easing.Mode.Linear, delegate () {
             joyHighlight.Image.gameObject.SetActive(false);
         }));
-        tweenGroup.Add(TweenTG.Tween(joyArrowContainer.Group, 1f, 0f, -0.2f, Easing.Mode.linear, delegate () {
+        tweenGroup.Add(TweenTG.Tween(joyArrowContainer.Group, 1f, 0f, -0.2f, Easing.Mode.Linear, delegate () {
             // Alpha is put back to 1 after hiding, because UIStart only reactivates the container.
             joyArrowContainer.Group.alpha = 1f;
             joyArrowContainer.Group.gameObject.SetActive(false);
@@ -134,8 +134,8 @@ public class BalanceControllerUI : GameplayControllerUI
         centerHighlightShadow.Image.color = Color.white;
         centerHighlight.GameObject.SetActive(false);
         
-        tweenGroup.Add(TweenTG.Tween(rootCanvasGroup.Group, 1f, 0f, -0.5f, Easing.Mode.linear));
-        tweenGroup.Add(TweenTG.Tween(rootCanvasGroup.Transform, TransformVector3.localScale, Vector3.one, Vector3.one * 1.2f, -0.5f, Easing.Mode.easeInCubic));
+        tweenGroup.Add(TweenTG.Tween(rootCanvasGroup.Group, 1f, 0f, -0.5f, Easing.Mode.Linear));
+        tweenGroup.Add(TweenTG.Tween(rootCanvasGroup.Transform, TransformVector3.Scale, Vector3.one, Vector3.one * 1.2f, -0.5f, Easing.Mode.easeInCubic));
 
         // UIFinished runs only after every tween in the group has ended.
         yield return new WaitForTweenGroup(tweenGroup);
@@ -154,15 +154,15 @@ public class BalanceControllerUI : GameplayControllerUI
 
     private IEnumerator DoFailSequence()
     {
-        tweenGroup.Add(TweenTG.Tween(joyHighlight.Image, Channel.alpha, 1f, 0f, -0.2f, Easing.Mode.linear, delegate () {
+        tweenGroup.Add(TweenTG.Tween(joyHighlight.Image, Channel.alpha, 1f, 0f, -0.2f, Easing.Mode.Linear, delegate () {
             joyHighlight.Image.gameObject.SetActive(false);
         }));
-        tweenGroup.Add(TweenTG.Tween(joyArrowContainer.Group, 1f, 0f, -0.2f, Easing.Mode.linear, delegate () {
+        tweenGroup.Add(TweenTG.Tween(joyArrowContainer.Group, 1f, 0f, -0.2f, Easing.Mode.Linear, delegate () {
             joyArrowContainer.Group.alpha = 1f;
             joyArrowContainer.Group.gameObject.SetActive(false);
         }));
         
-        tweenGroup.Add(TweenTG.Tween(rootCanvasGroup.Group, 1f, 0f, -0.5f, Easing.Mode.linear));
+        tweenGroup.Add(TweenTG.Tween(rootCanvasGroup.Group, 1f, 0f, -0.5f, Easing.Mode.Linear));
 
         yield return new WaitForTweenGroup(tweenGroup);
         UIFinished();

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine.UI;
 
 using IxroNix;
-using IxroNix.Easing;
+using static IxroNix.Easing;
 
 public class BalanceTutorialHintUI : TutorialHintUI
 {
@@ -50,7 +50,7 @@ public class BalanceTutorialHintUI : TutorialHintUI
 
             tweenGroup.Add(joy.StartTween(false));
             // The finger fades over twice the stick's move time.
-            tweenGroup.Add(TweenTG.Tween(finger, Channel.alpha, 1f, 0f, joy.Time * 2f, Mode.easeInQuad));
+            tweenGroup.Add(TweenTG.Tween(finger, Channel.alpha, 1f, 0f, joy.Time * 2f, Mode.EaseInQuadratic));
 
             yield return new WaitForTweenGroup(tweenGroup);
             yield return new WaitForRealSeconds(1f);

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using IxroNix;
-using IxroNix.Easing;
 
 public class BarsUI : BasePanelUI
 {

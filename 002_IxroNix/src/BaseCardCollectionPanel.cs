@@ -1,8 +1,6 @@
-using Movement;
 using System.Collections.Generic;
 using UnityEngine;
 using IxroNix;
-using IxroNix.Easing;
 
 internal class BaseCardCollectionPanel : BasePanelUI
 {

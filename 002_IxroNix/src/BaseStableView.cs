@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using IxroNix;
 using UnityEngine.UI;
-using System.Ext;
 
 // NOTE: this base is meant for a 2D side scrolling UI
 
@@ -43,7 +42,7 @@ public class BaseStableView : BasePanelUI
         float horizontalEndPos = 1.0f / (selectionCount - 1) * selectedIndex;
         TweenTGManager.Instance.StartTween(0.7f, (float f) =>
         {
-            scrollRect.horizontalNormalizedPosition = EasingUtility.Interpolate(horizontalStartPos, horizontalEndPos, f, IxroNix.Easing.Mode.BounceOut);
+            scrollRect.horizontalNormalizedPosition = EasingUtility.Interpolate(horizontalStartPos, horizontalEndPos, f, IxroNix.Easing.Mode.OutBounce);
         });
     }
 

@@ -185,7 +185,7 @@ public class BoosterOpener : MonoBehaviour
 
         SingletonBehaviour<IxroNix.TweenTGManager>.Instance.StartTween(0.7f, (v) =>
         {
-            boosterButton.transform.localScale = IxroNix.EasingUtility.Interpolate(0f, 1f, v, IxroNix.Easing.Mode.OutBack) * Vector3.one;
+            boosterButton.transform.localScale = IxroNix.EasingUtility.Interpolate(0f, 1f, v, IxroNix.Easing.Mode.BackEaseOut) * Vector3.one;
         });
         boosterButton.gameObject.SetActive(true);
         boosterButton.interactable = true;
@@ -473,7 +473,7 @@ public class BoosterOpener : MonoBehaviour
         {
             boosterButton.transform.localScale = IxroNix.EasingUtility.Interpolate(startScale, startScale * 4f, v, IxroNix.Easing.Mode.OutQuad);
             ColorBlock colors = boosterButton.colors;
-            colors.disabledColor = IxroNix.EasingUtility.Interpolate(Color.white, Color.clear, v, IxroNix.Easing.Mode.InQuad);
+            colors.disabledColor = IxroNix.EasingUtility.Interpolate(Color.white, Color.clear, v, IxroNix.Easing.Mode.EaseInQuadratic);
             boosterButton.colors = colors;
         }, () => {
             boosterButton.gameObject.SetActive(false);

@@ -1,4 +1,3 @@
-using playfab;
 using UnityEngine;
 
 /// <summary>

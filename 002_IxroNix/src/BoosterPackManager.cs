@@ -230,7 +230,7 @@ public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, B
 
 		PlayFabClientAPI.ExecuteCloudScript(request, (ExecuteCloudScriptResult result) =>
 		{
-			playfab.JSONObject pm = new playfab.JSONObject(PlayFab.SimpleJson.SerializeObject(result.FunctionResult));
+			JSONObject pm = new JSONObject(PlayFab.SimpleJson.SerializeObject(result.FunctionResult));
 			// Currency is delivered and onSuccess called only when the result has a PM field;
 			// without it the caller is never told and its cards stay on screen.
 			if (pm.HasField("PM"))

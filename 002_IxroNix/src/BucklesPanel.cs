@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Ext;
 using System.Globalization;
 using IxroNix;
 using UnityEngine;

@@ -45,7 +45,7 @@ public class BullAngerIndicatorUI : EnergyIndicatorUI
     {
         TweenTGGroup group = new TweenTGGroup();
 
-        group.Add(TweenTG.Tween(transform, TransformVector3.localScale, Vector3.one, Vector3.one * 1.5f, -0.5f, Easing.Mode.easeInCubic));
+        group.Add(TweenTG.Tween(transform, TransformVector3.Scale, Vector3.one, Vector3.one * 1.5f, -0.5f, Easing.Mode.easeInCubic));
 
         yield return new WaitForTweenGroup(group);
         yield return new WaitForRealSeconds(0.5f);
@@ -56,9 +56,9 @@ public class BullAngerIndicatorUI : EnergyIndicatorUI
             group.Add(TweenTG.Tween(airPuffs[i].Image, Channel.alpha, 1f, 0f, -0.5f, Easing.Mode.easeInCubic));
         }
 
-        group.Add(TweenTG.Tween(airPuffRight.Transform, TransformVector3.localScale, Vector3.zero, Vector3.one * 1.5f, -0.5f, Easing.Mode.easeInCubic));
+        group.Add(TweenTG.Tween(airPuffRight.Transform, TransformVector3.Scale, Vector3.zero, Vector3.one * 1.5f, -0.5f, Easing.Mode.easeInCubic));
         // The left puff scales to a negative x, which mirrors the right one.
-        group.Add(TweenTG.Tween(airPuffLeft.Transform, TransformVector3.localScale, Vector3.zero, new Vector3(-1f, 1f, 1f) * 1.5f, -0.5f, Easing.Mode.easeInCubic));
+        group.Add(TweenTG.Tween(airPuffLeft.Transform, TransformVector3.Scale, Vector3.zero, new Vector3(-1f, 1f, 1f) * 1.5f, -0.5f, Easing.Mode.easeInCubic));
 
         // smoothTime is swapped only around the assignment, so the bar empties over emptyTime
         // while later changes use the usual time.
@@ -79,7 +79,7 @@ public class BullAngerIndicatorUI : EnergyIndicatorUI
         }
 
         // The scale returns to one last, and nothing waits for it.
-        group.Add(TweenTG.TweenTo(transform, TransformVector3.localScale, Vector3.one, -1f, Easing.Mode.easeOutQuad));
+        group.Add(TweenTG.TweenTo(transform, TransformVector3.Scale, Vector3.one, -1f, Easing.Mode.OutQuad));
     }
 
     protected override void SetSecondary(bool state)

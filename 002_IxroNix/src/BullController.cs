@@ -235,7 +235,7 @@ public class BullController : MonoBehaviour
 		while (startTime + duration > Time.unscaledTime)
 		{
 			float t = (Time.unscaledTime - startTime) / duration;
-			signatureMoveEnterMotionMod = EasingUtility.Interpolate(1f, 0f, t, Easing.Mode.EaseInCubic);
+			signatureMoveEnterMotionMod = EasingUtility.Interpolate(1f, 0f, t, Easing.Mode.easeInCubic);
 			yield return null;
 		}
 	}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using IxroNix;
-using IxroNix.Easing;
+using static IxroNix.Easing;
 
 public class BullFireUI : BasePanelUI
 {

@@ -197,7 +197,7 @@ public class BullStableView : BaseStableView
 		float startValue = slider.value;
 		SingletonBehaviour<TweenTGManager>.Instance.StartTween(0.7f, delegate(float f)
 				{
-					slider.value = EasingUtility.Interpolate(startValue, value, f, Easing.Mode.QuadEaseInOut);
+					slider.value = EasingUtility.Interpolate(startValue, value, f, Easing.Mode.EaseInOutQuad);
 				});
 	}
 	private IEnumerator SetBullModel(BullStats stats)
@@ -219,8 +219,8 @@ public class BullStableView : BaseStableView
                 Vector3 pos = oldRider.transform.position;
                 // The old model eases 1.3 units along +x. Subtracting an interpolation toward -2
                 // moves it 2 units toward +z. It is destroyed on the final frame.
-                pos.x = EasingUtility.Interpolate(riderAnchor.position.x, riderAnchor.position.x + 1.3f, f, Easing.Mode.CubicEaseOut);
-                pos.z = riderAnchor.position.z - EasingUtility.Interpolate(0.0f, -2.0f, f, Easing.Mode.QuadEaseOut);
+                pos.x = EasingUtility.Interpolate(riderAnchor.position.x, riderAnchor.position.x + 1.3f, f, Easing.Mode.EASE_OUT_CUBIC);
+                pos.z = riderAnchor.position.z - EasingUtility.Interpolate(0.0f, -2.0f, f, Easing.Mode.OutQuad);
                 oldRider.transform.position = pos;
                 if (f >= 1.0f)
                 {
@@ -256,7 +256,7 @@ public class BullStableView : BaseStableView
         this.riderTweenIn = TweenTGManager.Instance.StartTween(0.7f, delegate(float f) 
         {
             Vector3 pos = this.activeModel.transform.position;
-            pos.x = EasingUtility.Interpolate(riderAnchor.position.x + 1.3f, riderAnchor.position.x, f, Easing.Mode.QuadEaseOut);
+            pos.x = EasingUtility.Interpolate(riderAnchor.position.x + 1.3f, riderAnchor.position.x, f, Easing.Mode.OutQuad);
             this.activeModel.transform.position = pos;
         });
         yield return new WaitForTween(this.riderTweenIn);

@@ -31,7 +31,7 @@ public class BullStats : AthleteEntityData {
 		public float GetTieredDifficulty () {
 			// Eases the normalized total into 0..4, e.g. a total of 6 gives 0.5, which eases to
 			// 0.875 and scales to 3.5.
-			return EasingUtility.Interpolate (0f, 1f, GetNormalizedDifficulty (), Easing.Mode.EaseOutCubic) * NUM_TIERS;
+			return EasingUtility.Interpolate (0f, 1f, GetNormalizedDifficulty (), Easing.Mode.EASE_OUT_CUBIC) * NUM_TIERS;
 		}
 
 		public int GetRoundedTier () {
@@ -99,13 +99,13 @@ public class BullStats : AthleteEntityData {
 		loadingLineupAsset = true;
 		// The loading flag is set before the async call, so repeated calls start only one load.
 		SingletonBehaviour<ResourceManager>.Instance.LoadAssetAsync <GameObject> (ResourceManager.GetFullPath (ResourceManager.AssetFolder.LINEUP_PREFAB, "BullGenericMedium"), delegate (GameObject obj) {
-			lineUpAsset = Instantiate (obj);
+			lineUpAsset = GameObject.Instantiate (obj);
 			lineUpAsset.SetActive (false);
 
 			if (lineUpAsset == null)  Debug.Log ("LinupAsset=null");
 
 			SingletonBehaviour<ResourceManager>.Instance.LoadAssetAsync <GameObject> (ResourceManager.GetFullPath (ResourceManager.AssetFolder.HORNS, graphicAssetName), delegate (GameObject hornPrefab) {
-				GameObject horns = Instantiate (hornPrefab);
+				GameObject horns = GameObject.Instantiate (hornPrefab);
 				LineUpController lineupController = lineUpAsset.GetComponent<LineUpController> ();
 				horns.transform.SetParent (lineupController.hornAnchor.transform, false);
 				horns.transform.localEulerAngles = Vector3.zero;
@@ -133,13 +133,13 @@ public class BullStats : AthleteEntityData {
 	public GameObject GetLineupAsset () {
 		// Loads the prefab synchronously and replaces any cached lineUpAsset with a fresh instance
 		// each time it is called.
-		lineUpAsset = Instantiate (SingletonBehaviour<AssetBundleManager>.Instance.GetGameObjectAsset (ResourceManager.GetFullPath (ResourceManager.AssetFolder.LINEUP_PREFAB, "BullGenericMedium")));
+		lineUpAsset = GameObject.Instantiate (SingletonBehaviour<AssetBundleManager>.Instance.GetGameObjectAsset (ResourceManager.GetFullPath (ResourceManager.AssetFolder.LINEUP_PREFAB, "BullGenericMedium")));
 		lineUpAsset.SetActive (false);
 
 		if (lineUpAsset == null)  Debug.Log ("LinupAsset=null");
 
 		SingletonBehaviour<ResourceManager>.Instance.LoadAssetAsync <GameObject> (ResourceManager.GetFullPath (ResourceManager.AssetFolder.HORNS, graphicAssetName), delegate (GameObject hornPrefab) {
-			GameObject horns = Instantiate (hornPrefab);
+			GameObject horns = GameObject.Instantiate (hornPrefab);
 			LineUpController lineupController = lineUpAsset.GetComponent<LineUpController> ();
 			horns.transform.SetParent (lineupController.hornAnchor.transform, false);
 			horns.transform.localEulerAngles = Vector3.zero;

@@ -1,5 +1,4 @@
 using IxroNix;
-using IxroNix.Networking;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using IxroNix;
-using IxroNix.Easing;
 using System.Collections;
 
 public class CampaignBackgroundUI : BasePanelUI

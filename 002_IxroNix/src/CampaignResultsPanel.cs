@@ -341,9 +341,9 @@ public class CampaignResultsPanel : MonoBehaviour
 
 		headerFooterBars.SetActiveInstant(false);
 
-		riderScoreClock.SetValue(0f, instantSet: false);
-		bullScoreClock.SetValue(0f, instantSet: false);
-		finalScoreClock.SetValue(0f, instantSet: false);
+		riderScoreClock.SetValue(0f);
+		bullScoreClock.SetValue(0f);
+		finalScoreClock.SetValue(0f);
 
 		atScoreboard = false;
 	}
@@ -459,7 +459,7 @@ public class CampaignResultsPanel : MonoBehaviour
 		// are not centred.
 		toScroll = Mathf.Clamp(toScroll, 0f, maxHeight - clipHeight);
 
-		TweenTG.Tween(scoreContentRoot, RectTransformVector2.anchoredPosition, Axis2.y,
+		TweenTG.Tween(scoreContentRoot, RectTransformVector2.AnchoredPosition, Axis2.Y,
 			scoreContentRoot.anchoredPosition.y, toScroll, -scoreboardScrollSpeed, scoreboardScrollEasing);
 	}
 
@@ -902,7 +902,7 @@ public class CampaignResultsPanel : MonoBehaviour
 
 		while (curVal < val)
 		{
-			clock.SetValue(curVal, instantSet: false);
+			clock.SetValue(curVal);
 			yield return null;
 
 			// Advances at val/tickTime per unscaled second, so the clock reaches val after about
@@ -914,7 +914,7 @@ public class CampaignResultsPanel : MonoBehaviour
 		// Transitions are turned off before the exact final value is set, so per-frame float steps
 		// cannot leave the clock short.
 		clock.UseTransitions = false;
-		clock.SetValue(val, instantSet: false);
+		clock.SetValue(val);
 	}
 
 	IEnumerator ShowRetryOptions()
@@ -953,13 +953,13 @@ public class CampaignResultsPanel : MonoBehaviour
 
 		yield return new WaitForTween(TweenTG.TweenTo(retryPopup, 1f, -retryFadeTime, retryFadeEasing));
 
-		TweenTG.TweenTo(retryUseCardRect, TransformVector3.localScale, Vector3.one, -retryItemShowTime, retryItemShowEasingIn);
+		TweenTG.TweenTo(retryUseCardRect, TransformVector3.Scale, Vector3.one, -retryItemShowTime, retryItemShowEasingIn);
 		yield return new WaitForRealSeconds(retryItemShowTimeOffset);
 
-		TweenTG.TweenTo(retryWatchAdRect, TransformVector3.localScale, Vector3.one, -retryItemShowTime, retryItemShowEasingIn);
+		TweenTG.TweenTo(retryWatchAdRect, TransformVector3.Scale, Vector3.one, -retryItemShowTime, retryItemShowEasingIn);
 		yield return new WaitForRealSeconds(retryItemShowTimeOffset);
 
-		TweenTG.TweenTo(retryBuyRect, TransformVector3.localScale, Vector3.one, -retryItemShowTime, retryItemShowEasingIn);
+		TweenTG.TweenTo(retryBuyRect, TransformVector3.Scale, Vector3.one, -retryItemShowTime, retryItemShowEasingIn);
 		yield return new WaitForRealSeconds(retryItemShowTime);
 
 		retryPanelBackButton.interactable = true;
@@ -971,9 +971,9 @@ public class CampaignResultsPanel : MonoBehaviour
 		retryPopup.blocksRaycasts = false;
 		retryPanelBackButton.interactable = false;
 
-		TweenTG.TweenTo(retryBuyRect, TransformVector3.localScale, Vector3.zero, -retryItemShowTime, retryItemShowEasingOut);
-		TweenTG.TweenTo(retryWatchAdRect, TransformVector3.localScale, Vector3.zero, -retryItemShowTime, retryItemShowEasingOut);
-		TweenTG.TweenTo(retryUseCardRect, TransformVector3.localScale, Vector3.zero, -retryItemShowTime, retryItemShowEasingOut);
+		TweenTG.TweenTo(retryBuyRect, TransformVector3.Scale, Vector3.zero, -retryItemShowTime, retryItemShowEasingOut);
+		TweenTG.TweenTo(retryWatchAdRect, TransformVector3.Scale, Vector3.zero, -retryItemShowTime, retryItemShowEasingOut);
+		TweenTG.TweenTo(retryUseCardRect, TransformVector3.Scale, Vector3.zero, -retryItemShowTime, retryItemShowEasingOut);
 
 		yield return new WaitForRealSeconds(retryItemShowTime);
 
@@ -1000,7 +1000,7 @@ public class CampaignResultsPanel : MonoBehaviour
 
 		for (int i = 0; i < iapItems.Count; i++)
 		{
-			TweenTG.TweenTo(iapItems[i].transform, TransformVector3.localScale, Vector3.one, -retryIAPItemShowTime, retryIAPItemEasingIn);
+			TweenTG.TweenTo(iapItems[i].transform, TransformVector3.Scale, Vector3.one, -retryIAPItemShowTime, retryIAPItemEasingIn);
 			yield return new WaitForRealSeconds(retryIAPItemShowTimeOffset);
 		}
 
@@ -1015,7 +1015,7 @@ public class CampaignResultsPanel : MonoBehaviour
 
 		for (int i = 0; i < iapItems.Count; i++)
 		{
-			TweenTG.TweenTo(iapItems[i].transform, TransformVector3.localScale, Vector3.zero, -retryIAPItemShowTime, retryIAPItemEasingOut);
+			TweenTG.TweenTo(iapItems[i].transform, TransformVector3.Scale, Vector3.zero, -retryIAPItemShowTime, retryIAPItemEasingOut);
 		}
 
 		yield return new WaitForTween(TweenTG.TweenTo(retryIAPPanelGroup, 0f, -retryIAPShowTime, retryIAPShowEasing));

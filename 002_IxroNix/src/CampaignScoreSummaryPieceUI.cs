@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using IxroNix;
-using IxroNix.Easing;
+using static IxroNix.Easing;
 
 public class CampaignScoreSummaryPieceUI : MonoBehaviour
 {

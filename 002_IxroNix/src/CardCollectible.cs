@@ -6,7 +6,7 @@ public class CardCollectible : Card
 {
 	public CollectibleType type;
 
-	public enum CollectibleCardStyle { none, basicrider, basicbull };
+	public enum CollectibleCardStyle { none, basicrider, basicbull, allartwork };
 	public CollectibleCardStyle style;
 
 	public string country;

@@ -182,7 +182,7 @@ public class CardElementUI : MonoBehaviour
             {
                 TweenTGManager.Instance.StartTween(1.5f, (float f) =>
                     {
-                        transform.localScale = EasingUtility.Interpolate(1.5f, 1f, f, Easing.Mode.QuadOut) * Vector3.one;
+                        transform.localScale = EasingUtility.Interpolate(1.5f, 1f, f, Easing.Mode.OutQuad) * Vector3.one;
                     });
             });
     }
@@ -191,13 +191,13 @@ public class CardElementUI : MonoBehaviour
     {
         TweenTGManager.Instance.StartTween(.2f, (float f) =>
             {
-                transform.localScale = EasingUtility.Interpolate(1f, 1.14f, f, Easing.Mode.SineOut) * Vector3.one;
+                transform.localScale = EasingUtility.Interpolate(1f, 1.14f, f, Easing.Mode.EASE_OUT_SINE) * Vector3.one;
                 
             }, () =>
             {
                 TweenTGManager.Instance.StartTween(.2f, (float f) =>
                     {
-                        transform.localScale = EasingUtility.Interpolate(1.14f, 1f, f, Easing.Mode.SineOut) * Vector3.one;
+                        transform.localScale = EasingUtility.Interpolate(1.14f, 1f, f, Easing.Mode.EASE_OUT_SINE) * Vector3.one;
                     });
             });
     }

@@ -45,13 +45,13 @@ public class CardSetElement : MonoBehaviour
         SingletonBehaviour<AudioManager>.Instance.PlayPiece(AudioManager.UI.GenericButton, false);
         TweenTGManager.Instance.StartTween(.2f, (float f) =>
         {
-            transform.localScale = EasingUtility.Interpolate(1f, 1.14f, f, Easing.Mode.SineOut) * Vector3.one;
+            transform.localScale = EasingUtility.Interpolate(1f, 1.14f, f, Easing.Mode.EASE_OUT_SINE) * Vector3.one;
 
         }, () =>
         {
             TweenTGManager.Instance.StartTween(.2f, (float f) =>
             {
-                transform.localScale = EasingUtility.Interpolate(1.14f, 1f, f, Easing.Mode.SineOut) * Vector3.one;
+                transform.localScale = EasingUtility.Interpolate(1.14f, 1f, f, Easing.Mode.EASE_OUT_SINE) * Vector3.one;
             });
         });
     }
@@ -71,7 +71,7 @@ public class CardSetElement : MonoBehaviour
         {
             TweenTGManager.Instance.StartTween(1.5f, (float f) =>
             {
-                transform.localScale = EasingUtility.Interpolate(1.5f, 1f, f, Easing.Mode.QuadOut) * Vector3.one;
+                transform.localScale = EasingUtility.Interpolate(1.5f, 1f, f, Easing.Mode.OutQuad) * Vector3.one;
             });
         });
     }

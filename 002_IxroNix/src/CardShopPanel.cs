@@ -4,8 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using IxroNix;
-using IxroNix.Authentication;
-using IxroNix.UtilityTG;
+using static IxroNix.UtilityTG;
 using UnityEngine;
 using UnityEngine.UI;
 

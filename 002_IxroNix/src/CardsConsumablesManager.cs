@@ -2,7 +2,6 @@ using UnityEngine;
 
 using IxroNix;
 using UnityEngine.Events;
-using IxroNix.Carousel;
 using PlayFab.ClientModels;
 using PlayFab;
 

@@ -22,7 +22,7 @@ public class ClockDigitContainerUI : MonoBehaviour
   /// <summary>
   /// For Easing.Mode
   /// </summary>
-  [SerializeField] private IxroNix.Easing.Mode easingMode = IxroNix.Easing.Mode.EaseOutBounce;
+  [SerializeField] private IxroNix.Easing.Mode easingMode = IxroNix.Easing.Mode.OutBounce;
 
   /// <summary>
   /// For easing mode 'curve'

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using IxroNix;
-using IxroNix.Easing;
 
 /// <summary>
 /// Card view for collectible cards; artwork is loaded from the asset bundle folder named after the

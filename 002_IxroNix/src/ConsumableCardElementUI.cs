@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using IxroNix;
-using IxroNix.Easing;
 
 /// <summary>
 /// Card view for consumables; the sprite, corner icon and visible text all follow the consumable

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using IxroNix;
-using IxroNix.Easing;
 
 /// <summary>
 /// Lists every consumable in the manager's collection, including ones with a count of zero.

@@ -1,9 +1,7 @@
 using UnityEngine;
-using TMPro;
 
 using IxroNix;
 
-using Bull;
 
 /// <summary>
 /// Scene singleton that holds debug joysticks and plotters for the bull simulation, exposed

@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using TMPro;
 using UnityEngine.UI;
 using IxroNix;
-using Bull;
 
 /// <summary>
 /// Fill bar that eases toward new values and shakes and shows a secondary fill past a threshold.
@@ -77,7 +75,7 @@ public class EnergyIndicatorUI : MonoBehaviour
             {
                 SetValue(EasingUtility.Interpolate(from, to, t, easingMode));
             }, 
-            onComplete: ()=>
+            ()=>
             {
                 tweenID = -1;
             });

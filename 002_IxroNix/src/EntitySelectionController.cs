@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using IxroNix;
-using IxroNix.Utility;
 
 /// <summary>
 /// Slides one entity at a time onto characterAnchor and the previous one off to offScreenAnchor,

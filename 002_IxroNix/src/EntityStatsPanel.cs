@@ -80,7 +80,7 @@ public class EntityStatsPanel<T> : MonoBehaviour, IEntityStatsPanel where T : En
         {
             // When data is already shown, the panel slides out first: to 0.88 of the screen width,
             // right or left by side. With a width of 1000 that is 880.
-            activeTween = TweenTG.Tween(transform as RectTransform, RectTransformVector2.AnchoredPosition, Axis2.x, 0.0f, ((panelOrientation == PanelSide.right ? 1.0f : -1.0f) * Screen.width * .44f) * 2, easeInTime, easeOutMode);
+            activeTween = TweenTG.Tween(transform as RectTransform, RectTransformVector2.AnchoredPosition, Axis2.X, 0.0f, ((panelOrientation == PanelSide.right ? 1.0f : -1.0f) * Screen.width * .44f) * 2, easeInTime, easeOutMode);
             yield return new WaitForTween(activeTween);
             activeTween = -1;
         }
@@ -94,7 +94,7 @@ public class EntityStatsPanel<T> : MonoBehaviour, IEntityStatsPanel where T : En
         ParseData();
 
         // Slides back in from the same offscreen position to 0 once the new values are set.
-        activeTween = TweenTG.Tween(transform as RectTransform, RectTransformVector2.AnchoredPosition, Axis2.x, ((panelOrientation == PanelSide.right ? 1.0f : -1.0f) * Screen.width * .44f) * 2, 0, easeOutTime, easeInMode);
+        activeTween = TweenTG.Tween(transform as RectTransform, RectTransformVector2.AnchoredPosition, Axis2.X, ((panelOrientation == PanelSide.right ? 1.0f : -1.0f) * Screen.width * .44f) * 2, 0, easeOutTime, easeInMode);
         yield return new WaitForTween(activeTween);
         activeTween = -1;
     }

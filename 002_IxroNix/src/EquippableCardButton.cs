@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using IxroNix;
-using IxroNix.Easing;
 
 /// <summary>
 /// Slot button that shows the card equipped in one slot and animates equip and consume changes.
@@ -115,13 +114,13 @@ public class EquippableCardButton: MonoBehaviour
     {
         TweenTGManager.Instance.StartTween(0.2f, (float f) =>
             {
-                transform.localScale = EasingUtility.Interpolate(1, 1.14f, f, Easing.Mode.SineEaseInOut) * Vector3.one;
+                transform.localScale = EasingUtility.Interpolate(1, 1.14f, f, Easing.Mode.SineInOut) * Vector3.one;
             }, 
             () =>
             {
                 TweenTGManager.Instance.StartTween(0.3f, (float f) =>
                 {
-                    transform.localScale = EasingUtility.Interpolate(1.14f, 1, f, Easing.Mode.SineEaseInOut) * Vector3.one;
+                    transform.localScale = EasingUtility.Interpolate(1.14f, 1, f, Easing.Mode.SineInOut) * Vector3.one;
                 });
             }
         );
@@ -174,7 +173,7 @@ public class EquippableCardButton: MonoBehaviour
 
         TweenTGManager.Instance.StartTween(0.2f, (float f) =>
             {
-                transform.localScale = EasingUtility.Interpolate(1, 1.14f, f, Easing.Mode.SineEaseInOut) * Vector3.one;
+                transform.localScale = EasingUtility.Interpolate(1, 1.14f, f, Easing.Mode.SineInOut) * Vector3.one;
             }, 
             () =>
             {
@@ -186,7 +185,7 @@ public class EquippableCardButton: MonoBehaviour
                 {
                     TweenTGManager.Instance.StartTween(0.3f, (float f) =>
                     {
-                        transform.localScale = EasingUtility.Interpolate(1.14f, 1, f, Easing.Mode.SineEaseInOut) * Vector3.one;
+                        transform.localScale = EasingUtility.Interpolate(1.14f, 1, f, Easing.Mode.SineInOut) * Vector3.one;
                     },
                     () =>
                     {

@@ -6,7 +6,7 @@ using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Json;
 using IxroNix;
-using IxroNix.UtilityTG;
+using static IxroNix.UtilityTG;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using PlayFab.ClientModels;
 using IxroNix;
-using IxroNix.UtilityTG;
 using UnityEngine;
 
 /// <summary>

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using IxroNix;
 
 /// <summary>
 /// Card hub with tabs for sets, riders, bulls, consumables and actions; entering it refreshes all

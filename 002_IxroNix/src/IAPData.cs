@@ -55,7 +55,7 @@ public class IAPData : PlayFabEntityData {
 				}
 			}
 		} else {
-			Debug.LogError ("Platforms of " + title + " does not have Platforms array in primarycatalog. Catalog DOES NOT have native price set for the platform!");
+			Debug.LogError ("Platforms of " + name + " does not have Platforms array in primarycatalog. Catalog DOES NOT have native price set for the platform!");
 		}
 		if (type == IAPType.AD) {
 			allowedStore = true;

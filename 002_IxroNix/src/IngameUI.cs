@@ -1,7 +1,5 @@
 using System;
-using Bull;
 using UnityEngine;
-using TMPro;
 using UnityEngine.UI;
 
 /// <summary>

@@ -398,7 +398,7 @@ public class MapPanel : BasePanelUI
         // the tween.
         canDragMap = false;
         isDraggingMap = false;
-        TweenTG.Tween(dragRoot, RectTransformVector2.AnchoredPosition, dragRoot.anchoredPosition, delta, focusTime, Easing.Mode.ElasticOut, () => { canDragMap = true; });
+        TweenTG.Tween(dragRoot, RectTransformVector2.AnchoredPosition, dragRoot.anchoredPosition, delta, focusTime, Easing.Mode.OutElastic, () => { canDragMap = true; });
     }
 
     public void FocusOnMapPoint(MapPoint point, float focusTime = 0.5f)

@@ -423,7 +423,7 @@ public class MapPoint : MonoBehaviour
 		// Fix 'new' marker still showing
 		if (newMarker.gameObject.activeSelf)
 		{
-			TweenTG.Tween(newMarker, 1, 0, 0.25f, Easing.Mode.InCubic, () =>
+			TweenTG.Tween(newMarker, 1, 0, 0.25f, Easing.Mode.easeInCubic, () =>
 			{
 				newMarker.gameObject.SetActive(false);
 			});
@@ -584,7 +584,7 @@ public class MapPoint : MonoBehaviour
 			modifT = forward ? t : 1 - t;
 
 			// Determine position in transition
-			usedT = EasingUtility.Interpolate(0, 1, modifT, forward ? Easing.Mode.OutBack : Easing.Mode.InBack);
+			usedT = EasingUtility.Interpolate(0, 1, modifT, forward ? Easing.Mode.BackEaseOut : Easing.Mode.InBack);
 
 			// Transition everything
 			line.Thickness = Mathf.Lerp(0, lineStartThickness, usedT);

@@ -126,23 +126,23 @@ public class MessageUI : MonoBehaviour
 
 				// The second tween is added from the first tween's callback, so the group is still
 				// waited on until both have run.
-				group.Add(TweenTG.Tween(messageComponent.Transform, TransformVector3.Scale, Vector3.one * 0.75f, Vector3.one, -(time * dissapearRatio), Easing.OutInQuart, () => {
-					group.Add (TweenTG.TweenTo (messageComponent.Transform, TransformVector3.Scale, Vector3.zero, -(time - time * dissapearRatio), Easing.InQuart, null));
+				group.Add(TweenTG.Tween(messageComponent.Transform, TransformVector3.Scale, Vector3.one * 0.75f, Vector3.one, -(time * dissapearRatio), Easing.Mode.OutInQuart, () => {
+					group.Add (TweenTG.TweenTo (messageComponent.Transform, TransformVector3.Scale, Vector3.zero, -(time - time * dissapearRatio), Easing.Mode.EaseInQuart, null));
 				}));
 			};
 		case ExpletiveType.IN_FADEOUT:
 			float dissapearRatioFadeout = 0.25f;
 			return (group, time, messageComponent) => {
 				
-				group.Add(TweenTG.Tween(messageComponent.Transform, TransformVector3.Scale, Vector3.one * 0.75f, Vector3.one, -(time * dissapearRatioFadeout), Easing.OutInQuart, () => {
-					group.Add (TweenTG.TweenTo (messageComponent.Label, Channel.Alpha, 0, -(time - time * dissapearRatioFadeout), Easing.InQuart, null));
+				group.Add(TweenTG.Tween(messageComponent.Transform, TransformVector3.Scale, Vector3.one * 0.75f, Vector3.one, -(time * dissapearRatioFadeout), Easing.Mode.OutInQuart, () => {
+					group.Add (TweenTG.TweenTo (messageComponent.Label, Channel.alpha, 0, -(time - time * dissapearRatioFadeout), Easing.Mode.EaseInQuart, null));
 				}));
 			};
 		case ExpletiveType.OUT:
 			return (group, time, messageComponent) => {
 				// Scale up and fade run together over the whole time.
-				group.Add(TweenTG.Tween (messageComponent.Transform, TransformVector3.Scale, Vector3.one, Vector3.one * 2.1f, -time, Easing.OutInQuart, null));
-				group.Add(TweenTG.Tween (messageComponent.Label, Channel.Alpha, 1, 0, -time, Easing.Linear, null));
+				group.Add(TweenTG.Tween (messageComponent.Transform, TransformVector3.Scale, Vector3.one, Vector3.one * 2.1f, -time, Easing.Mode.OutInQuart, null));
+				group.Add(TweenTG.Tween (messageComponent.Label, Channel.alpha, 1, 0, -time, Easing.Mode.Linear, null));
 			};
 		}
 

@@ -230,8 +230,8 @@ public class ResultRewardItem : MonoBehaviour
 		}
 
 		RectTransform rectTrans = transform as RectTransform;
-		int posTweenId = TweenTG.TweenTo (rectTrans, RectTransformVector2.AnchoredPosition, Vector2.zero, -showTime, Easing.InOutBack);
-		int scaleTweenId = TweenTG.TweenTo (rectTrans, TransformVector3.Scale, Vector3.zero, -showTime, Easing.InOutBack);
+		int posTweenId = TweenTG.TweenTo (rectTrans, RectTransformVector2.AnchoredPosition, Vector2.zero, -showTime, Easing.Mode.InOutBack);
+		int scaleTweenId = TweenTG.TweenTo (rectTrans, TransformVector3.Scale, Vector3.zero, -showTime, Easing.Mode.InOutBack);
 
 		yield return new WaitForTween (posTweenId);
 		yield return new WaitForTween (scaleTweenId);
@@ -247,7 +247,7 @@ public class ResultRewardItem : MonoBehaviour
 			Vector2 nextPos = startPos;
 			nextPos.x += UnityEngine.Random.Range (-noiseMovementMargin, noiseMovementMargin);
 			nextPos.y += UnityEngine.Random.Range (-noiseMovementMargin, noiseMovementMargin);
-			yield return new WaitForTween (TweenTG.TweenTo (rectTrans, RectTransformVector2.AnchoredPosition, nextPos, -noiseMoveTime, Easing.InOutSine));
+			yield return new WaitForTween (TweenTG.TweenTo (rectTrans, RectTransformVector2.AnchoredPosition, nextPos, -noiseMoveTime, Easing.Mode.SineInOut));
 		}
 	}
 }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using TMPro;
 using UnityEngine.UI;
 using IxroNix;
-using Bull;
 
 /// <summary>
 /// Card picker that slides up from y = -1000 over a fading background. Choosing a card hands it to
@@ -79,14 +77,14 @@ public class RiderCardSelector : CardSelector
             onCardSelected(card);
         };
 
-        if (sourceButton.cardType == EquippableCardButton.actionCardType.Equipable) {
+        if (sourceButton.cardType == EquippableCardButton.CardType.consumable) {
             List<CardConsumable> crateCardList = CardsConsumablesManager.Instance.GetOwnedEntities();
 
             // Loops backwards so RemoveAt does not skip the entry that shifts into the removed
             // slot.
             for (int i = crateCardList.Count - 1; i >= 0; i--)
             {
-                if (!crateCardList[i].IsEquippable() || crateCardList[i].type == CardConsumable.ConsumableCardType.none)
+                if (!crateCardList[i].IsEquippable() || crateCardList[i].type == ConsumableType.UNDEFINED)
                 {
                     crateCardList.RemoveAt(i);
                 }
@@ -288,7 +286,7 @@ public class RiderCardSelector : CardSelector
 
         TweenTGManager.Instance.StartTween(0.4f, f =>
         {
-            element.transform.localScale = Vector3.one * EasingUtility.Interpolate(1f, 1.65f, f, Easing.Mode.SineOut);
+            element.transform.localScale = Vector3.one * EasingUtility.Interpolate(1f, 1.65f, f, Easing.Mode.EASE_OUT_SINE);
         }, () =>
         {
             HideSelector();

@@ -207,7 +207,7 @@ public class RiderController : MonoBehaviour
 			// t is elapsed time over duration, eased out exponentially. Most of the blend happens
 			// early.
 			t = (Time.time - start) / duration;
-			t = IxroNix.EasingUtility.Interpolate(0f, 1f, t, IxroNix.Easing.Mode.EaseOutExpo);
+			t = IxroNix.EasingUtility.Interpolate(0f, 1f, t, IxroNix.Easing.Mode.ExpoOut);
 		
 			for (int i = 0; i < rbms.Length; i++)
 			{

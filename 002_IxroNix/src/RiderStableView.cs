@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using IxroNix;
-using IxroNix.Easing;
 
 /// <summary>
 /// Stable screen for riders: lists every rider in the collection, shows the focused rider's stats
@@ -581,12 +580,12 @@ public class RiderStableView : BaseStableView
                     riderAnchor.position.x,
                     riderAnchor.position.x - 1.3f,
                     f,
-                    Easing.Mode.EaseInQuartic);
+                    Easing.Mode.EaseInQuart);
                 // Pushes the old model back one unit in z as it leaves, from anchor z to z + 1.
                 position.z = riderAnchor.position.z - EasingUtility.Interpolate(
                     0, -1,
                     f,
-                    Easing.Mode.EaseInCubic);
+                    Easing.Mode.easeInCubic);
                 oldRider.transform.position = position;
                 if (f >= 1)
                 {
@@ -627,7 +626,7 @@ public class RiderStableView : BaseStableView
                     riderAnchor.position.x - 1.3f,
                     riderAnchor.position.x,
                     f,
-                    Easing.Mode.EaseInCubic);
+                    Easing.Mode.easeInCubic);
                 activeRiderModel.transform.position = position;
             });
         yield return new WaitForTween(riderTweenIn);

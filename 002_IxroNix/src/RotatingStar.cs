@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Collections;
-using IxroNix.Easing;
 using IxroNix;
 
 /// <summary>
@@ -40,15 +39,15 @@ public class RotatingStar : MonoBehaviour
         // spinTime/spinInterval loop.
         transform.localScale = new Vector3(0, 1, 1);
 
-        yield return new WaitForTween(TweenTG.Tween(transform, TransformVector3.LocalScale, Axis3.x, 0, 1, 1f, easingModeIn));
+        yield return new WaitForTween(TweenTG.Tween(transform, TransformVector3.Scale, Axis3.x, 0, 1, 1f, easingModeIn));
         yield return new WaitForSeconds(1.5f);
-        yield return new WaitForTween(TweenTG.Tween(transform, TransformVector3.LocalScale, Axis3.x, 1, 0, spinTime, easingModeOut));
+        yield return new WaitForTween(TweenTG.Tween(transform, TransformVector3.Scale, Axis3.x, 1, 0, spinTime, easingModeOut));
         Next();
         while (true)
         {
-            yield return new WaitForTween(TweenTG.Tween(transform, TransformVector3.LocalScale, Axis3.x, 0, 1, spinTime, easingModeIn));
+            yield return new WaitForTween(TweenTG.Tween(transform, TransformVector3.Scale, Axis3.x, 0, 1, spinTime, easingModeIn));
             yield return new WaitForSeconds(spinInterval);
-            yield return new WaitForTween(TweenTG.Tween(transform, TransformVector3.LocalScale, Axis3.x, 1, 0, spinTime, easingModeOut));
+            yield return new WaitForTween(TweenTG.Tween(transform, TransformVector3.Scale, Axis3.x, 1, 0, spinTime, easingModeOut));
             Next();
         }
     }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using PlayFab.GameModels;
 
 //small datacollection class that needs custom serilaiation 
 //doenst need to inherit anything

@@ -129,6 +129,6 @@ public class ScoreEntryUI : MonoBehaviour
 	public IEnumerator DoHideEffectCoroutine(bool forward)
 	{
 		// Forward fades the overlay in from 0 to 1, otherwise it fades out from 1 to 0.
-		yield return new WaitForTween(TweenTG.Tween (hideOverlay, forward ? 0 : 1, forward ? 1 : 0, -0.5f, Easing.InOutBack));
+		yield return new WaitForTween(TweenTG.Tween (hideOverlay, forward ? 0 : 1, forward ? 1 : 0, -0.5f, Easing.Mode.InOutBack));
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using IxroNix.Easing;
 using IxroNix;
 
 /// <summary>
@@ -67,10 +66,10 @@ public class SelectionPanel : MonoBehaviour
 
         // The ride button appears 1.5 s after the panels, overshoots to 1.1 and then settles to 1.
         rideButton.gameObject.SetActive(true);
-        TweenTG.Tween(rideButton.transform, TransformVector3.LocalScale, Vector3.zero, Vector3.one * 1.1f, 0.3f, Easing.Mode.EaseOutCubic,
+        TweenTG.Tween(rideButton.transform, TransformVector3.Scale, Vector3.zero, Vector3.one * 1.1f, 0.3f, Easing.Mode.EASE_OUT_CUBIC,
             ()=>
         {
-            TweenTG.Tween(rideButton.transform, TransformVector3.LocalScale, Vector3.one * 1.1f, Vector3.one, 0.3f, Easing.Mode.EaseInQuadratic);
+            TweenTG.Tween(rideButton.transform, TransformVector3.Scale, Vector3.one * 1.1f, Vector3.one, 0.3f, Easing.Mode.EaseInQuadratic);
         });
 
         // bull grunt stuff

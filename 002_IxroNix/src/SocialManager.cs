@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using IxroNix;
-using IxroNix.UtilityTG;
+using static IxroNix.UtilityTG;
 
 /// <summary>
 /// Kept across scenes by Init, so the login flag and the state-change subscription last for the

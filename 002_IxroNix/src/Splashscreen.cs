@@ -33,20 +33,20 @@ public class Splashscreen : MonoBehaviour {
 		showingSplashScreen = true;
 		int tween = TweenTGManager.Instance.StartTween(0.2f, (f) => {
 			Color cRare = zenvoRioLogo.color;
-			cRare.a = EasingUtility.Interpolate(0f, 1f, f, Easing.Mode.EASE_OUT);
+			cRare.a = EasingUtility.Interpolate(0f, 1f, f, Easing.Mode.OutQuad);
 			zenvoRioLogo.color = cRare;
 		});
 		yield return new WaitForTween(tween);
 		yield return new WaitForSeconds(3f);
 		tween = TweenTGManager.Instance.StartTween(0.3f, (f) => {
 			Color cRare = zenvoRioLogo.color;
-			cRare.a = EasingUtility.Interpolate(1f, 0f, f, Easing.Mode.EASE_OUT);
+			cRare.a = EasingUtility.Interpolate(1f, 0f, f, Easing.Mode.OutQuad);
 			zenvoRioLogo.color = cRare;
 		});
 		yield return new WaitForTween(tween);
 		tween = TweenTGManager.Instance.StartTween(0.3f, (f) => {
 			Color cGates = ixronixLogo.color;
-			cGates.a = EasingUtility.Interpolate(0f, 1f, f, Easing.Mode.EASE_OUT);
+			cGates.a = EasingUtility.Interpolate(0f, 1f, f, Easing.Mode.OutQuad);
 			ixronixLogo.color = cGates;
 		});
 		// The second logo's fade-in is not awaited, so this wait starts with it: a 0.3 s fade,
@@ -54,7 +54,7 @@ public class Splashscreen : MonoBehaviour {
 		yield return new WaitForSeconds(1.8f);
 		tween = TweenTGManager.Instance.StartTween(0.3f, (f) => {
 			Color cGates = ixronixLogo.color;
-			cGates.a = EasingUtility.Interpolate(1f, 0f, f, Easing.Mode.EASE_OUT);
+			cGates.a = EasingUtility.Interpolate(1f, 0f, f, Easing.Mode.OutQuad);
 			ixronixLogo.color = cGates;
 		});
 		yield return new WaitForTween(tween);

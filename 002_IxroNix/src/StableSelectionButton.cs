@@ -71,14 +71,14 @@ public class StableSelectionButton : MonoBehaviour
             f => {
                 if (this != null)
                 {
-                    transform.localScale = EasingUtility.Interpolate(1, 1.5f, f, Easing.Mode.BounceEaseOut) * Vector3.one;
+                    transform.localScale = EasingUtility.Interpolate(1, 1.5f, f, Easing.Mode.OutBounce) * Vector3.one;
                 }
                 }, ()=>
                     SingletonBehaviour<TweenTGManager>.Instance.StartTween(1.5f,
                         f => {
                             if (this != null)
                             {
-                                transform.localScale = EasingUtility.Interpolate(1.5f, 1, f, Easing.Mode.SineEaseInOut) * Vector3.one;
+                                transform.localScale = EasingUtility.Interpolate(1.5f, 1, f, Easing.Mode.SineInOut) * Vector3.one;
                             }
                         })
                 );

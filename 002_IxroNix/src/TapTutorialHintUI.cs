@@ -34,7 +34,7 @@ public class TapTutorialHintUI : TutorialHintUI {
 				for (int i = j*2; i < j*2 + hitCirclesPerFinger; i++) {
 					// The circle tweens take 2 × hitCirclesPerFinger click times, so they outlast
 					// the press. With clickTime 0.2 and 2 circles per finger that is 0.8.
-					hitCirclesTween.Add(TweenTG.Tween(hitCircles[i].Image, Channel.Alpha, 0.125f, 0, -clickTime * (2*hitCirclesPerFinger)));
+					hitCirclesTween.Add(TweenTG.Tween(hitCircles[i].Image, Channel.alpha, 0.125f, 0, -clickTime * (2*hitCirclesPerFinger)));
 					hitCirclesTween.Add(TweenTG.Tween(hitCircles[i].Transform, TransformVector3.Scale, Vector3.one * 0.75f, Vector3.one * 1.2f, -clickTime * (2 * hitCirclesPerFinger), Easing.Mode.EASE_OUT_SINE));
 				}
 				yield return new WaitForRealSeconds(clickTime);

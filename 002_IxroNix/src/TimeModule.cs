@@ -85,7 +85,7 @@ public class TimeModule {
 			})
 		);
 		tweenGroup.Add(
-			TweenTG.Tween(shadow.Image, Channel.Alpha, 0, 1, SET_TARGET_TIME, Easing.Mode.EASE_OUT_SINE)
+			TweenTG.Tween(shadow.Image, Channel.alpha, 0, 1, SET_TARGET_TIME, Easing.Mode.EASE_OUT_SINE)
 		);
 	}
 

@@ -64,7 +64,7 @@ public class TimingDualSimulation : TimingSimulation {
             // restarts.
             yield return new WaitForExpression(() => ui.IsBusy());
 
-            yield return simController.StartCoroutine(DoTapTiming(duration, Easing.Mode.EaseOutQuart, secondary));
+            yield return simController.StartCoroutine(DoTapTiming(duration, Easing.Mode.EaseOutQuartic, secondary));
         }
 
         SingletonBehaviour<AudioHandler>.Instance.PlaySoundReferenceSpecialMoveUnderway(false);

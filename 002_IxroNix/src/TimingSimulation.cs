@@ -106,7 +106,7 @@ public class TimingSimulation : GameplaySimulation
 
     SingletonBehaviour<AudioHandler>.Instance.PlaySoundReferenceSpecialMoveUnderway(false);
 
-    yield return simController.StartCoroutine(EndEventInternal(true, success));
+    yield return simController.StartCoroutine(EndEventInternal(true, success, 1.0f));
   }
 
   private float GetEasedProgress(float progress, IxroNix.Easing.Mode easingMode)

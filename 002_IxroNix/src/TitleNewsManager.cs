@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PlayFab;
 using PlayFab.ClientModels;
 using System;
-using HighStriker.VisualFeedback;
 
 public class TitleNewsManager : SingletonBehaviour<TitleNewsManager>
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using PlayFab;
 using System.Collections;
 using PlayFab.ClientModels;
-using HighStriker.VisualFeedback;
-using HighStriker.AnalyticsTracking;
 
 public class TournamentManager : SingletonBehaviour<TournamentManager>
 {

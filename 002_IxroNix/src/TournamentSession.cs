@@ -1,10 +1,8 @@
 using UnityEngine;
-using HighStriker.VisualFeedback;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.SceneManagement;
-using HighStriker.AnalyticsTracking;
 using IxroNix;
 
 public class TournamentSession : PlayFabEntityData
@@ -155,7 +153,7 @@ public class TournamentSession : PlayFabEntityData
         else
         {
             overlay.blocksRaycasts = true;
-            Easing.Mode easing = Easing.Mode.QuarticEaseOut;
+            Easing.Mode easing = Easing.Mode.EaseOutQuartic;
             // Listeners are notified at full opacity, hiding the switch behind the overlay;
             // raycasts stay blocked for the whole fade.
             yield return TweenTG.Tween(overlay, 0.0f, 1.0f, 0.5f, easing);

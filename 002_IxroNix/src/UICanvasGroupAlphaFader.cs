@@ -62,17 +62,17 @@ public class UICanvasGroupAlphaFader : MonoBehaviour {
         }
     }
 
-    public void FadeIn (bool fromCurrentValue = true) {
+    public void FadeIn (bool saveTargetAlpha = true) {
         // The object is activated before fading in so the fade is visible; FadeOut deactivates it
         // only after the tween completes.
         if (toggleGameObjectActive && !group.gameObject.activeSelf) {
             group.gameObject.SetActive(true);
         }
-        Fade(fromCurrentValue ? group.alpha : 0, 1);
+        Fade(saveTargetAlpha ? group.alpha : 0, 1);
     }
 
-    public void FadeOut (bool fromCurrentValue = true) {
-        Fade(fromCurrentValue ? group.alpha : 1, 0, () => {
+    public void FadeOut (bool saveTargetAlpha = true) {
+        Fade(saveTargetAlpha ? group.alpha : 1, 0, () => {
             if (toggleGameObjectActive && group.gameObject.activeSelf) {
                 group.gameObject.SetActive(false);
             }

@@ -11,7 +11,7 @@ public class UIConnectionLineRenderer : UILineRenderer {
     /// Points are rebuilt in a coroutine; with async set, one segment is added per frame so the
     /// line grows visibly.
     /// </summary>
-    public void SetConnectionPoints(List<Vector2> positions, bool async) {
+    public void SetConnectionPoints(List<Vector2> positions, bool async = false) {
         StartCoroutine(SetConnectionPointsCoroutine(positions, async));
     }
 

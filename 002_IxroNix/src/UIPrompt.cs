@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using IxroNix.Easing;
 using IxroNix;
 
 /// <summary>
@@ -80,7 +79,7 @@ public class UIPrompt : SimpleSingletonBehaviour<UIPrompt>
     /// Shows the generic layout; onClose is bound to both OK and X, and a null onClose just closes
     /// the box.
     /// </summary>
-    public void ShowGeneric(string title, string text, UnityEngine.Events.UnityAction onClose)
+    public void ShowGeneric(string title, string text, UnityEngine.Events.UnityAction onClose = null)
     {
         standardTextRoot.SetActive(true);
         standardActions.SetActive(true);
@@ -148,7 +147,7 @@ public class UIPrompt : SimpleSingletonBehaviour<UIPrompt>
         IxroNix.TweenTG.Tween(bgCanvasGroup, 0f, 1f, bgShowTime, bgEasingMode);
         yield return new WaitForTween(
             IxroNix.TweenTG.Tween(
-                promptBox, IxroNix.TransformVector3.localScale, 
+                promptBox, IxroNix.TransformVector3.Scale, 
                 Vector3.zero, Vector3.one, 
                 -promptShowTime, promptBoxEasingModeShow)
             );
@@ -165,7 +164,7 @@ public class UIPrompt : SimpleSingletonBehaviour<UIPrompt>
         IxroNix.TweenTG.Tween(bgCanvasGroup, 1f, 0f, bgShowTime, bgEasingMode);
         yield return new WaitForTween(
             IxroNix.TweenTG.Tween(
-                promptBox, IxroNix.TransformVector3.localScale, 
+                promptBox, IxroNix.TransformVector3.Scale, 
                 Vector3.one, Vector3.zero, 
                 -promptShowTime, promptBoxEasingModeHide)
             );

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;
 using IxroNix;
-using IxroNix.Easing;
 
 /// <summary>
 /// Plays a staged reveal each time the object is enabled: background fade, content frame fade,
@@ -66,7 +65,7 @@ public class UIResultPanelShowEffect : MonoBehaviour
 
         }
         yield return new WaitForTween(TweenTG.Tween(contentBG.GetComponent<CanvasGroup>(), 0f, 1f, -contentBGFadeTime, Easing.Mode.SineInOut));
-        yield return new WaitForTween(TweenTG.Tween(contentBG, RectTransformVector2.SizeDelta, Axis2.Height, 0f, contentBGOpenHeight, -contentBGOpenTime, contentBGOpenEasingMode));
+        yield return new WaitForTween(TweenTG.Tween(contentBG, RectTransformVector2.SizeDelta, Axis2.Y, 0f, contentBGOpenHeight, -contentBGOpenTime, contentBGOpenEasingMode));
         yield return new WaitForTween(TweenTG.Tween(mainContent.GetComponent<CanvasGroup>(), 0f, 1f, -mainContentFadeTime, Easing.Mode.SineInOut));
         mainContent.interactable = true;
         onShowDone.Invoke();

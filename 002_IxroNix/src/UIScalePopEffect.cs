@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using IxroNix;
-using IxroNix.Easing;
 
 /// <summary>
 /// Briefly adds deltaScale to the current scale and eases it back, using unscaled time so it still

@@ -211,7 +211,7 @@ public class VersusUIPanel : BasePanelUI
         noCardsAvailableCanvasGroup.gameObject.SetActive(true);
         // Fades the "no cards" notice in over 0.3 seconds, then out over 1 second, and then hides
         // it.
-        TweenTG.Tween(noCardsAvailableCanvasGroup, 0f, 1f, 0.3f, IxroNix.Easing.Mode.QuadInOut, () => {
+        TweenTG.Tween(noCardsAvailableCanvasGroup, 0f, 1f, 0.3f, IxroNix.Easing.Mode.EaseInOutQuad, () => {
             TweenTG.Tween(noCardsAvailableCanvasGroup, 1f, 0f, 1f, IxroNix.Easing.Mode.QuintIn, () => {
                 noCardsAvailableCanvasGroup.gameObject.SetActive(false);
             });

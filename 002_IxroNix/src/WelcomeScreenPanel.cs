@@ -10,8 +10,8 @@ public class WelcomeScreenPanel : MonoBehaviour
 	{
 		// The button pops from zero to 110% size, then settles back to normal size once the first
 		// tween completes.
-		TweenTG.Tween (rideButton.transform, TransformVector3.Scale, Vector3.zero, Vector3.one * 1.1f, 0.3f, Easing.OutBounce, () => {
-			TweenTG.Tween(rideButton.transform, TransformVector3.Scale, Vector3.one * 1.1f, Vector3.one, 0.3f, Easing.InOutCubic, null);
+		TweenTG.Tween (rideButton.transform, TransformVector3.Scale, Vector3.zero, Vector3.one * 1.1f, 0.3f, Easing.Mode.OutBounce, () => {
+			TweenTG.Tween(rideButton.transform, TransformVector3.Scale, Vector3.one * 1.1f, Vector3.one, 0.3f, Easing.Mode.InOutCubic, null);
 		});
 	}
 

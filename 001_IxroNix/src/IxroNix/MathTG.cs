@@ -19,6 +19,14 @@ namespace IxroNix
         {
             return low2 + (value - low1) * (high2 - low2) / (high1 - low1);
         }
+        /// <summary>
+        /// Rounds to a multiple of step, e.g. 2.34 with step 0.1 gives 2.3. Dividing by the
+        /// reciprocal keeps the result the nearest float, not 2.3000002.
+        /// </summary>
+        public static float RoundToNearest(this float value, float step)
+        {
+            return Mathf.Round(value / step) / (1f / step);
+        }
         public static bool IsWithin(float value, float min, float max, bool inclusive = true) {
             if (inclusive) return (value >= min && value <= max);
             return (value > min && value < max);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace IxroNix
@@ -18,6 +19,18 @@ namespace IxroNix
                 UnityEngine.Random.Range(cacheMin.y, cacheMax.y),
                 UnityEngine.Random.Range(cacheMin.z, cacheMax.z)
             );
+        }
+
+        /// <summary>
+        /// A random entry, or default(T) for a null or empty list.
+        /// </summary>
+        public static T GetRandomEntry<T>(this List<T> list)
+        {
+            if (list == null || list.Count == 0)
+            {
+                return default(T);
+            }
+            return list[UnityEngine.Random.Range(0, list.Count)];
         }
     }
 }

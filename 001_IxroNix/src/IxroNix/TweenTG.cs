@@ -10,6 +10,10 @@ namespace IxroNix
     /// </summary>
     public static class TweenTG
     {
+        /// <summary>
+        /// The easing mode the overloads below use when none is given.
+        /// </summary>
+        public const Easing.Mode defaultEaseMode = Easing.Mode.Linear;
 
         #region Transforms
 
@@ -87,7 +91,7 @@ namespace IxroNix
                 case TransformVector3.Forward:
                     transform.forward = value;
                     break;
-                case TransformVector3.LocalScale:
+                case TransformVector3.Scale:
                     transform.localScale = value;
                     break;
                 case TransformVector3.LocalPosition:
@@ -113,7 +117,7 @@ namespace IxroNix
             {
                 case TransformVector3.Forward:
                     return transform.forward;
-                case TransformVector3.LocalScale:
+                case TransformVector3.Scale:
                     return transform.localScale;
                 case TransformVector3.LocalPosition:
                     return transform.localPosition;

@@ -1,0 +1,12 @@
+// Stand-in for the engine's UnityEngine.UI.ICanvasElement (an element the canvas rebuilds).
+namespace UnityEngine.UI
+{
+    public interface ICanvasElement
+    {
+        void Rebuild(CanvasUpdate executing);
+        Transform transform { get; }
+        void LayoutComplete();
+        void GraphicUpdateComplete();
+        bool IsDestroyed();
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the engine's UnityEngine.UI.Shadow (and Outline, a Shadow on four sides): colour and distance are
+// stored; no mesh is changed.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Shadow : UIBehaviour
+    {
+        [SerializeField] Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
+        [SerializeField] Vector2 m_EffectDistance = new Vector2(1f, -1f);
+
+        public Color effectColor
+        {
+            get { return m_EffectColor; }
+            set { m_EffectColor = value; }
+        }
+
+        public Vector2 effectDistance
+        {
+            get { return m_EffectDistance; }
+            set { m_EffectDistance = value; }
+        }
+    }
+
+    public class Outline : Shadow
+    {
+    }
+}
