@@ -33,12 +33,10 @@ static class Program
             IxroNix.PlayerPrefs.Flush();
         }
 
-        // The splash-music prefab the initializer instantiates: kept out of the scene, as an asset.
-        var splashPrefab = new GameObject("SplashScreenBGSound");
-        splashPrefab.SetActive(false);
+        // The splash-music prefab the initializer instantiates: an asset, outside the scene.
+        var splashPrefab = EngineHost.NewPrefab("SplashScreenBGSound");
         splashPrefab.AddComponent<AudioSource>();
         splashPrefab.AddComponent<SplashScreenBGSound>();
-        UnityEngine.Object.DontDestroyOnLoad(splashPrefab);
 
         EngineHost.RegisterScene(MainScene, () =>
         {

@@ -97,6 +97,7 @@ namespace UnityEngine
             }
             if (componentType == typeof(Transform)) return transform;
             var c = (Component)Activator.CreateInstance(componentType, true);
+            if (c is MonoBehaviour) ObjectCloner.FillSerializedDefaults(c, 0);
             Attach(c);
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null && !ObjectCloner.Building) mb.RefreshState();
