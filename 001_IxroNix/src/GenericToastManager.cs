@@ -159,6 +159,9 @@ public class GenericToastManager : SimpleSingletonBehaviour<GenericToastManager>
         toastHolder.anchoredPosition = startPos;
         contentCanvasGroup.alpha = 1;
         
+        // Counting starts at 1 so the counter reads "1/3", not "0/3", already while sliding in.
+        processingBatchIndex = 1;
+        
         // Peek rather than dequeue, so the first toast is visible while sliding in and is still
         // taken by the loop below.
         SetDisplayData(pendingToasts.Peek());
@@ -174,9 +177,6 @@ public class GenericToastManager : SimpleSingletonBehaviour<GenericToastManager>
         // across the linger width.
         var approxTimeToLinger = pendingToasts.Count * (holdTime + animTime*2);
         toastHolder.TweenTo(RectTransformVector2.AnchoredPosition, lingerEnd, -approxTimeToLinger, Mode.EaseInOutQuad);
-        
-        // Counting starts at 1 so the counter reads "1/3", not "0/3".
-        processingBatchIndex = 1;
         
         while (pendingToasts.Count > 0)
         {
