@@ -1,0 +1,577 @@
+// The PlayFab login glue and the economy (issue 3 item 5; jobs S5, P15, P17, P18, P19, P22, P23):
+// each test starts from the game's own call or a panel's button and asserts the result on the
+// PlayFab stand-in (read back through PlayFabClientAPI) or in the game.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class EconomyTests
+{
+    // ---------------------------------------------------------------- the server's state
+
+    static T Call<T>(Action<Action<T>, Action<PlayFabError>> send)
+    {
+        T result = default;
+        PlayFabError error = null;
+        bool done = false;
+        send(r => { result = r; done = true; }, e => { error = e; done = true; });
+        TestWorld.RunUntil(() => done, 60, "the server's answer");
+        Assert.True(error == null, error == null ? null : error.ErrorMessage);
+        return result;
+    }
+
+    static GetUserInventoryResult Inventory()
+    {
+        return Call<GetUserInventoryResult>((ok, fail) => PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), ok, fail));
+    }
+
+    static int ServerPM()
+    {
+        return Inventory().VirtualCurrency["PM"];
+    }
+
+    /// <summary>Copies of an item the player holds on the server (uses, or instances without uses).</summary>
+    static int Owned(string itemId)
+    {
+        return Inventory().Inventory.Where(i => i.ItemId == itemId).Sum(i => i.RemainingUses ?? 1);
+    }
+
+    static void Buy(string itemId, int price, string store = null)
+    {
+        Call<PurchaseItemResult>((ok, fail) => PlayFabClientAPI.PurchaseItem(new PurchaseItemRequest
+        { CatalogVersion = "Main", ItemId = itemId, StoreId = store, VirtualCurrency = "PM", Price = price }, ok, fail));
+    }
+
+    static void LogIn()
+    {
+        bool done = false;
+        PlayFabManager.Instance.EnsureLogin(() => done = true);
+        TestWorld.RunUntil(() => done, 60, "the login");
+    }
+
+    // ---------------------------------------------------------------- building what a scene holds
+
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+    static GameObject Child(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>
+    /// A component on a new object (a root is left inactive until Show), set up by setup, then every
+    /// serialized engine reference still empty gets its own child object, as the scene wires it:
+    /// GameObjects, UI components, and one element for arrays of them.
+    /// </summary>
+    static T Build<T>(Transform parent = null, Action<T> setup = null, bool staticGraphics = false) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        if (parent == null) go.SetActive(false);
+        else go.transform.SetParent(parent, false);
+        T component = go.AddComponent<T>();
+        if (setup != null) setup(component);
+        Fill(component, go.transform, staticGraphics);
+        return component;
+    }
+
+    static void Fill(object target, Transform parent, bool staticGraphics)
+    {
+        for (Type t = target.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(Fields))
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+                object value = f.GetValue(target);
+                Type type = f.FieldType;
+                if (type.IsArray && (value == null || ((Array)value).Length == 0))
+                {
+                    object element = Make(type.GetElementType(), f.Name, parent, staticGraphics, true);
+                    if (element == null) continue;
+                    Array one = Array.CreateInstance(type.GetElementType(), 1);
+                    one.SetValue(element, 0);
+                    f.SetValue(target, one);
+                }
+                else if (value == null || (value is UnityEngine.Object o && o == null))
+                {
+                    object made = Make(type, f.Name, parent, staticGraphics, false);
+                    if (made != null) f.SetValue(target, made);
+                }
+            }
+    }
+
+    static object Make(Type type, string name, Transform parent, bool staticGraphics, bool inArray)
+    {
+        if (type == typeof(GameObject)) return Child(name, parent);
+        if (typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(GameObject).Assembly)
+        {
+            if (staticGraphics && type == typeof(Image)) type = typeof(IxroNix.UIStaticImage);
+            if (staticGraphics && type == typeof(Text)) type = typeof(IxroNix.UIStaticText);
+            GameObject go = Child(name, parent);
+            return type == typeof(Transform) ? go.transform : go.AddComponent(type);
+        }
+        if (inArray && type.IsClass && type.IsDefined(typeof(SerializableAttribute)) && type.Assembly == typeof(ImageElementUI).Assembly)
+        {
+            object element = Activator.CreateInstance(type, true);
+            Fill(element, parent, staticGraphics);
+            return element;
+        }
+        return null;
+    }
+
+    static T Show<T>(T component) where T : Component
+    {
+        component.gameObject.SetActive(true);
+        EngineHost.RunFrame();
+        return component;
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, Fields);
+            if (f != null) { f.SetValue(target, value); return; }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    /// <summary>A player's press: only on a shown, interactable button.</summary>
+    static void Press(Button button)
+    {
+        Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.name + " cannot be pressed");
+        button.onClick.Invoke();
+    }
+
+    static GenericLoadingOverlay Overlay()
+    {
+        return Show(Build<GenericLoadingOverlay>(null, o => Set(o, "showTime", 0.3f)));
+    }
+
+    static bool OverlayHidden()
+    {
+        return !Get<GameObject>(SingletonBehaviour<GenericLoadingOverlay>.rawInstanceReference, "contentRoot").activeSelf;
+    }
+
+    /// <summary>The toasts an achievement shows (opening a booster earns one).</summary>
+    static GenericToastManager Toasts()
+    {
+        return Show(Build<GenericToastManager>(null, t => { Set(t, "holdTime", 1f); Set(t, "animTime", 0.3f); }));
+    }
+
+    static GameObject CardPrefab<T>(bool staticGraphics = false) where T : CardElementUI
+    {
+        GameObject prefab = EngineHost.NewPrefab(typeof(T).Name);
+        T element = prefab.AddComponent<T>();
+        element.baseElement = Child("Base", prefab.transform).AddComponent<Button>().GetComponent<RectTransform>();
+        Fill(element, prefab.transform, staticGraphics);
+        var action = element as ActionCardElementUI;
+        if (action != null)
+            foreach (GameObject type in new[] { action.balanceTypeElement, action.composureTypeElement, action.strengthTypeElement })
+                type.AddComponent<Text>();
+        return prefab;
+    }
+
+    /// <summary>The booster opening panel of the main scene; a keep-all hint id marks a player past the first pack.</summary>
+    static BoosterOpener Opener(int keepAllHintId = -1)
+    {
+        Toasts();
+        return Show(Build<BoosterOpener>(null, o =>
+        {
+            o.boosterButton = Child("Booster", o.transform).AddComponent<Image>().gameObject.AddComponent<Button>();
+            Set(o, "tapHint", Build<TapTutorialHintUI>(o.transform));
+            var keepAllHint = Build<TapTutorialHintUI>(o.transform);
+            Set(keepAllHint, "tutorialID", keepAllHintId);
+            Set(o, "keepAllHint", keepAllHint);
+            o.selector = Build<CardSelector>(o.transform, s =>
+            {
+                s.actionElementPrefab = CardPrefab<ActionCardElementUI>();
+                s.collectibleElementPrefab = CardPrefab<CollectibleCardElementUI>(true);
+                s.consumableElementPrefab = CardPrefab<ConsumableCardElementUI>();
+            });
+        }));
+    }
+
+    /// <summary>Opens the pack the opener shows and waits for the keep/sell options.</summary>
+    static void TapOpen(BoosterOpener opener)
+    {
+        TestWorld.RunUntil(() => opener.boosterButton.gameObject.activeInHierarchy, 600, "a booster pack to open");
+        Assert.Equal("TAP ON THE BOOSTER PACK TO OPEN IT", opener.tapText.text);
+        Press(opener.boosterButton);
+        TestWorld.RunUntil(() => opener.optionsObject.activeInHierarchy, 600, "the opened cards");
+    }
+
+    // ---------------------------------------------------------------- login and data (issue 3)
+
+    [Fact]
+    public void EnsureLoginRunsEveryCallerQueuedBeforeTheLoginOnceItSucceeds()
+    {
+        TestWorld.Fresh();
+        var manager = PlayFabManager.Instance;
+        int ran = 0;
+        for (int i = 0; i < 3; i++) manager.EnsureLogin(() => ran++);
+        Assert.Equal(0, ran);
+
+        TestWorld.RunUntil(() => ran == 3, 60, "the queued callers");
+        Assert.True(PlayFabClientAPI.IsClientLoggedIn());
+        manager.EnsureLogin(() => ran++);
+        Assert.Equal(4, ran);
+        Assert.Equal(manager.GetPlayfabPlayerID(), IxroNix.PlayerPrefs.GetString("previousPlayfabUserIDs"));
+    }
+
+    [Fact]
+    public void AFailedLoginReachesEveryQueuedErrorHandlerAndALaterCallLogsIn()
+    {
+        TestWorld.Fresh();
+        string titleId = PlayFabSettings.TitleId;
+        try
+        {
+            PlayFabSettings.TitleId = "NOT-THIS-TITLE";
+            int ok = 0, failed = 0;
+            for (int i = 0; i < 2; i++) PlayFabManager.Instance.EnsureLogin(() => ok++, e => failed++);
+            TestWorld.RunUntil(() => failed == 2, 60, "both error handlers");
+            Assert.Equal(0, ok);
+            Assert.False(PlayFabClientAPI.IsClientLoggedIn());
+
+            PlayFabSettings.TitleId = titleId;
+            PlayFabManager.Instance.EnsureLogin(() => ok++);
+            TestWorld.RunUntil(() => ok == 1, 60, "the second login");
+        }
+        finally
+        {
+            PlayFabSettings.TitleId = titleId;
+        }
+    }
+
+    [Fact]
+    public void DataManagerDeliversTheCatalogAndStoresAndFetchesUserData()
+    {
+        TestWorld.Fresh();
+        var data = PlayFabDataManager.Instance;
+        List<CatalogItem> catalog = null;
+        TestWorld.RunCoroutine(data.EnsureCatalog(c => catalog = c, "Main"));
+        Assert.Contains(catalog, i => i.ItemId == "booster_basic" && i.ItemClass == "BoosterPack");
+
+        TestWorld.RunCoroutine(data.SetUserDataValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNSTAGEPROGRESS, 3));
+        Dictionary<string, int> fetched = null;
+        TestWorld.RunCoroutine(data.FetchUserDataValue_Int(new[] { PlayFabDataManager.USERDATAKEY_CAMPAIGNSTAGEPROGRESS, "NeverWritten" }, d => fetched = d));
+        Assert.Equal(3, fetched[PlayFabDataManager.USERDATAKEY_CAMPAIGNSTAGEPROGRESS]);
+        Assert.False(fetched.ContainsKey("NeverWritten"));
+    }
+
+    [Fact]
+    public void StarterPackIsGrantedOnceAndDefaultDataFillsOnlyMissingKeys()
+    {
+        TestWorld.Fresh();
+        TestWorld.RunCoroutine(PlayFabDataManager.Instance.EnsureCatalog(c => { }, "Main"));
+        Assert.Equal(1, Owned("card_unlock_jordanreyes"));
+        Assert.Equal(1, Owned("booster_basic"));
+        Dictionary<string, string> userData = null;
+        TestWorld.RunCoroutine(PlayFabDataManager.Instance.FetchUserDataValue(new[] { "CampaignProgress" }, d => userData = d));
+        Assert.Equal("1", userData["CampaignProgress"]);
+
+        // The next session (a new manager) checks again: nothing more is granted or overwritten.
+        TestWorld.RunCoroutine(PlayFabDataManager.Instance.SetUserDataValue("CampaignProgress", 4));
+        UnityEngine.Object.Destroy(PlayFabDataManager.Instance.gameObject);
+        EngineHost.RunFrame();
+        TestWorld.RunCoroutine(PlayFabDataManager.Instance.EnsureCatalog(c => { }, "Main"));
+        TestWorld.RunCoroutine(PlayFabDataManager.Instance.FetchUserDataValue(new[] { "CampaignProgress" }, d => userData = d));
+        Assert.Equal(1, Owned("card_unlock_jordanreyes"));
+        Assert.Equal(1, Owned("booster_basic"));
+        Assert.Equal("4", userData["CampaignProgress"]);
+    }
+
+    [Fact]
+    public void WalletFollowsThePrizeMoneyOnTheServer()
+    {
+        TestWorld.Fresh();
+        var wallet = WalletManager.Instance;
+        int shown = -1;
+        wallet.OnPrizeMoneyChanged += pm => shown = pm;
+        TestWorld.RunUntil(() => shown > 0, 60, "the balance");
+        Assert.Equal(ServerPM(), shown);
+
+        Buy("booster_basic", 500, "cardpack_store");
+        wallet.TryLoadDataFromPlayfab();
+        TestWorld.RunUntil(() => shown == ServerPM(), 60, "the new balance");
+        Assert.Equal(ServerPM(), wallet.UserPrizeMoney);
+    }
+
+    [Fact]
+    public void PaperTrailLoggerSendsALineToAUdpListener()
+    {
+        using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+        {
+            listener.Client.ReceiveTimeout = 5000;
+            var logger = new UdpPaperTrailLogger("127.0.0.1", ((IPEndPoint)listener.Client.LocalEndPoint).Port);
+            logger.Open();
+            logger.Log("ride scored 87.5");
+            IPEndPoint from = null;
+            Assert.Equal("ride scored 87.5", Encoding.ASCII.GetString(listener.Receive(ref from)));
+        }
+    }
+
+    // ---------------------------------------------------------------- P15 athletes
+
+    static StableViewBuyPanel BuyPanel(AthleteEntityData athlete)
+    {
+        Overlay();
+        var panel = Show(Build<StableViewBuyPanel>());
+        panel.SetStats(athlete);
+        return panel;
+    }
+
+    [Fact]
+    public void UnlockingABullWithPrizeMoneyTakesTheStorePriceAndGrantsItsCard()
+    {
+        TestBoot.ToMainMenu();
+        AthleteEntityData bull = BullsDataManager.Instance.GetItemOfPlayfabID("Bull_TimeBomb");
+        Assert.False(bull.isAthleteOwned());
+        int before = ServerPM();
+        var panel = BuyPanel(bull);
+
+        Press(panel.buyButton);
+        TestWorld.RunUntil(() => !panel.gameObject.activeSelf && OverlayHidden(), 120, "the unlock");
+        Assert.Equal(before - 1500, ServerPM());
+        Assert.Equal(1, Owned("card_unlock_timebomb"));
+        Assert.True(bull.isAthleteOwned());
+        TestWorld.RunUntil(() => WalletManager.Instance.UserPrizeMoney == before - 1500, 60, "the wallet");
+    }
+
+    [Fact]
+    public void UnlockingAnAthletePastTheBalanceShowsInsufficientFunds()
+    {
+        TestBoot.ToMainMenu();
+        AthleteEntityData rider = RiderDataManager.Instance.GetItemOfPlayfabID("Rider_SamHollis");
+        int before = ServerPM();
+        var panel = BuyPanel(rider);
+
+        Press(panel.buyButton);
+        TestWorld.RunUntil(() => panel.insufficientFunds.activeSelf, 120, "the insufficient-funds view");
+        Assert.False(panel.BuyPanel.activeSelf);
+        Assert.Equal(before, ServerPM());
+        Assert.Equal(0, Owned("card_unlock_samhollis"));
+        Assert.False(rider.isAthleteOwned());
+    }
+
+    // ---------------------------------------------------------------- P19 card packs
+
+    static CardShopPanel Shop(params string[] storeItemIds)
+    {
+        Overlay();
+        var shop = Show(Build<CardShopPanel>(null, s =>
+        {
+            foreach (string id in storeItemIds)
+                s.cardOptionButtons.Add(Build<CardPackShopElement>(s.transform, e => { e.storeItemID = id; e.gameObject.AddComponent<Button>(); }));
+        }));
+        TestWorld.RunUntil(() => shop.content.activeSelf && OverlayHidden(), 300, "the card pack store");
+        return shop;
+    }
+
+    [Fact]
+    public void BuyingACardPackTakesPrizeMoneyAndTheOpenerShowsThePack()
+    {
+        TestBoot.ToMainMenu();
+        // The starter pack was opened already.
+        string starter = Inventory().Inventory.Single(i => i.ItemId == "booster_basic").ItemInstanceId;
+        Call<ConsumeItemResult>((ok, fail) => PlayFabClientAPI.ConsumeItem(new ConsumeItemRequest { ItemInstanceId = starter, ConsumeCount = 1 }, ok, fail));
+        var opener = Opener();
+        TestWorld.RunUntil(() => !opener.IsCheckingBoosterPacks, 300, "the opener's first check");
+        int before = ServerPM();
+        List<CardPackShopElement> buttons = Shop("booster_rider", "bundle_boosters").cardOptionButtons;
+        CardPackShopElement riderPack = buttons[0];
+        Assert.Equal("Rider Pack", riderPack.titleText.text);
+        Assert.Equal("1000", riderPack.priceText.text);
+        Assert.Equal("Two Basic Packs", buttons[1].titleText.text);
+
+        Press(riderPack.GetComponent<Button>());
+        TestWorld.RunUntil(() => opener.boosterButton.gameObject.activeInHierarchy, 300, "the opener showing the pack");
+        Assert.Equal(before - 1000, ServerPM());
+        Assert.Equal(1, Owned("booster_rider"));
+    }
+
+    [Fact]
+    public void BuyingACardPackPastTheBalanceOffersTheCurrencyStore()
+    {
+        TestBoot.ToMainMenu();
+        Opener();
+        Buy("booster_rider", 1000, "cardpack_store");
+        Buy("booster_rider", 1000, "cardpack_store");
+        CardShopPanel shop = Shop("booster_basic");
+
+        Press(shop.cardOptionButtons[0].GetComponent<Button>());
+        TestWorld.RunUntil(() => shop.insufficientFundsPanel.activeSelf, 120, "the insufficient-funds prompt");
+        Assert.Equal(0, ServerPM());
+        Assert.Equal(1, Owned("booster_basic"));
+    }
+
+    // ---------------------------------------------------------------- P18 boosters
+
+    [Fact]
+    public void OpeningABoosterGrantsItsCardsAndKeepingAllReportsThem()
+    {
+        TestBoot.ToMainMenu();
+        var opener = Opener();
+        TapOpen(opener);
+        Assert.False(opener.sellAllButton.interactable);
+        Assert.Equal(0, Owned("booster_basic"));
+        Assert.Equal(1, Owned("card_consumable_spur"));
+        Assert.Equal(2, Owned("card_action_composure"));
+        Assert.Equal(3, opener.selector.GetAllElements().Count);
+
+        Press(opener.keepAllButton);
+        TestWorld.RunUntil(() => !opener.IsCheckingBoosterPacks, 300, "the pack's end");
+        Assert.Equal(1, SingletonBehaviour<CardsConsumablesManager>.Instance.GetRemainingUses("card_consumable_spur"));
+        var board = Call<GetLeaderboardResult>((ok, fail) => PlayFabClientAPI.GetLeaderboard(new GetLeaderboardRequest { StatisticName = "TotalCards" }, ok, fail));
+        Assert.Equal(3, board.Leaderboard.Single().StatValue);
+    }
+
+    [Fact]
+    public void AStackOfPacksIsOpenedOneAfterTheOther()
+    {
+        TestBoot.ToMainMenu();
+        Buy("booster_basic", 500, "cardpack_store");
+        var opener = Opener();
+        for (int pack = 2; pack >= 1; pack--)
+        {
+            TapOpen(opener);
+            Assert.Equal(pack - 1, Owned("booster_basic"));
+            Assert.Equal(3, opener.selector.GetAllElements().Count);
+            Press(opener.keepAllButton);
+        }
+        TestWorld.RunUntil(() => !opener.IsCheckingBoosterPacks, 300, "the last pack's end");
+        Assert.Equal(3, Owned("card_action_composure"));
+        Assert.Equal(2, SingletonBehaviour<CardsConsumablesManager>.Instance.GetRemainingUses("card_consumable_spur"));
+    }
+
+    [Fact]
+    public void SellingAllCardsOfABoosterPaysTheirPriceAndRemovesThem()
+    {
+        TestBoot.ToMainMenu();
+        IxroNix.PlayerPrefs.SetBool("CompletedTutorialStep_40", true);
+        var opener = Opener(40);
+        TapOpen(opener);
+        int before = ServerPM();
+
+        Press(opener.sellAllButton);
+        Press(opener.confirmButton);
+        TestWorld.RunUntil(() => !opener.IsCheckingBoosterPacks, 300, "the pack's end");
+        Assert.Equal(before + 250, ServerPM());
+        Assert.Equal(ServerPM(), WalletManager.Instance.UserPrizeMoney);
+        Assert.Equal(0, Owned("card_consumable_spur"));
+        Assert.Equal(0, Owned("card_collectible_legends_1"));
+        Assert.Equal(1, Owned("card_action_composure"));
+    }
+
+    // ---------------------------------------------------------------- P17 card sets
+
+    [Fact]
+    public void ACompleteCardSetEarnsItsRewardCardOnce()
+    {
+        TestBoot.ToMainMenu();
+        var sets = CardSetManager.Instance;
+        TestWorld.RunUntil(() => !sets.WaitingForPlayfab(), 300, "the card sets");
+        CardSet legends = sets.GetItemOfPlayfabID("cardset_legends");
+        int got = 0, failed = 0;
+        sets.CheckCardSetReward(legends, () => got++, () => failed++);
+        TestWorld.RunUntil(() => failed == 1, 60, "the incomplete set's answer");
+
+        Buy("card_collectible_legends_1", 50);
+        Buy("card_collectible_legends_2", 50);
+        var collectibles = SingletonBehaviour<CardsCollectibleManager>.Instance;
+        collectibles.UpdateInventory();
+        TestWorld.RunUntil(() => !collectibles.IsGettingInventory, 60, "the collectibles");
+        for (int i = 1; i <= 2; i++)
+        {
+            sets.CheckCardSetReward(legends, () => got++, () => failed++);
+            TestWorld.RunUntil(() => got == i, 120, "the reward");
+        }
+        Assert.Equal(1, failed);
+        Assert.True(legends.GotReward());
+        Assert.Equal(1, Owned("card_collectible_legends_reward"));
+    }
+
+    // ---------------------------------------------------------------- P22 coupons
+
+    static RedeemPanel Redeem(RedeemPanel panel, string code)
+    {
+        Get<InputField>(panel, "couponField").text = code;
+        Get<Text>(panel, "infoFieldText").text = string.Empty;
+        Press(Get<Button>(panel, "redeemButton"));
+        TestWorld.RunUntil(() => Get<Text>(panel, "infoFieldText").text != string.Empty && OverlayHidden(), 300, "the coupon's answer");
+        return panel;
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, Fields).GetValue(target);
+    }
+
+    [Fact]
+    public void RedeemingACouponGrantsItsItemsOnce()
+    {
+        TestBoot.ToMainMenu();
+        Overlay();
+        var panel = Show(Build<RedeemPanel>());
+        var info = Get<Text>(panel, "infoFieldText");
+
+        Redeem(panel, "WELCOME");
+        Assert.Equal("Redeemed Basic Pack, and Second Chance!", info.text);
+        Assert.Equal(2, Owned("card_consumable_retry"));
+        Assert.Equal(2, SingletonBehaviour<CardsConsumablesManager>.Instance.GetRemainingUses("card_consumable_retry"));
+
+        Redeem(panel, "WELCOME");
+        Assert.Equal("Coupon has already been redeemed.", info.text);
+        Assert.Equal(2, Owned("card_consumable_retry"));
+    }
+
+    [Theory]
+    [InlineData("", "No coupon code entered")]
+    [InlineData("NOT-A-COUPON", "Invalid coupon code entered.")]
+    public void ABadCouponCodeIsRefused(string code, string message)
+    {
+        TestWorld.Fresh();
+        Overlay();
+        LogIn();
+        var panel = Show(Build<RedeemPanel>());
+        Assert.Equal(message, Get<Text>(Redeem(panel, code), "infoFieldText").text);
+    }
+
+    // ---------------------------------------------------------------- an empty inventory
+
+    [Fact]
+    public void APlayerWithNothingOnTheServerStillReachesTheMenu()
+    {
+        JObject title = JObject.Parse(File.ReadAllText(PlayFabServer.TitleFilePath));
+        title["StarterPack"] = new JArray();
+        title["VirtualCurrencies"] = new JObject();
+        string path = Path.Combine(Path.GetTempPath(), "economy-empty-title.json");
+        File.WriteAllText(path, title.ToString());
+        PlayFabServer.TitleFilePath = path;
+        try
+        {
+            TestBoot.ToMainMenu();
+            Assert.Empty(Inventory().Inventory);
+            Assert.Equal(0, WalletManager.Instance.UserPrizeMoney);
+            Assert.Empty(SingletonBehaviour<CardsCollectibleManager>.Instance.GetOwnedEntities());
+            var opener = Opener();
+            TestWorld.RunUntil(() => !opener.IsCheckingBoosterPacks, 300, "the opener's check");
+            Assert.False(opener.boosterOpeningPanelGameObject.activeSelf);
+        }
+        finally
+        {
+            PlayFabServer.TitleFilePath = null;
+        }
+    }
+}
