@@ -198,7 +198,7 @@ public class RiderStats : AthleteEntityData
                     if (card != null)
                     {
                         // A card that fails TryEquip leaves the slot with its previous content.
-                        if(card.TryEquip(playfabID))
+                        if(card.TryEquip(playfabID + (i >= 3 ? "temp" : string.Empty)))
 						{
 							actionCards[i] = card;
 	                    }
@@ -208,7 +208,7 @@ public class RiderStats : AthleteEntityData
                 {
 					//if the save data doesn't contain a card we want to make sure there is no card in memory either
 					if(actionCards[i] != null)
-						actionCards[i].UnEquip(playfabID);
+						actionCards[i].UnEquip(playfabID + (i >= 3 ? "temp" : string.Empty));
 					
 					actionCards[i] = null;
                 }
@@ -434,8 +434,7 @@ public class RiderStats : AthleteEntityData
             JSONObject statistics = new JSONObject(json);
             currentRideStreak = statistics.HasField("currentRideStreak") ? (int)statistics["currentRideStreak"].numericValue : 0;
             totalPrizeMoneyEarned = statistics.HasField("totalPrizeMoneyEarned") ? (int)statistics["totalPrizeMoneyEarned"].numericValue : 0;
-            // The (int) cast drops the fractional part of saved float points when they are loaded.
-            totalPoints = statistics.HasField("totalPoints") ? (int)statistics["totalPoints"].numericValue : 0;
+            totalPoints = statistics.HasField("totalPoints") ? statistics["totalPoints"].numericValue : 0;
         }
     }
 

@@ -82,6 +82,13 @@ namespace UnityEngine
             Resources.AddFolder(path);
         }
 
+        /// <summary>An asset the project ships under a Resources path (a prefab built with NewPrefab, say), so
+        /// that Resources.Load finds it; Reset forgets it.</summary>
+        public static void AddResource(string path, Object asset)
+        {
+            Resources.Register(path, asset);
+        }
+
         /// <summary>A new empty prefab: an object outside the scene (inactive in the hierarchy, found by no search,
         /// kept across scene loads) to build and then clone with Instantiate, as the host's stand-in for a prefab
         /// asset. Its clones are ordinary scene objects.</summary>

@@ -14,6 +14,12 @@ namespace UnityEngine
     {
         static readonly List<string> s_Folders = new List<string>();
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Object> s_Registered = new Dictionary<string, Object>();
+
+        internal static void Register(string path, Object asset)
+        {
+            s_Registered[path.ToLowerInvariant()] = asset;
+        }
 
         internal static void AddFolder(string path)
         {
@@ -24,6 +30,7 @@ namespace UnityEngine
         internal static void ClearCache()
         {
             s_Cache.Clear();
+            s_Registered.Clear();
         }
 
         public static Object Load(string path)
@@ -71,6 +78,7 @@ namespace UnityEngine
             string key = type.FullName + "|" + path.ToLowerInvariant();
             Object cached;
             if (s_Cache.TryGetValue(key, out cached) && cached != null) return cached;
+            if (s_Registered.TryGetValue(path.ToLowerInvariant(), out cached) && type.IsInstanceOfType(cached)) return cached;
             Object asset = null;
             foreach (string folder in s_Folders)
             {
