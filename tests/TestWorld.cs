@@ -34,6 +34,18 @@ static class TestWorld
             EngineHost.AddResourcesFolder(Path.Combine(Root, "002_IxroNix", "src", "Resources"));
             foldersAdded = true;
         }
+        // A new run of the app: the game's static listeners are gone with the old objects.
+        foreach (Type type in typeof(GameControl).Assembly.GetTypes())
+        {
+            if (type.IsGenericTypeDefinition) continue;
+            for (Type t = type; t != null && t.Assembly == type.Assembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+                }
+            }
+        }
         UnityEngine.PlayerPrefs.DeleteAll();
         foreach (string cache in new[] { "values", "unsaved" })
         {

@@ -164,9 +164,7 @@ public class BullStats : AthleteEntityData {
 			JSONObject json = new JSONObject (data);
 			numRides = json.HasField ("numRides") ? (int)json ["numRides"].numericValue : 0;
 			numSuccess = json.HasField ("numSuccess") ? (int)json ["numSuccess"].numericValue : 0;
-			// totalPoints is cast to int on load, so fractional points saved earlier are
-			// truncated.
-			totalPoints = json.HasField ("totalPoints") ? (int)json ["totalPoints"].numericValue : 0;
+			totalPoints = json.HasField ("totalPoints") ? json ["totalPoints"].numericValue : 0;
 		}
 	}
 

@@ -35,7 +35,7 @@ public class ScoreKeeper
 	public bool IsValid()
 	{
 		float average = GetAverage();
-		// Scores averaging about 0 or about 1 count as invalid, as does an empty list.
-		return eventScores.Count > 0 && !Mathf.Approximately(1, average) && !Mathf.Approximately(0, average);
+		// Scores averaging about 0 count as invalid, as does an empty list.
+		return eventScores.Count > 0 && !Mathf.Approximately(0, average);
 	}
 }
