@@ -30,6 +30,8 @@ static class TestWorld
         PlayFab.PlayFabServer.Reset();
         if (!foldersAdded)
         {
+            // The tests' saved prefs go to a folder of their own, never the player's.
+            Environment.SetEnvironmentVariable("IXRONIX_DATA_PATH", Path.Combine(Path.GetTempPath(), "ixronix-tests-" + Environment.ProcessId));
             EngineHost.AddResourcesFolder(Path.Combine(Root, "001_IxroNix", "src", "Resources"));
             EngineHost.AddResourcesFolder(Path.Combine(Root, "002_IxroNix", "src", "Resources"));
             foldersAdded = true;
