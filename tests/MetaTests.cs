@@ -222,9 +222,9 @@ public class MetaTests
         panel.SetActive(true);
         EngineHost.RunFrames(2);
 
-        Assert.Equal("10/90", Kit.Get<Text>(panel, "totalPointsText").text);
+        Assert.Equal("10/110", Kit.Get<Text>(panel, "totalPointsText").text);
         var buckles = panel.GetComponentsInChildren<BuckleObjectUI>().ToList();
-        Assert.Equal(7, buckles.Count);
+        Assert.Equal(8, buckles.Count);
         Kit.Click(buckles[1].Clickable);
         Assert.Equal("TEN RIDES", Kit.Get<Text>(panel, "detailsTitleText").text);
         Assert.Equal("3/10", Kit.Get<Text>(panel, "detailsProgressText").text);

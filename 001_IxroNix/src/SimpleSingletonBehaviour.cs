@@ -16,7 +16,7 @@ public class SimpleSingletonBehaviour<T> : SingletonBehaviour<T> where T : Singl
         {
             if (SingletonBehaviour<T>._instance == null)
             {
-                Debug.LogError("Cannot find singleton of type " + typeof(T).GetType().ToString());
+                Debug.LogError("Cannot find singleton of type " + typeof(T).ToString());
             }
             else if (!SingletonBehaviour<T>._instance.gameObject.activeInHierarchy)
             {

@@ -113,7 +113,7 @@ namespace UnityEngine
             if (typeof(Texture).IsAssignableFrom(type) && type.IsAssignableFrom(typeof(Texture2D))) asset = new Texture2D(2, 2);
             else if (type == typeof(Sprite)) asset = Sprite.Create(new Texture2D(2, 2), new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
             else if (type == typeof(AudioClip) || type == typeof(Material) || type == typeof(Audio.AudioMixerGroup)
-                     || type == typeof(Audio.AudioMixerSnapshot) || type == typeof(RuntimeAnimatorController))
+                     || type == typeof(Audio.AudioMixerSnapshot) || typeof(RuntimeAnimatorController).IsAssignableFrom(type))
                 asset = (Object)Activator.CreateInstance(type, true);
             if (asset != null) asset.name = Path.GetFileName(path);
             return asset;
