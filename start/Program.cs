@@ -71,6 +71,8 @@ static class Program
             ok = Run(watch, () => seen.Count > before + 1 && GameControl.CurrentState == GameState.MainMenu, maxFrames);
         }
 
+        // The app quits here, as the player would close it: the game saves what it holds.
+        EngineHost.ApplicationQuit();
         Console.WriteLine("[Host] states seen: " + string.Join(", ", seen));
         if (!ok)
         {

@@ -15,3 +15,18 @@ public class BootTests
         Assert.True(SingletonBehaviour<WalletManager>.Instance.UserPrizeMoney > 0);
     }
 }
+
+public class QuitTests
+{
+    [Fact]
+    public void QuittingSavesThePrefsTheGameHolds()
+    {
+        TestBoot.ToMainMenu();
+        IxroNix.PlayerPrefs.SetBool("CompletedTutorialStep_9", true);
+        Assert.False(UnityEngine.PlayerPrefs.HasKey("CompletedTutorialStep_9"));
+
+        EngineHost.ApplicationQuit();
+
+        Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("CompletedTutorialStep_9"));
+    }
+}

@@ -48,6 +48,7 @@ static class TestWorld
                 }
             }
         }
+        IxroNix.PlayerPrefsManager.isShuttingDown = false;
         UnityEngine.PlayerPrefs.DeleteAll();
         foreach (string cache in new[] { "values", "unsaved" })
         {

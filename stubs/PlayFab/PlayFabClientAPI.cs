@@ -116,7 +116,7 @@ namespace PlayFab
             Answer(true, player => new GetUserDataResult
             {
                 Data = player.UserData.Where(d => request.Keys == null || request.Keys.Contains(d.Key))
-                    .ToDictionary(d => d.Key, d => new UserDataRecord { Value = d.Value.Value })
+                    .ToDictionary(d => d.Key, d => new UserDataRecord { Value = d.Value })
             }, resultCallback, errorCallback);
         }
 
@@ -125,7 +125,7 @@ namespace PlayFab
             Answer(true, player =>
             {
                 if (request.Data != null)
-                    foreach (var entry in request.Data) player.SetUserData(entry.Key, entry.Value, request.Permission ?? UserDataPermission.Private);
+                    foreach (var entry in request.Data) player.SetUserData(entry.Key, entry.Value);
                 return new UpdateUserDataResult();
             }, resultCallback, errorCallback);
         }
@@ -268,15 +268,13 @@ namespace PlayFab
             }, resultCallback, errorCallback);
         }
 
-        /// <summary>Records a PlayStream event on the player and logs it.</summary>
+        /// <summary>Logs a PlayStream event.</summary>
         public static void WritePlayerEvent(WriteClientPlayerEventRequest request, Action<WriteEventResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
             Answer(true, player =>
             {
                 if (string.IsNullOrEmpty(request.EventName)) throw Fail(PlayFabErrorCode.InvalidParams, "EventName is required");
-                string body = SimpleJson.SerializeObject(request.Body);
-                player.Events.Add(new KeyValuePair<string, string>(request.EventName, body));
-                Debug.Log("[PlayFab] event " + request.EventName + " " + body);
+                Debug.Log("[PlayFab] event " + request.EventName + " " + SimpleJson.SerializeObject(request.Body));
                 return new WriteEventResponse();
             }, resultCallback, errorCallback);
         }

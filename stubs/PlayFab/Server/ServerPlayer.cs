@@ -14,12 +14,10 @@ namespace PlayFab
         public bool TutorialRewardGranted;
         /// <summary>Successful rides in a row, as reportRide sees them.</summary>
         public int RideStreak;
-        public readonly Dictionary<string, ServerUserData> UserData = new Dictionary<string, ServerUserData>();
+        public readonly Dictionary<string, string> UserData = new Dictionary<string, string>();
         public readonly Dictionary<string, int> Statistics = new Dictionary<string, int>();
         public readonly Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
         public readonly List<ServerItemInstance> Inventory = new List<ServerItemInstance>();
-        /// <summary>PlayStream events written by the client: name and JSON body.</summary>
-        public readonly List<KeyValuePair<string, string>> Events = new List<KeyValuePair<string, string>>();
 
         public ServerItemInstance FindInstance(string itemInstanceId)
         {
@@ -33,17 +31,11 @@ namespace PlayFab
             return balance;
         }
 
-        public void SetUserData(string key, string value, UserDataPermission permission)
+        public void SetUserData(string key, string value)
         {
             if (value == null) UserData.Remove(key);
-            else UserData[key] = new ServerUserData { Value = value, Permission = permission };
+            else UserData[key] = value;
         }
-    }
-
-    internal class ServerUserData
-    {
-        public string Value;
-        public UserDataPermission Permission;
     }
 
     internal class ServerItemInstance

@@ -29,7 +29,7 @@ namespace PlayFab
                     return null;
                 case "CheckDefaultPlayerData":
                     foreach (var entry in title.DefaultUserData)
-                        if (!player.UserData.ContainsKey(entry.Key)) player.SetUserData(entry.Key, entry.Value, UserDataPermission.Private);
+                        if (!player.UserData.ContainsKey(entry.Key)) player.SetUserData(entry.Key, entry.Value);
                     return null;
                 case "grantTutorialReward":
                     if (!player.TutorialRewardGranted)
@@ -67,7 +67,7 @@ namespace PlayFab
                 {
                     bool success = TryTakeAdView(player);
                     int lastView = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
-                    if (success) player.SetUserData("LastIAPView", lastView.ToString(), UserDataPermission.Private);
+                    if (success) player.SetUserData("LastIAPView", lastView.ToString());
                     return new { Success = success, LastIAPView = lastView, Balance = player.Balance("AV") };
                 }
                 case "reportIAPAdView":
@@ -139,7 +139,7 @@ namespace PlayFab
 
         static object GrantCampaignItems(ServerPlayer player, string itemId, int newCampaignProgress)
         {
-            player.SetUserData("CampaignStageProgress", newCampaignProgress.ToString(), UserDataPermission.Private);
+            player.SetUserData("CampaignStageProgress", newCampaignProgress.ToString());
             if (string.IsNullOrEmpty(itemId)) return new { NoItems = true };
             ServerCatalogItem item = PlayFabServer.Title.FindItem("Main", itemId);
             if (item == null) return Failure("ItemNotFound");

@@ -1,11 +1,9 @@
 // Stand-in for the engine's UnityEngine.Canvas and RenderMode: settings are stored; nothing renders.
 namespace UnityEngine
 {
+    /// <summary>No value is named: the mode is only copied from the canvas settings asset onto a canvas.</summary>
     public enum RenderMode
     {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
     }
 
     public class Canvas : Behaviour

@@ -1,5 +1,5 @@
 // Stand-in for the engine's UnityEngine.Collider family. The world bounds are the collider's box centred on the
-// object's position, scaled by its world scale (rotation ignored; a capsule has no size here). No collisions are
+// object's position, scaled by its world scale (rotation ignored; only a box has a size here). No collisions are
 // detected; triggers fire only if the host raises them.
 namespace UnityEngine
 {
@@ -26,8 +26,6 @@ namespace UnityEngine
     {
         [SerializeField] Vector3 m_Size = Vector3.one;
 
-        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
-
         internal override Vector3 LocalSize { get { return m_Size; } }
     }
 
@@ -36,8 +34,6 @@ namespace UnityEngine
         [SerializeField] float m_Radius = 0.5f;
 
         public float radius { get { return m_Radius; } set { m_Radius = value; } }
-
-        internal override Vector3 LocalSize { get { return Vector3.one * (2f * m_Radius); } }
     }
 
     public class CapsuleCollider : Collider

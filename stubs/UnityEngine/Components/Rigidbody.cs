@@ -4,10 +4,7 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        VelocityChange = 2
     }
 
     public class Rigidbody : Component
@@ -22,8 +19,8 @@ namespace UnityEngine
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
 
-        /// <summary>Only VelocityChange changes the velocity at once; the other modes act over a physics step,
-        /// which never runs here. A kinematic body ignores forces.</summary>
+        /// <summary>VelocityChange (the one mode the game uses) changes the velocity at once. A kinematic body
+        /// ignores forces.</summary>
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (m_IsKinematic) return;

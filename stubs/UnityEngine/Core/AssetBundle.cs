@@ -1,5 +1,5 @@
 // Stand-ins for the engine's UnityEngine.AssetBundle, Caching and Hash128: no bundle is ever downloaded, so a bundle
-// holds no assets, the cache is ready and holds no version, and a hash is the text it was parsed from.
+// holds no assets, the cache is ready and holds no version, so a parsed hash is never read back.
 using System;
 
 namespace UnityEngine
@@ -26,18 +26,9 @@ namespace UnityEngine
 
     public struct Hash128
     {
-        readonly string m_Text;
-
-        Hash128(string text)
-        {
-            m_Text = text;
-        }
-
         public static Hash128 Parse(string hashString)
         {
-            return new Hash128(hashString);
+            return new Hash128();
         }
-
-        public override string ToString() { return m_Text ?? "00000000000000000000000000000000"; }
     }
 }

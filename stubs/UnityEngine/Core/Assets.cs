@@ -14,8 +14,6 @@ namespace UnityEngine
         }
 
         public string text { get { return m_Text; } }
-
-        public override string ToString() { return m_Text; }
     }
 
     public class Texture : Object
@@ -34,8 +32,6 @@ namespace UnityEngine
             m_Width = width;
             m_Height = height;
         }
-
-        internal Texture2D() { }
     }
 
     public sealed class Sprite : Object

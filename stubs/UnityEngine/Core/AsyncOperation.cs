@@ -10,8 +10,6 @@ namespace UnityEngine
 
         public bool isDone { get { return m_Done; } }
 
-        public float progress { get { return m_Done ? 1f : 0f; } }
-
         internal void Complete() { m_Done = true; }
     }
 

@@ -18,20 +18,12 @@ namespace UnityEngine
             else base.SetName(value);
         }
 
-        public string tag
-        {
-            get { return m_GameObject.tag; }
-            set { m_GameObject.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return m_GameObject.CompareTag(tag);
         }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {

@@ -1,6 +1,6 @@
 // Part of the engine stand-in (no engine type): runs coroutines. The first step runs inside StartCoroutine; later
 // steps run in the frame phases EngineHost calls. Yields: null and other values (one frame), WaitForSeconds,
-// WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction (WaitForSecondsRealtime, WWW), a Coroutine (until it
+// WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction (WWW and the game's own), a Coroutine (until it
 // ends), an IEnumerator (run nested), an AsyncOperation (until done). An exception is logged and ends the coroutine;
 // a coroutine ends with its script or when its object becomes inactive.
 using System;
@@ -75,7 +75,7 @@ namespace UnityEngine
                     continue;
                 }
                 IEnumerator nested = current as IEnumerator;
-                if (nested != null && !(current is CustomYieldInstruction))
+                if (nested != null)
                 {
                     c.m_Stack.Push(nested);
                     continue;

@@ -44,7 +44,6 @@ namespace UnityEngine
                 Broadcast("LateUpdate");
                 CoroutineScheduler.Resume(CoroutineScheduler.Phase.EndOfFrame);
                 ProcessDestroys();
-                Input.EndFrame();
             }
             finally
             {
@@ -101,14 +100,6 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to the scripts of active objects, as a device does when the app
-        /// goes to the background or comes back.</summary>
-        public static void ApplicationPause(bool paused)
-        {
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                if (!mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) Messages.Send(mb, "OnApplicationPause", paused);
-        }
-
         /// <summary>Sends OnApplicationQuit to the scripts of active objects, as the engine does on quitting.</summary>
         public static void ApplicationQuit()
         {
@@ -137,7 +128,6 @@ namespace UnityEngine
             CoroutineScheduler.s_Running.Clear();
             s_FrameCount = 0;
             Time.ResetClock();
-            Input.Clear();
             SceneManager.ResetScenes();
             Resources.ClearCache();
             PlayerPrefs.Unload();

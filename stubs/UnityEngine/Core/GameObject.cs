@@ -15,8 +15,6 @@ namespace UnityEngine
         internal bool m_IsPrefab;
         string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, null) { }
 
         public GameObject(string name, params Type[] components)

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_Cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         static readonly Type[] NoArgs = new Type[0];
-        static readonly Type[] BoolArg = { typeof(bool) };
 
         internal static MethodInfo Find(Type type, string name, Type[] args)
         {
@@ -30,19 +29,9 @@ namespace UnityEngine
             return found;
         }
 
-        internal static bool Has(Object target, string name)
-        {
-            return Find(target.GetType(), name, NoArgs) != null;
-        }
-
         internal static void Send(Object target, string name)
         {
             Invoke(target, Find(target.GetType(), name, NoArgs), null);
-        }
-
-        internal static void Send(Object target, string name, bool arg)
-        {
-            Invoke(target, Find(target.GetType(), name, BoolArg), new object[] { arg });
         }
 
         static void Invoke(Object target, MethodInfo m, object[] args)

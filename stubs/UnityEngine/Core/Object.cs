@@ -81,16 +81,6 @@ namespace UnityEngine
             go.m_Scene = SceneManagement.SceneManager.DontDestroyOnLoadHandle;
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return ObjectCloner.Clone(original, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return ObjectCloner.Clone(original, t => { t.position = position; t.rotation = rotation; });
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)ObjectCloner.Clone(original, null);

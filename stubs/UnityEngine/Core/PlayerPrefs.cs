@@ -27,7 +27,6 @@ namespace UnityEngine
                     {
                         JToken v = pair.Value;
                         if (v.Type == JTokenType.Integer) s_Values[pair.Key] = (int)v;
-                        else if (v.Type == JTokenType.Float) s_Values[pair.Key] = (float)v;
                         else if (v.Type == JTokenType.String) s_Values[pair.Key] = (string)v;
                     }
                 }
@@ -52,20 +51,13 @@ namespace UnityEngine
             Save();
         }
 
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
+        public static string GetString(string key) { return Get(key, ""); }
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) Save();
-        }
 
         public static void DeleteAll()
         {

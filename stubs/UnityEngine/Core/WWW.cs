@@ -1,9 +1,8 @@
 // Stand-in for the engine's UnityEngine.WWW: nothing can be downloaded. A request is done on the next frame: for a
-// file:// path that exists it has the file's bytes and text (a texture is a blank placeholder, an asset bundle an
-// empty one); anything else ends with an error.
+// file:// path that exists it succeeds (a texture is a blank placeholder, an asset bundle an empty one); anything
+// else ends with an error.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -12,7 +11,6 @@ namespace UnityEngine
         readonly string m_Url;
         bool m_Done;
         string m_Error;
-        byte[] m_Bytes;
 
         public WWW(string url)
         {
@@ -30,8 +28,7 @@ namespace UnityEngine
             string path = null;
             if (m_Url != null && m_Url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
                 path = Uri.UnescapeDataString(m_Url.Substring("file://".Length));
-            if (path != null && File.Exists(path)) m_Bytes = File.ReadAllBytes(path);
-            else m_Error = "Cannot connect to destination host";
+            if (path == null || !File.Exists(path)) m_Error = "Cannot connect to destination host";
             m_Done = true;
         }
 
@@ -41,13 +38,7 @@ namespace UnityEngine
 
         public float progress { get { return m_Done ? 1f : 0f; } }
 
-        public string url { get { return m_Url; } }
-
         public string error { get { return m_Error; } }
-
-        public byte[] bytes { get { return m_Bytes ?? new byte[0]; } }
-
-        public string text { get { return m_Bytes == null ? "" : Encoding.UTF8.GetString(m_Bytes); } }
 
         public Texture2D texture
         {

@@ -1,7 +1,6 @@
-// Stand-ins for the engine's yield instructions: YieldInstruction, WaitForSeconds (game time),
-// WaitForSecondsRealtime (unscaled time), WaitForEndOfFrame, WaitForFixedUpdate and CustomYieldInstruction
-// (waits while keepWaiting is true). The coroutine scheduler gives them their meaning.
-using System.Collections;
+// Stand-ins for the engine's yield instructions: YieldInstruction, WaitForSeconds (game time), WaitForEndOfFrame,
+// WaitForFixedUpdate and CustomYieldInstruction (waits while keepWaiting is true). The coroutine scheduler gives them
+// their meaning.
 
 namespace UnityEngine
 {
@@ -27,29 +26,8 @@ namespace UnityEngine
     {
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-
-        public bool MoveNext() { return keepWaiting; }
-
-        public virtual void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float m_WaitUntil;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            m_WaitUntil = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return Time.realtimeSinceStartup < m_WaitUntil; }
-        }
     }
 }

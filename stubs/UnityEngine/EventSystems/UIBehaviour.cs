@@ -18,11 +18,5 @@ namespace UnityEngine.EventSystems
         {
             return isActiveAndEnabled;
         }
-
-        /// <summary>A destroyed component compares equal to null.</summary>
-        public bool IsDestroyed()
-        {
-            return this == null;
-        }
     }
 }

@@ -31,8 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public int length { get { return m_Curve.Length; } }
-
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             if (timeStart == timeEnd)

@@ -23,8 +23,5 @@ namespace UnityEngine
             inSlope = inTangent;
             outSlope = outTangent;
         }
-
-        public float inTangent { get { return inSlope; } set { inSlope = value; } }
-        public float outTangent { get { return outSlope; } set { outSlope = value; } }
     }
 }

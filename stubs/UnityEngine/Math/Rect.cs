@@ -34,10 +34,5 @@ namespace UnityEngine
             get { return new Vector2(width, height); }
             set { width = value.x; height = value.y; }
         }
-
-        public override string ToString()
-        {
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
-        }
     }
 }

@@ -1,13 +1,8 @@
-// Stand-in for the engine's UnityEngine.UI.CanvasUpdate (the stages of a canvas rebuild).
+// Stand-in for the engine's UnityEngine.UI.CanvasUpdate (the stages of a canvas rebuild). No stage is named: no
+// canvas is rebuilt here, and the code only takes the type as a parameter.
 namespace UnityEngine.UI
 {
     public enum CanvasUpdate
     {
-        Prelayout = 0,
-        Layout = 1,
-        PostLayout = 2,
-        PreRender = 3,
-        LatePreRender = 4,
-        MaxUpdateValue = 5
     }
 }

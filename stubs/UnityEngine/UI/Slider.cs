@@ -1,21 +1,12 @@
-// Stand-in for the engine's UnityEngine.UI.Slider: the value is kept within minValue..maxValue, and onValueChanged
-// fires when it changes, as in the engine.
-using System;
-using UnityEngine.Events;
-
+// Stand-in for the engine's UnityEngine.UI.Slider: the value is kept within minValue..maxValue, as in the engine. The
+// code adds no listener to the slider's change event, so it has none here.
 namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float>
-        {
-        }
-
         [SerializeField] float m_MinValue = 0f;
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] protected float m_Value;
-        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
         /// <summary>Changing a bound clamps the current value to the new range.</summary>
         public float minValue
@@ -46,23 +37,15 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        public SliderEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
         void Set(float input)
         {
             Set(input, true);
         }
 
+        /// <summary>sendCallback would choose whether the change event fires; there is no listener to call.</summary>
         protected virtual void Set(float input, bool sendCallback)
         {
-            float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_Value == newValue) return;
-            m_Value = newValue;
-            if (sendCallback) m_OnValueChanged.Invoke(newValue);
+            m_Value = Mathf.Clamp(input, m_MinValue, m_MaxValue);
         }
     }
 }

@@ -1,19 +1,13 @@
-// Stand-in for the engine's UnityEngine.SceneManagement.SceneManager and LoadSceneMode. There are no scene files:
-// the host registers a builder per scene name that creates the scene's root objects. Loading a scene in single mode
-// destroys every root object not kept by DontDestroyOnLoad, then runs the builder (none registered: the scene loads
-// empty and a warning is logged). LoadScene does this at once; LoadSceneAsync at the start of the next frame, when
+// Stand-in for the engine's UnityEngine.SceneManagement.SceneManager. There are no scene files: the host registers a
+// builder per scene name that creates the scene's root objects. Loading a scene (single mode, the only one the game
+// uses) destroys every root object not kept by DontDestroyOnLoad, then runs the builder (none registered: the scene
+// loads empty and a warning is logged). LoadScene does this at once; LoadSceneAsync at the start of the next frame, when
 // its operation becomes done.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single = 0,
-        Additive = 1
-    }
-
     public static class SceneManager
     {
         class SceneInfo
@@ -91,17 +85,17 @@ namespace UnityEngine.SceneManagement
             return new Scene(0);
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        public static void LoadScene(string sceneName)
         {
-            Load(sceneName, mode);
+            Load(sceneName);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
             EngineHost.Later(() =>
             {
-                Load(sceneName, mode);
+                Load(sceneName);
                 op.Complete();
             });
             return op;
@@ -119,15 +113,11 @@ namespace UnityEngine.SceneManagement
             return false;
         }
 
-        static void Load(string sceneName, LoadSceneMode mode)
+        static void Load(string sceneName)
         {
-            if (mode == LoadSceneMode.Single)
-                foreach (var pair in new List<KeyValuePair<int, SceneInfo>>(s_Scenes))
-                    if (pair.Value.loaded) Unload(pair.Key);
-            int previous = s_Active;
-            int handle = NewScene(sceneName);
-            if (mode == LoadSceneMode.Single) previous = handle;
-            s_Active = handle;
+            foreach (var pair in new List<KeyValuePair<int, SceneInfo>>(s_Scenes))
+                if (pair.Value.loaded) Unload(pair.Key);
+            s_Active = NewScene(sceneName);
             try
             {
                 Action build;
@@ -135,7 +125,6 @@ namespace UnityEngine.SceneManagement
                 else Debug.LogWarning("Scene '" + sceneName + "' has no registered builder; it loads empty.");
             }
             catch (Exception e) { Debug.LogException(e); }
-            finally { s_Active = previous; }
         }
 
         static void Unload(int handle)
