@@ -13,6 +13,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using State = TournamentSession.SessionState;
+using static SceneKit;
 
 public class CampaignTests
 {
@@ -46,7 +47,7 @@ public class CampaignTests
         try
         {
             AssetbundleDownloadWindowUI window = null;
-            EngineHost.RegisterScene("LoadAssetbundle", () => window = Build<AssetbundleDownloadWindowUI>(ui => ui.downloadWindow.SetActive(false)));
+            EngineHost.RegisterScene("LoadAssetbundle", () => window = Build<AssetbundleDownloadWindowUI>(adjust: ui => ui.downloadWindow.SetActive(false)));
             SceneManager.LoadScene("LoadAssetbundle");
 
             TestWorld.RunUntil(() => window.downloadWindow.activeSelf, 600, "the download window");
@@ -194,7 +195,7 @@ public class CampaignTests
         List<MapPoint> points = BuildMap();
 
         Assert.Equal(new[] { 1, 2 }, points.Select(p => p.CampaignStage.stageID));
-        Assert.Equal(states, points.Select(p => Field<MapPoint.StageState>(p, "stageState")));
+        Assert.Equal(states, points.Select(p => Get<MapPoint.StageState>(p, "stageState")));
     }
 
     [Fact]
@@ -202,13 +203,13 @@ public class CampaignTests
     {
         TestBoot.ToMainMenu();
         MapPoint locked = BuildMap()[1];
-        Assert.True(Field<bool>(locked, "isOnScreen"));
+        Assert.True(Get<bool>(locked, "isOnScreen"));
 
-        Assert.True(Press(Field<Button>(locked, "triggerButton")));
+        Assert.True(Press(Get<Button>(locked, "triggerButton")));
         EngineHost.RunFrames(60);
 
-        Assert.False(Field<bool>(locked, "isTriggered"));
-        Assert.False(Press(Field<Button>(locked, "playButton")));
+        Assert.False(Get<bool>(locked, "isTriggered"));
+        Assert.False(Press(Get<Button>(locked, "playButton")));
         Assert.Null(TournamentManager.Instance.ActiveSession);
     }
 
@@ -217,13 +218,13 @@ public class CampaignTests
     {
         TestBoot.ToMainMenu();
         MapPoint point = BuildMap()[0];
-        var initial = Field<TutorialHintUI>(point, "tutorialHintInitial");
+        var initial = Get<TutorialHintUI>(point, "tutorialHintInitial");
         Assert.True(initial.gameObject.activeSelf);
 
-        Assert.True(Press(Field<Button>(point, "triggerButton")));
-        TestWorld.RunUntil(() => Field<bool>(point, "canUntrigger"), 120, "the stage details");
-        Assert.True(Field<TutorialHintUI>(point, "tutorialHintRide").gameObject.activeSelf);
-        Assert.True(Press(Field<Button>(point, "playButton")));
+        Assert.True(Press(Get<Button>(point, "triggerButton")));
+        TestWorld.RunUntil(() => Get<bool>(point, "canUntrigger"), 120, "the stage details");
+        Assert.True(Get<TutorialHintUI>(point, "tutorialHintRide").gameObject.activeSelf);
+        Assert.True(Press(Get<Button>(point, "playButton")));
         EngineHost.RunFrames(30);
 
         Assert.Same(point.CampaignStage, TournamentManager.Instance.ActiveSession);
@@ -301,8 +302,8 @@ public class CampaignTests
 
         Retry("retryBuyButton");
 
-        Assert.False(Field<Button>(Results, "retryUseCardButton").interactable);
-        Assert.Equal("NO CARDS LEFT", Field<Text>(Results, "retryUseCardDisabledOverlayText").text);
+        Assert.False(Get<Button>(Results, "retryUseCardButton").interactable);
+        Assert.Equal("NO CARDS LEFT", Get<Text>(Results, "retryUseCardDisabledOverlayText").text);
     }
 
     // ---- P8: arcade free ride ----
@@ -312,8 +313,8 @@ public class CampaignTests
     {
         TestBoot.ToMainMenu();
         foreach (PlayFabEntityData athlete in BullsDataManager.Instance.GetOwnedEntities().Cast<PlayFabEntityData>().Concat(RiderDataManager.Instance.GetOwnedEntities()))
-            SetField(athlete, "lineUpAsset", new GameObject("Lineup " + athlete.name));
-        HomePanel home = Build<MainMenuPanelManager>(m => m.homePanel.arcadePanel = Build<ArcadePanel>(parent: m.homePanel.transform)).homePanel;
+            Set(athlete, "lineUpAsset", new GameObject("Lineup " + athlete.name));
+        HomePanel home = Build<MainMenuPanelManager>(adjust: m => m.homePanel.arcadePanel = Build<ArcadePanel>(parent: m.homePanel.transform)).homePanel;
         var arcade = (ArcadePanel)home.arcadePanel;
         EngineHost.RunFrames(10);
 
@@ -339,44 +340,28 @@ public class CampaignTests
         var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
         ((RectTransform)canvas.transform).sizeDelta = new Vector2(1920, 1080);
         canvas.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        MapPanel map = Build<MapPanel>(m =>
+        MapPanel map = Build<MapPanel>(adjust: m =>
         {
-            Field<RectTransform>(m, "dragListener").gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
-            Field<RectTransform>(m, "dragRoot").sizeDelta = new Vector2(0, 1080);
-            Field<List<string>>(Field<MapPointBG>(m, "BGPrefab"), "defaultRandomPool").Add("Desert");
+            Get<RectTransform>(m, "dragListener").gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            Get<RectTransform>(m, "dragRoot").sizeDelta = new Vector2(0, 1080);
+            Get<List<string>>(Get<MapPointBG>(m, "BGPrefab"), "defaultRandomPool").Add("Desert");
             // The details with the play button sit in the floater, shown when the point opens.
-            MapPoint point = Field<MapPoint>(m, "mapPointPrefab");
-            RectTransform floater = Field<RectTransform>(point, "floaterChild");
+            MapPoint point = Get<MapPoint>(m, "mapPointPrefab");
+            RectTransform floater = Get<RectTransform>(point, "floaterChild");
             floater.gameObject.AddComponent<CanvasGroup>();
             var details = new GameObject("Details", typeof(RectTransform)).transform;
             details.SetParent(floater, false);
-            Field<RectTransform>(point, "floaterDetailsContent").SetParent(details, false);
-            Field<Button>(point, "playButton").transform.SetParent(Field<RectTransform>(point, "floaterDetailsContent"), false);
+            Get<RectTransform>(point, "floaterDetailsContent").SetParent(details, false);
+            Get<Button>(point, "playButton").transform.SetParent(Get<RectTransform>(point, "floaterDetailsContent"), false);
             foreach (string hint in new[] { "tutorialHintInitial", "tutorialHintRide" })
             {
-                SetField(Field<TutorialHintUI>(point, hint), "tutorialID", hint.EndsWith("Initial") ? 1 : 2);
-                Field<TutorialHintUI>(point, hint).gameObject.SetActive(false);
+                Set(Get<TutorialHintUI>(point, hint), "tutorialID", hint.EndsWith("Initial") ? 1 : 2);
+                Get<TutorialHintUI>(point, hint).gameObject.SetActive(false);
             }
-            CardPrefabs(Field<MapPointDetailsRewardItem>(point, "rewardItemPrefab"));
-        }, canvas.transform);
-        TestWorld.RunUntil(() => Field<bool>(map, "mapUpdated"), 600, "the map");
+        }, parent: canvas.transform);
+        TestWorld.RunUntil(() => Get<bool>(map, "mapUpdated"), 600, "the map");
         EngineHost.RunFrames(30);
-        return Field<List<MapPoint>>(map, "mapPoints");
-    }
-
-    /// <summary>What reward card prefabs hold beyond their fields (a button, type texts, static art).</summary>
-    static void CardPrefabs(Component holder)
-    {
-        foreach (string card in new[] { "actionCardPrefab", "consumableCardPrefab", "collectibleCardPrefab" })
-            Field<CardElementUI>(holder, card).baseElement.gameObject.AddComponent<Button>();
-        var action = Field<ActionCardElementUI>(holder, "actionCardPrefab");
-        foreach (GameObject type in new[] { action.balanceTypeElement, action.composureTypeElement, action.strengthTypeElement })
-            type.AddComponent<Text>();
-        var collectible = Field<CollectibleCardElementUI>(holder, "collectibleCardPrefab");
-        foreach (string image in new[] { "frame", "baseGraphic", "flagImage" })
-            SetField(collectible, image, Build<IxroNix.UIStaticImage>(parent: collectible.transform));
-        foreach (string text in new[] { "flavorText", "displayText" })
-            SetField(collectible, text, Build<IxroNix.UIStaticText>(parent: collectible.transform));
+        return Get<List<MapPoint>>(map, "mapPoints");
     }
 
     /// <summary>The menu, the arena scene with its HUD, and stage 1 started as the map's play button does.</summary>
@@ -384,21 +369,20 @@ public class CampaignTests
     {
         TestBoot.ToMainMenu();
         Build<GenericLoadingOverlay>();
-        EngineHost.RegisterScene("VanModeArena", () => Build<IngameUI>(ui =>
+        EngineHost.RegisterScene("VanModeArena", () => Build<IngameUI>(adjust: ui =>
         {
             CampaignResultsPanel results = ui.CampaignResultsUI;
-            Field<Button>(results, "rewardPopupCloseButton").interactable = false;
+            Get<Button>(results, "rewardPopupCloseButton").interactable = false;
             foreach (string button in new[] { "retryUseCardButton", "retryWatchAdButton", "retryBuyButton", "retryPanelBackButton" })
-                Field<Button>(results, button).transform.SetParent(Field<CanvasGroup>(results, "retryPopup").transform, false);
-            Field<RectTransform>(results, "scoreContentRoot").gameObject.AddComponent<VerticalLayoutGroup>();
-            var summary = Field<CampaignScoreSummaryUI>(results, "scoreSummary");
+                Get<Button>(results, button).transform.SetParent(Get<CanvasGroup>(results, "retryPopup").transform, false);
+            Get<RectTransform>(results, "scoreContentRoot").gameObject.AddComponent<VerticalLayoutGroup>();
+            var summary = Get<CampaignScoreSummaryUI>(results, "scoreSummary");
             for (int i = 1; i < 4; i++)
-                Field<List<CampaignScoreSummaryPieceUI>>(summary, "displays").Add(Build<CampaignScoreSummaryPieceUI>(parent: summary.transform));
-            CardPrefabs(Field<ResultRewardItem>(results, "rewardItemPrefab"));
-            var entry = Field<ScoreEntryUI>(results, "scoreEntryPrefab");
+                Get<List<CampaignScoreSummaryPieceUI>>(summary, "displays").Add(Build<CampaignScoreSummaryPieceUI>(parent: summary.transform));
+            var entry = Get<ScoreEntryUI>(results, "scoreEntryPrefab");
             entry.gameObject.AddComponent<LayoutElement>();
             foreach (string badge in new[] { "scoreBadgeFirst", "scoreBadgeSecond", "scoreBadgeThird" })
-                Field<RectTransform>(entry, badge).gameObject.AddComponent<Image>();
+                Get<RectTransform>(entry, badge).gameObject.AddComponent<Image>();
         }));
         CampaignStage stage = CampaignDataManager.Instance.Collection.First(s => s.stageID == 1);
         TournamentManager.Instance.PrepareTournamentSession(stage);
@@ -419,7 +403,7 @@ public class CampaignTests
         if (stage.CurrentSessionState == State.Intro) stage.CompletedIntro();
         TestWorld.RunUntil(() => stage.CurrentSessionState == State.Versus, 600, "the versus screen");
         EngineHost.RunFrames(30);
-        Assert.True(Press(Field<Button>(SimpleSingletonBehaviour<IngameUI>.Instance.VersusUI, "startButton")));
+        Assert.True(Press(Get<Button>(SimpleSingletonBehaviour<IngameUI>.Instance.VersusUI, "startButton")));
         TestWorld.RunUntil(() => stage.CurrentSessionState == State.BullRelease, 600, "the countdown");
         stage.BullReleased();
         stage.RideSuccessfull(50f, 50f);
@@ -430,7 +414,7 @@ public class CampaignTests
     static void ContinueFromResults()
     {
         CampaignResultsPanel results = Results;
-        Button next = Field<Button>(results, "continueButton"), close = Field<Button>(results, "rewardPopupCloseButton");
+        Button next = Get<Button>(results, "continueButton"), close = Get<Button>(results, "rewardPopupCloseButton");
         TestWorld.RunUntil(() => Presenting(results) && next.interactable, 600, "the round's results");
         Assert.True(Press(next));
         TestWorld.RunUntil(() => close.interactable || !Presenting(results), 600, "the reward popup");
@@ -446,18 +430,18 @@ public class CampaignTests
 
     static bool Presenting(CampaignResultsPanel results)
     {
-        return Field<IEnumerator>(results, "presentationCoroutine") != null;
+        return Get<IEnumerator>(results, "presentationCoroutine") != null;
     }
 
     /// <summary>Retry from the round's results with an option, until the round is at versus again.</summary>
     static void Retry(string option)
     {
         CampaignResultsPanel results = Results;
-        Button retry = Field<Button>(results, "retryButton");
+        Button retry = Get<Button>(results, "retryButton");
         TestWorld.RunUntil(() => Presenting(results) && retry.interactable, 600, "the round's results");
         Assert.True(Press(retry));
-        TestWorld.RunUntil(() => Field<Button>(results, "retryPanelBackButton").interactable, 600, "the retry options");
-        Assert.True(Press(Field<Button>(results, option)));
+        TestWorld.RunUntil(() => Get<Button>(results, "retryPanelBackButton").interactable, 600, "the retry options");
+        Assert.True(Press(Get<Button>(results, option)));
         TestWorld.RunUntil(() => TournamentManager.Instance.ActiveSession.CurrentSessionState == State.Versus, 600, "the round again");
     }
 
@@ -503,89 +487,5 @@ public class CampaignTests
         try { act(); }
         finally { Console.SetOut(original); original.Write(buffer); }
         return buffer.ToString();
-    }
-
-    // ---- building objects as a scene holds them ----
-
-    /// <summary>A component whose serialized object fields get new objects below it (fields named "...prefab..."
-    /// get prefabs), the game's components wired in turn; the root is activated last, so Awake sees the wiring.</summary>
-    static T Build<T>(Action<T> adjust = null, Transform parent = null) where T : Component
-    {
-        var root = new GameObject(typeof(T).Name, typeof(RectTransform));
-        root.SetActive(false);
-        if (parent != null) root.transform.SetParent(parent, false);
-        T component = (T)Fill(root, typeof(T), 5);
-        if (adjust != null) adjust(component);
-        root.SetActive(true);
-        return component;
-    }
-
-    static T Field<T>(object target, string name)
-    {
-        return (T)FindField(target.GetType(), name).GetValue(target);
-    }
-
-    static void SetField(object target, string name, object value)
-    {
-        FindField(target.GetType(), name).SetValue(target, value);
-    }
-
-    static FieldInfo FindField(Type type, string name)
-    {
-        FieldInfo f = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        return f ?? FindField(type.BaseType, name);
-    }
-
-    static Component Fill(GameObject go, Type type, int depth)
-    {
-        if (type.IsAbstract) type = type.Assembly.GetTypes().First(t => type.IsAssignableFrom(t) && !t.IsAbstract);
-        if (typeof(Selectable).IsAssignableFrom(type) || type == typeof(Mask)) go.AddComponent<Image>();
-        Component component = go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) ?? go.AddComponent(type);
-        if (depth > 0) Wire(component, go, depth);
-        return component;
-    }
-
-    /// <summary>Also wires [Serializable] game classes; an empty list gets a template entry, a 0 duration a short one.</summary>
-    static void Wire(object target, GameObject go, int depth)
-    {
-        Assembly game = typeof(MapPoint).Assembly;
-        for (Type t = target.GetType(); t != null && t.Assembly == game; t = t.BaseType)
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-                object value = f.GetValue(target);
-                Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null;
-                if (f.FieldType == typeof(float) && (float)value == 0f && f.Name.IndexOf("time", StringComparison.OrdinalIgnoreCase) >= 0)
-                    f.SetValue(target, 0.2f);
-                else if (IsObject(f.FieldType) && (UnityEngine.Object)value == null)
-                    f.SetValue(target, Make(go, f.Name, f.FieldType, prefab, depth));
-                else if (value is Array array && IsObject(element))
-                {
-                    for (int i = 0; i < array.Length; i++)
-                        if (array.GetValue(i) == null) array.SetValue(Make(go, f.Name + i, element, prefab, depth), i);
-                }
-                else if (value is IList list && IsObject(element) && list.Count == 0)
-                    list.Add(Make(go, f.Name + "0", element, prefab, depth));
-                else if (value != null && !IsObject(f.FieldType) && f.FieldType.Assembly == game && f.FieldType.IsDefined(typeof(SerializableAttribute), false))
-                    Wire(value, go, depth);
-            }
-        }
-    }
-
-    static bool IsObject(Type type)
-    {
-        return type != null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
-    }
-
-    static object Make(GameObject owner, string name, Type type, bool prefab, int depth)
-    {
-        GameObject go = prefab ? EngineHost.NewPrefab(name) : new GameObject(name);
-        go.AddComponent<RectTransform>();
-        if (!prefab) go.transform.SetParent(owner.transform, false);
-        if (type == typeof(GameObject)) return go;
-        if (typeof(Transform).IsAssignableFrom(type)) return go.transform;
-        return Fill(go, type, depth - 1);
     }
 }

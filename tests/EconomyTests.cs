@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using PlayFab;
@@ -15,6 +14,7 @@ using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneKit;
 
 public class EconomyTests
 {
@@ -62,89 +62,11 @@ public class EconomyTests
 
     // ---------------------------------------------------------------- building what a scene holds
 
-    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
-    static GameObject Child(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    /// <summary>
-    /// A component on a new object (a root is left inactive until Show), set up by setup, then every
-    /// serialized engine reference still empty gets its own child object, as the scene wires it:
-    /// GameObjects, UI components, and one element for arrays of them.
-    /// </summary>
-    static T Build<T>(Transform parent = null, Action<T> setup = null, bool staticGraphics = false) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        if (parent == null) go.SetActive(false);
-        else go.transform.SetParent(parent, false);
-        T component = go.AddComponent<T>();
-        if (setup != null) setup(component);
-        Fill(component, go.transform, staticGraphics);
-        return component;
-    }
-
-    static void Fill(object target, Transform parent, bool staticGraphics)
-    {
-        for (Type t = target.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly && t != typeof(object); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(Fields))
-            {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                object value = f.GetValue(target);
-                Type type = f.FieldType;
-                if (type.IsArray && (value == null || ((Array)value).Length == 0))
-                {
-                    object element = Make(type.GetElementType(), f.Name, parent, staticGraphics, true);
-                    if (element == null) continue;
-                    Array one = Array.CreateInstance(type.GetElementType(), 1);
-                    one.SetValue(element, 0);
-                    f.SetValue(target, one);
-                }
-                else if (value == null || (value is UnityEngine.Object o && o == null))
-                {
-                    object made = Make(type, f.Name, parent, staticGraphics, false);
-                    if (made != null) f.SetValue(target, made);
-                }
-            }
-    }
-
-    static object Make(Type type, string name, Transform parent, bool staticGraphics, bool inArray)
-    {
-        if (type == typeof(GameObject)) return Child(name, parent);
-        if (typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(GameObject).Assembly)
-        {
-            if (staticGraphics && type == typeof(Image)) type = typeof(IxroNix.UIStaticImage);
-            if (staticGraphics && type == typeof(Text)) type = typeof(IxroNix.UIStaticText);
-            GameObject go = Child(name, parent);
-            return type == typeof(Transform) ? go.transform : go.AddComponent(type);
-        }
-        if (inArray && type.IsClass && type.IsDefined(typeof(SerializableAttribute)) && type.Assembly == typeof(ImageElementUI).Assembly)
-        {
-            object element = Activator.CreateInstance(type, true);
-            Fill(element, parent, staticGraphics);
-            return element;
-        }
-        return null;
-    }
-
     static T Show<T>(T component) where T : Component
     {
         component.gameObject.SetActive(true);
         EngineHost.RunFrame();
         return component;
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, Fields);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     /// <summary>A player's press: only on a shown, interactable button.</summary>
@@ -156,7 +78,7 @@ public class EconomyTests
 
     static GenericLoadingOverlay Overlay()
     {
-        return Show(Build<GenericLoadingOverlay>(null, o => Set(o, "showTime", 0.3f)));
+        return Show(Build<GenericLoadingOverlay>(o => Set(o, "showTime", 0.3f)));
     }
 
     static bool OverlayHidden()
@@ -167,39 +89,18 @@ public class EconomyTests
     /// <summary>The toasts an achievement shows (opening a booster earns one).</summary>
     static GenericToastManager Toasts()
     {
-        return Show(Build<GenericToastManager>(null, t => { Set(t, "holdTime", 1f); Set(t, "animTime", 0.3f); }));
-    }
-
-    static GameObject CardPrefab<T>(bool staticGraphics = false) where T : CardElementUI
-    {
-        GameObject prefab = EngineHost.NewPrefab(typeof(T).Name);
-        T element = prefab.AddComponent<T>();
-        element.baseElement = Child("Base", prefab.transform).AddComponent<Button>().GetComponent<RectTransform>();
-        Fill(element, prefab.transform, staticGraphics);
-        var action = element as ActionCardElementUI;
-        if (action != null)
-            foreach (GameObject type in new[] { action.balanceTypeElement, action.composureTypeElement, action.strengthTypeElement })
-                type.AddComponent<Text>();
-        return prefab;
+        return Show(Build<GenericToastManager>(t => { Set(t, "holdTime", 1f); Set(t, "animTime", 0.3f); }));
     }
 
     /// <summary>The booster opening panel of the main scene; a keep-all hint id marks a player past the first pack.</summary>
     static BoosterOpener Opener(int keepAllHintId = -1)
     {
         Toasts();
-        return Show(Build<BoosterOpener>(null, o =>
+        return Show(Build<BoosterOpener>(o =>
         {
-            o.boosterButton = Child("Booster", o.transform).AddComponent<Image>().gameObject.AddComponent<Button>();
-            Set(o, "tapHint", Build<TapTutorialHintUI>(o.transform));
-            var keepAllHint = Build<TapTutorialHintUI>(o.transform);
+            var keepAllHint = Build<TapTutorialHintUI>(parent: o.transform);
             Set(keepAllHint, "tutorialID", keepAllHintId);
             Set(o, "keepAllHint", keepAllHint);
-            o.selector = Build<CardSelector>(o.transform, s =>
-            {
-                s.actionElementPrefab = CardPrefab<ActionCardElementUI>();
-                s.collectibleElementPrefab = CardPrefab<CollectibleCardElementUI>(true);
-                s.consumableElementPrefab = CardPrefab<ConsumableCardElementUI>();
-            });
         }));
     }
 
@@ -370,10 +271,10 @@ public class EconomyTests
     static CardShopPanel Shop(params string[] storeItemIds)
     {
         Overlay();
-        var shop = Show(Build<CardShopPanel>(null, s =>
+        var shop = Show(Build<CardShopPanel>(s =>
         {
             foreach (string id in storeItemIds)
-                s.cardOptionButtons.Add(Build<CardPackShopElement>(s.transform, e => { e.storeItemID = id; e.gameObject.AddComponent<Button>(); }));
+                s.cardOptionButtons.Add(Build<CardPackShopElement>(e => { e.storeItemID = id; e.gameObject.AddComponent<Button>(); }, parent: s.transform));
         }));
         TestWorld.RunUntil(() => shop.content.activeSelf && OverlayHidden(), 300, "the card pack store");
         return shop;
@@ -511,11 +412,6 @@ public class EconomyTests
         Press(Get<Button>(panel, "redeemButton"));
         TestWorld.RunUntil(() => Get<Text>(panel, "infoFieldText").text != string.Empty && OverlayHidden(), 300, "the coupon's answer");
         return panel;
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, Fields).GetValue(target);
     }
 
     [Fact]

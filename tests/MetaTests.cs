@@ -4,12 +4,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneKit;
 
 public class MetaTests
 {
@@ -27,7 +27,7 @@ public class MetaTests
         Kit.Choose(versus.cardSelector, "card_action_composure");
         Assert.Equal(composure + 0.05f, rider.GetSimulationProperty(RiderStats.SimulationProperty.COMPOSURE), 3);
         Assert.Equal("card_action_composure", new JSONObject(IxroNix.PlayerPrefs.GetString(rider.playfabID + "setup"))["ActionCard3"].stringValue);
-        Kit.Click(Kit.Get<Button>(versus, "startButton"));
+        Kit.Click(Get<Button>(versus, "startButton"));
         TestWorld.RunUntil(() => stage.CurrentSessionState == TournamentSession.SessionState.CountDown, 60, "the countdown");
 
         stage.OnSessionDone();
@@ -78,7 +78,7 @@ public class MetaTests
         CardsConsumablesManager.Instance.ConsumeRetryCard();
         EngineHost.RunFrames(3);
         var versus = Kit.OpenVersus();
-        var noCards = Kit.Get<CanvasGroup>(versus, "noCardsAvailableCanvasGroup");
+        var noCards = Get<CanvasGroup>(versus, "noCardsAvailableCanvasGroup");
 
         foreach (EquippableCardButton slot in new[] { versus.staticActionCardButtons[0], versus.consumableCardButtons[0] })
         {
@@ -175,7 +175,7 @@ public class MetaTests
         TestBoot.ToMainMenu();
         Kit.Buy("card_collectible_legends_2", 50);
         Kit.Buy("card_action_strength", 100);
-        var cards = Kit.Make<HomeCardPanel>();
+        var cards = Build<HomeCardPanel>();
 
         cards.SetActive(true);
         TestWorld.RunUntil(() => !cards.IsTweening, 60, "the card sets");
@@ -217,17 +217,17 @@ public class MetaTests
         TestBoot.ToMainMenu();
         Kit.Toasts();
         AchievementsManager.Instance.ReportProgressIncrement(AchievementDefinitions.Groups.ride, 3);
-        var panel = Kit.Make<BucklesPanel>();
+        var panel = Build<BucklesPanel>();
 
         panel.SetActive(true);
         EngineHost.RunFrames(2);
 
-        Assert.Equal("10/110", Kit.Get<Text>(panel, "totalPointsText").text);
+        Assert.Equal("10/110", Get<Text>(panel, "totalPointsText").text);
         var buckles = panel.GetComponentsInChildren<BuckleObjectUI>().ToList();
         Assert.Equal(8, buckles.Count);
         Kit.Click(buckles[1].Clickable);
-        Assert.Equal("TEN RIDES", Kit.Get<Text>(panel, "detailsTitleText").text);
-        Assert.Equal("3/10", Kit.Get<Text>(panel, "detailsProgressText").text);
+        Assert.Equal("TEN RIDES", Get<Text>(panel, "detailsTitleText").text);
+        Assert.Equal("3/10", Get<Text>(panel, "detailsProgressText").text);
     }
 
     // ---- P28: leaderboards ----
@@ -269,127 +269,18 @@ public class MetaTests
     public void LeaderboardRowsShowTheNameWithoutThePlayerIdTag(string displayName, string playfabId, string shown)
     {
         TestWorld.Fresh();
-        var row = Kit.Make<UserLeaderBoardElement>();
+        var row = Build<UserLeaderBoardElement>();
         row.SetData(new PlayerLeaderboardEntry { DisplayName = displayName, PlayFabId = playfabId, Position = 1, StatValue = 7 }, false);
         Assert.Equal(shown, row.fieldTexts[1].text);
     }
 }
 
 /// <summary>
-/// Builds objects as a scene holds them: each serialized reference of a component gets a new child
-/// object (fields named *Prefab a prefab, art a placeholder), the game's own components among them
-/// wired alike; and asks the PlayFab stand-in through the client API, as the game asks it.
+/// Opens panels built as a scene holds them (SceneKit), and asks the PlayFab stand-in through the
+/// client API, as the game asks it.
 /// </summary>
 static class Kit
 {
-    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-    static readonly Assembly Game = typeof(BasePanelUI).Assembly;
-
-    // List sizes other than 3; the component a scene puts in a base-typed field; a component the
-    // code gets with GetComponent on a type's or field's object.
-    static readonly Dictionary<string, int> Counts = new Dictionary<string, int>
-    {
-        { "VersusUIPanel.allButtons", 0 }, { "VersusUIPanel.consumableCardButtons", 2 }, { "CardSelector.cardElements", 0 },
-    };
-    static readonly Dictionary<string, Type> Kinds = new Dictionary<string, Type>
-    {
-        { "HomeCardPanel.riderCardPanel", typeof(RiderCardsPanel) }, { "HomeCardPanel.bullCardPanel", typeof(BullCardsPanel) },
-        { "HomeCardPanel.consumablesCardPanel", typeof(ConsumableCardsPanel) }, { "HomeCardPanel.actionCardsPanel", typeof(ActionCardsPanel) },
-        { "TutorialHintUI", typeof(TapTutorialHintUI) },
-    };
-    static readonly Dictionary<string, Type> Needs = new Dictionary<string, Type>
-    {
-        { "EquippableCardButton", typeof(Button) }, { "StableSelectionButton", typeof(Button) }, { "CardSelector", typeof(ScrollRect) },
-        { "CardSetsPanel.cardSelector", typeof(Button) }, { "RiderCardSelector.selectorBackground", typeof(Button) }, { "CardElementUI.baseElement", typeof(Button) },
-        { "CardSelector.actionElementPrefab", typeof(ActionCardElementUI) }, { "CardSelector.collectibleElementPrefab", typeof(CollectibleCardElementUI) },
-        { "CardSelector.consumableElementPrefab", typeof(ConsumableCardElementUI) }, { "ActionCardElementUI.balanceTypeElement", typeof(Text) },
-        { "ActionCardElementUI.composureTypeElement", typeof(Text) }, { "ActionCardElementUI.strengthTypeElement", typeof(Text) },
-    };
-
-    public static T Make<T>() where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        var made = (T)Fill(go, typeof(T), typeof(T).Name, 0);
-        go.SetActive(true);
-        return made;
-    }
-
-    static Component Fill(GameObject go, Type type, string key, int depth)
-    {
-        Type kind;
-        if (Kinds.TryGetValue(key, out kind) || Kinds.TryGetValue(type.Name, out kind)) type = kind;
-        if (type.IsAbstract) type = Game.GetTypes().First(t => type.IsAssignableFrom(t) && !t.IsAbstract);
-        if (type == typeof(Image)) type = typeof(IxroNix.UIStaticImage);
-        if (type == typeof(Text)) type = typeof(IxroNix.UIStaticText);
-        Component made = Find(go, type) ?? go.AddComponent(type == typeof(Transform) ? typeof(RectTransform) : type);
-        Extras(go, key, depth);
-        for (Type t = type; t != null && t.Assembly == Game; t = t.BaseType) Extras(go, t.Name, depth);
-        if (made is Button && go.GetComponent<Image>() == null)
-        {
-            go.AddComponent<IxroNix.UIStaticImage>();
-            var label = Child(go.transform, "Label");
-            label.AddComponent<IxroNix.UIStaticText>();
-            label.AddComponent<Outline>();
-        }
-        if (type.Assembly == Game && depth < 6) Wire(made, depth);
-        return made;
-    }
-
-    static Component Find(GameObject go, Type type)
-    {
-        return go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
-    }
-
-    static void Extras(GameObject go, string key, int depth)
-    {
-        Type extra;
-        if (Needs.TryGetValue(key, out extra) && Find(go, extra) == null) Fill(go, extra, extra.Name, depth);
-    }
-
-    static void Wire(Component c, int depth)
-    {
-        for (Type t = c.GetType(); t != null && t.Assembly == Game; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(Fields))
-            {
-                if (!(f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(HideInInspector))) continue;
-                string key = t.Name + "." + f.Name;
-                Type ft = f.FieldType;
-                object value = f.GetValue(c);
-                var list = value as System.Collections.IList;
-                if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
-                {
-                    if (value as UnityEngine.Object == null) f.SetValue(c, Part(c.transform, f.Name, ft, key, depth));
-                }
-                else if (ft.IsGenericType && list != null && list.Count == 0)
-                {
-                    Type et = ft.GetGenericArguments()[0];
-                    int n;
-                    if (!Counts.TryGetValue(key, out n)) n = 3;
-                    for (int i = 0; i < n; i++)
-                        if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)) list.Add(Part(c.transform, f.Name + i, et, key, depth));
-                        else if (et.IsValueType) list.Add(Activator.CreateInstance(et));
-                }
-                else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) && value as UnityEngine.Object == null)
-                    f.SetValue(c, typeof(Resources).GetMethods().First(m => m.Name == "Load" && m.IsGenericMethod).MakeGenericMethod(ft).Invoke(null, new object[] { f.Name }));
-            }
-    }
-
-    static object Part(Transform parent, string name, Type type, string key, int depth)
-    {
-        GameObject go = name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? EngineHost.NewPrefab(name) : Child(parent, name);
-        if (type != typeof(GameObject)) return Fill(go, type, key, depth + 1);
-        Extras(go, key, depth + 1);
-        return go;
-    }
-
-    static GameObject Child(Transform parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     /// <summary>A content-bundle prefab at its Resources path (put in the stand-in's asset cache: it reads no prefab files).</summary>
     static void Asset(string path, params Type[] components)
     {
@@ -409,7 +300,7 @@ static class Kit
     public static InventoryPanel OpenInventory()
     {
         Lineups();
-        var inventory = Make<InventoryPanel>();
+        var inventory = Build<InventoryPanel>();
         EngineHost.RunFrame();
         inventory.SetActive(true);
         TestWorld.RunUntil(() => !string.IsNullOrEmpty(inventory.riderStablePanel.nameText.text) && !inventory.riderStablePanel.IsTweening, 90, "the rider stable");
@@ -422,7 +313,7 @@ static class Kit
         Lineups();
         TournamentManager.Instance.PrepareTournamentSession(CampaignDataManager.Instance.Collection.First(s => s.stageID == 1));
         TestWorld.RunUntil(() => !TournamentManager.Instance.isStartingSession, 300, "the arena");
-        var versus = Make<VersusUIPanel>();
+        var versus = Build<VersusUIPanel>();
         int id = 0;
         foreach (string hint in new[] { "consumableTutorialHint", "actionTutorialHint", "rideTutorialHint" })
         {
@@ -437,26 +328,15 @@ static class Kit
     /// <summary>The social tab's leaderboard on its first opening, once it shows that many rows.</summary>
     public static UserLeaderBoardPanel OpenLeaderboard(int rows)
     {
-        Make<GenericLoadingOverlay>();
-        var panel = Make<UserLeaderBoardPanel>();
+        Build<GenericLoadingOverlay>();
+        var panel = Build<UserLeaderBoardPanel>();
         panel.UpdateLeaderboardIfFirstTime();
         TestWorld.RunUntil(() => panel.entriesRoot.transform.childCount == rows, 30, rows + " rows");
         return panel;
     }
 
     /// <summary>The main scene's toast banner, with its animation time.</summary>
-    public static void Toasts() { Set(Make<GenericToastManager>(), "animTime", 0.3f); }
-
-    static FieldInfo Field(object owner, string field)
-    {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(field, Fields) != null) return t.GetField(field, Fields);
-        throw new MissingFieldException(owner.GetType().Name, field);
-    }
-
-    public static T Get<T>(object owner, string field) { return (T)Field(owner, field).GetValue(owner); }
-
-    static void Set(object owner, string field, object value) { Field(owner, field).SetValue(owner, value); }
+    public static void Toasts() { Set(Build<GenericToastManager>(), "animTime", 0.3f); }
 
     /// <summary>Presses a button as a player can: only while it is shown and interactable.</summary>
     public static void Click(Button button)

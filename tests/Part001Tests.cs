@@ -5,33 +5,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using IxroNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneKit;
 
 public class Part001Tests
 {
-    /// <summary>Sets [SerializeField] fields as the inspector would.</summary>
-    static void Wire(object target, params (string field, object value)[] fields)
-    {
-        foreach (var (field, value) in fields)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null && t != null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            info.SetValue(target, value);
-        }
-    }
-
-    static T Child<T>(Transform parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        return typeof(T) == typeof(RectTransform) ? go.GetComponent<T>() : go.AddComponent<T>();
-    }
-
     // ---- jobs ----
 
     [Fact]
@@ -173,7 +154,7 @@ public class Part001Tests
         var content = Child<CanvasGroup>(holder, "Content");
         var iconHolder = Child<RectTransform>(holder, "IconHolder");
         Text title = Child<Text>(content.transform, "Title"), message = Child<Text>(content.transform, "Message"), counter = Child<Text>(content.transform, "Counter");
-        Wire(toasts, ("topCanvasGroup", top), ("toastHolder", holder), ("contentRect", content.GetComponent<RectTransform>()),
+        Set(toasts, ("topCanvasGroup", top), ("toastHolder", holder), ("contentRect", content.GetComponent<RectTransform>()),
             ("contentCanvasGroup", content), ("toastIconHolder", iconHolder), ("toastIcon", Child<Image>(iconHolder, "Icon")),
             ("titleText", title), ("messageText", message), ("toastCounterText", counter), ("holdTime", 0.5f), ("animTime", 0.2f));
         ((RectTransform)root.transform).sizeDelta = new Vector2(1000f, 200f);
@@ -212,7 +193,7 @@ public class Part001Tests
         var cancel = Child<Button>(prefab.transform, "Cancel");
         Child<UIStaticText>(ok.transform, "OkLabel");
         Child<UIStaticText>(cancel.transform, "CancelLabel");
-        Wire(modalPrefab, ("m_buttonOk", ok), ("m_buttonCancel", cancel), ("m_header", Child<UIStaticText>(prefab.transform, "Header")),
+        Set(modalPrefab, ("m_buttonOk", ok), ("m_buttonCancel", cancel), ("m_header", Child<UIStaticText>(prefab.transform, "Header")),
             ("m_message", Child<UIStaticText>(prefab.transform, "Message")));
 
         bool? answer = null;

@@ -12,63 +12,12 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static SceneKit;
 using State = TournamentSession.SessionState;
 using Move = SimulationController.SimulationType;
 
 public class RideTests
 {
-    /// <summary>A component whose serialized references are filled with new objects, as a scene holds them.</summary>
-    static T Wired<T>(string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        go.AddComponent(typeof(RectTransform));
-        T c = go.AddComponent<T>();
-        Fill(c, go.transform, "", 0);
-        go.SetActive(true);
-        return c;
-    }
-
-    static void Fill(object o, Transform parent, string prefix, int depth)
-    {
-        for (Type t = o.GetType(); t.Assembly != typeof(MonoBehaviour).Assembly && t != typeof(object); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)))
-                {
-                    object v = Make(f.FieldType, f.GetValue(o), prefix + f.Name, parent, depth);
-                    if (v != null) f.SetValue(o, v);
-                }
-    }
-
-    static object Make(Type type, object current, string name, Transform parent, int depth)
-    {
-        if (depth > 5) return null;
-        if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
-        {
-            if (current as UnityEngine.Object != null || type.IsAbstract) return null;
-            var go = new GameObject(name);
-            go.AddComponent(typeof(RectTransform));
-            go.transform.SetParent(parent, false);
-            if (type == typeof(GameObject)) return go;
-            Component c = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
-            Fill(c, go.transform, "", depth + 1);
-            return c;
-        }
-        if (type == typeof(AnimationCurve)) return current ?? AnimationCurve.EaseInOut(0, 0, 1, 1);
-        if (type.IsArray)
-        {
-            Array a = (Array)current;
-            if (a == null || a.Length == 0) a = Array.CreateInstance(type.GetElementType(), 2);
-            for (int i = 0; i < a.Length; i++) a.SetValue(Make(type.GetElementType(), a.GetValue(i), name + i, parent, depth) ?? a.GetValue(i), i);
-            return a;
-        }
-        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return current ?? Activator.CreateInstance(type);
-        if (type.Assembly != typeof(IngameUI).Assembly || type.IsEnum || !type.IsDefined(typeof(SerializableAttribute), false)) return null;
-        object value = current ?? Activator.CreateInstance(type);
-        Fill(value, parent, name + ".", depth + 1);
-        return value;
-    }
-
     /// <summary>The arena scene of a session: the HUD it holds, and the arena controller with its simulation and bull.</summary>
     class Arena
     {
@@ -88,7 +37,7 @@ public class RideTests
             IxroNix.PlayerPrefs.SetBool("CompletedRideTutorial", tutorialDone);
             IxroNix.PlayerPrefs.Flush();
             TestBoot.RegisterMainScene();
-            EngineHost.RegisterScene("VanModeArena", () => Wired<IngameUI>("IngameUI"));
+            EngineHost.RegisterScene("VanModeArena", () => Build<IngameUI>());
             UnityEngine.SceneManagement.SceneManager.LoadScene(TestBoot.MainScene);
             TestWorld.RunUntil(() => GameControl.CurrentState == (tutorialDone ? GameState.MainMenu : GameState.TournamentSession), 3000, "the start");
         }
@@ -113,7 +62,7 @@ public class RideTests
             controllerObject.SetActive(false);
             Controller = controllerObject.AddComponent<ArenaController>();
             Sim = new GameObject("Simulation").AddComponent<SimulationController>();
-            Bull = Wired<BullController>("Bull");
+            Bull = Build<BullController>();
             Bull.gameObject.AddComponent<Animator>();
             Bull.Init(session.selectedBull, ScriptableObject.CreateInstance<BullAnimationsSettings>(), Vector3.zero, null, null, false);
             Sim.Init(Bull, session.selectedBull, null, session.selectedRider, session.gameplaySettings, null);
@@ -533,7 +482,7 @@ public class RideTests
     public void MilestonesAreToastedAtTheirIntervals(string statistic, int[] steps, string toast)
     {
         TestWorld.Fresh();
-        GenericToastManager toasts = Wired<GenericToastManager>("GenericToastManager");
+        GenericToastManager toasts = Build<GenericToastManager>();
         var rider = new RiderStats { playfabID = "Rider_Test", name = "Test" };
         foreach (int step in steps)
         {

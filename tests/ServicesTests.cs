@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using Facebook.Unity;
@@ -14,6 +13,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static SceneKit;
 
 public class ServicesTests : IDisposable
 {
@@ -163,7 +163,7 @@ public class ServicesTests : IDisposable
     {
         TestBoot.ToMainMenu();
         UIPrompt prompt = Scene();
-        UserLeaderBoardPanel board = Build<UserLeaderBoardPanel>(p => p.entryPrefab = Build<UserLeaderBoardElement>(null, true));
+        UserLeaderBoardPanel board = Build<UserLeaderBoardPanel>(p => p.entryPrefab = Build<UserLeaderBoardElement>(prefab: true));
         Assert.False(board.addFriendsButton.interactable);
 
         LogInWithFacebook(prompt);
@@ -227,7 +227,7 @@ public class ServicesTests : IDisposable
     public void TheHelpButtonOpensTheFaqAndReportsItToPlayFab()
     {
         TestBoot.ToMainMenu();
-        HomePanel home = Build<HomePanel>(h => h.cardPanel = Build<HomeCardPanel>(null, true));
+        HomePanel home = Build<HomePanel>(h => h.cardPanel = Build<HomeCardPanel>(prefab: true));
 
         string log = Logged(() =>
         {
@@ -331,7 +331,7 @@ public class ServicesTests : IDisposable
     /// <summary>The buckles view with the titled buckle's details open, and its share button pressed.</summary>
     static void ShareBuckle(string title)
     {
-        BucklesPanel panel = Build<BucklesPanel>(p => Set(p, "buckleObjectPrefab", Build<BuckleObjectUI>(null, true)));
+        BucklesPanel panel = Build<BucklesPanel>(p => Set(p, "buckleObjectPrefab", Build<BuckleObjectUI>(prefab: true)));
         panel.SetActive(true);
         EngineHost.RunFrames(2);
         panel.GetComponentsInChildren<BuckleObjectUI>().First(b => Get<Text>(b, "buckleTitle").text == title).Clickable.onClick.Invoke();
@@ -342,22 +342,18 @@ public class ServicesTests : IDisposable
     /// <summary>The video player the main scene holds: its player and reward controls prefabs.</summary>
     static void VideoPlayer()
     {
-        CustomVideoPlayerInstance player = Build<CustomVideoPlayerInstance>(p =>
-        {
-            p.gameObject.AddComponent<RectTransform>();
-            Set(p, "slideEffect", p.gameObject.AddComponent<UIFullscreenSlideInEffect>());
-        }, true);
+        CustomVideoPlayerInstance player = Build<CustomVideoPlayerInstance>(p => Set(p, "slideEffect", p.gameObject.AddComponent<UIFullscreenSlideInEffect>()), prefab: true);
         Build<CustomVideoPlayerManager>(m =>
         {
             Set(m, "videoPlayerPrefab", player);
-            Set(m, "videoControlsReward", Build<CustomVideoPlayerControlsReward>(c => c.gameObject.AddComponent<RectTransform>(), true));
+            Set(m, "videoControlsReward", Build<CustomVideoPlayerControlsReward>(prefab: true));
         });
     }
 
     /// <summary>The videos view of the buckles panel and its one (unlocked) video.</summary>
     static VideoDisplayItemUI VideoItem()
     {
-        BucklesPanel panel = Build<BucklesPanel>(p => Set(p, "videoPrefab", Build<VideoDisplayItemUI>(null, true)));
+        BucklesPanel panel = Build<BucklesPanel>(p => Set(p, "videoPrefab", Build<VideoDisplayItemUI>(prefab: true)));
         panel.SetActive(true);
         Get<Button>(panel, "videosButton").onClick.Invoke();
         EngineHost.RunFrames(5);
@@ -390,86 +386,13 @@ public class ServicesTests : IDisposable
         {
             p.gameObject.AddComponent<CanvasGroup>();
             p.selectables = new List<IAPSelectable> { template };
-            p.IAPButton = NewButton(null);
-            p.cardButton = NewButton(null);
-            p.redeemButton = NewButton(null);
+            p.IAPButton = Build<Button>();
+            p.cardButton = Build<Button>();
+            p.redeemButton = Build<Button>();
         });
         panel.OpenPanel(IAPPanel.ShopPanelState.IAP);
         EngineHost.RunFrames(2);
         return panel.selectables.First(s => s.data.type == type);
-    }
-
-    /// <summary>
-    /// A component on a new object, wired as a scene would wire it: wire() sets what matters, then
-    /// every field still empty that the inspector would fill (GameObject or component) gets a new
-    /// child object; it wakes up after that. A prefab is built outside the scene.
-    /// </summary>
-    static T Build<T>(Action<T> wire = null, bool prefab = false) where T : Component
-    {
-        GameObject go = prefab ? EngineHost.NewPrefab(typeof(T).Name) : new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T component = go.AddComponent<T>();
-        if (wire != null) wire(component);
-        Fill(component, 2);
-        go.SetActive(true);
-        return component;
-    }
-
-    static void Fill(Component component, int depth)
-    {
-        for (Type type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-        {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                bool inspected = field.IsPublic || field.IsDefined(typeof(SerializeField));
-                bool wired = field.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract);
-                if (!inspected || !wired || field.IsDefined(typeof(NonSerializedAttribute)) || (field.GetValue(component) as UnityEngine.Object) != null) continue;
-                object added;
-                if (field.FieldType == typeof(Button)) added = NewButton(component.transform);
-                else
-                {
-                    var child = new GameObject(field.Name);
-                    child.transform.SetParent(component.transform);
-                    added = field.FieldType == typeof(GameObject) ? (object)child
-                        : field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType);
-                }
-                if (depth > 0 && added is MonoBehaviour) Fill((Component)added, depth - 1);
-                field.SetValue(component, added);
-            }
-        }
-    }
-
-    /// <summary>A button as the editor makes one: an image and a text label (outlined) under it.</summary>
-    static Button NewButton(Transform parent)
-    {
-        var button = new GameObject("Button").AddComponent<Button>();
-        button.gameObject.AddComponent<Image>();
-        button.transform.SetParent(parent);
-        var label = new GameObject("Text");
-        label.AddComponent<Text>();
-        label.AddComponent<Outline>();
-        label.transform.SetParent(button.transform);
-        return button;
-    }
-
-    static T Get<T>(object target, string name)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null) return (T)field.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
-
-    static void Set(object target, string name, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null) { field.SetValue(target, value); return; }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
     }
 
     /// <summary>Asks the server through the client API and waits for the answer.</summary>
