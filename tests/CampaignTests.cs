@@ -97,7 +97,7 @@ public class CampaignTests
     [Fact]
     public void FirstBootRecordsTheCrashReportingIdAndLeavesStateBreadcrumbs()
     {
-        string log = Logged(() => FirstBootOfTheProcess(null));
+        string log = TestWorld.Logged(() => FirstBootOfTheProcess(null));
 
         var release = ReleaseSettings.GetReleaseSettings();
         Assert.Equal(release != null ? release.CrashReportingId : "YOUR_CRASH_REPORTING_PROJECT_ID", UnityEngine.CrashLog.CrashReporting.ProjectId);
@@ -157,7 +157,7 @@ public class CampaignTests
         EngineHost.RunFrames(10);
         Assert.True(home.campaignPanel.gameObject.activeSelf);
 
-        string log = Logged(() =>
+        string log = TestWorld.Logged(() =>
         {
             Assert.True(Press(home.arcadeButton));
             Assert.True(Press(home.settingsButton));
@@ -242,7 +242,7 @@ public class CampaignTests
         CampaignStage stage = StartStage();
         int prizeMoney = Held("PM"), strengthCards = Held("card_action_strength");
 
-        string log = Logged(() =>
+        string log = TestWorld.Logged(() =>
         {
             for (int round = 0; round <= stage.SessionCount; round++)
             {
@@ -318,7 +318,7 @@ public class CampaignTests
         var arcade = (ArcadePanel)home.arcadePanel;
         EngineHost.RunFrames(10);
 
-        string log = Logged(() =>
+        string log = TestWorld.Logged(() =>
         {
             Assert.True(Press(home.arcadeButton));
             TestWorld.RunUntil(() => arcade.rideButton.gameObject.activeInHierarchy, 300, "the ride button");
@@ -476,16 +476,5 @@ public class CampaignTests
     {
         var inventory = Ask<GetUserInventoryResult>((ok, fail) => PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), ok, fail));
         return inventory.VirtualCurrency.ContainsKey(id) ? inventory.VirtualCurrency[id] : inventory.Inventory.Where(i => i.ItemId == id).Sum(i => i.RemainingUses ?? 1);
-    }
-
-    /// <summary>What the game logs (Debug.Log prints to standard output) while act runs.</summary>
-    static string Logged(Action act)
-    {
-        TextWriter original = Console.Out;
-        var buffer = new StringWriter();
-        Console.SetOut(buffer);
-        try { act(); }
-        finally { Console.SetOut(original); original.Write(buffer); }
-        return buffer.ToString();
     }
 }

@@ -152,7 +152,7 @@ public class ServicesTests : IDisposable
         TestBoot.RegisterMainScene();
         UnityEngine.SceneManagement.SceneManager.LoadScene(TestBoot.MainScene);
         TestWorld.RunUntil(() => GameControl.CurrentState == GameState.MainMenu, 3000, "the main menu again");
-        string log = Logged(() => LogInWithFacebook(Scene()));
+        string log = TestWorld.Logged(() => LogInWithFacebook(Scene()));
 
         Assert.Contains("already linked to current PlayFab account, attempting to unlink", log);
         Assert.True(FB.IsLoggedIn);
@@ -180,7 +180,7 @@ public class ServicesTests : IDisposable
         TestBoot.ToMainMenu();
         LogInWithFacebook(Scene());
 
-        string log = Logged(() => ShareBuckle("CONNECTED"));
+        string log = TestWorld.Logged(() => ShareBuckle("CONNECTED"));
 
         Assert.Contains("content/Icons/Buckles/Buckle_connected_facebook.png", log);
         Assert.Contains("[Facebook] ShareLink https://www.facebook.com/games/?app_id=", log);
@@ -196,7 +196,7 @@ public class ServicesTests : IDisposable
         LogInWithFacebook(prompt);
         AchievementsManager.Instance.ReportProgressAtomic("booster_1");
 
-        string log = Logged(() => ShareBuckle("PACK OPENER"));
+        string log = TestWorld.Logged(() => ShareBuckle("PACK OPENER"));
 
         Assert.Contains("Unable to post to Facebook", PromptText(prompt));
         Assert.DoesNotContain("[Facebook] ShareLink", log);
@@ -208,7 +208,7 @@ public class ServicesTests : IDisposable
     public void ReferralDataFromInvitesIsReportedAndKeptInUserData()
     {
         TestBoot.ToMainMenu();
-        string log = Logged(() =>
+        string log = TestWorld.Logged(() =>
         {
             foreach (string inviter in new[] { "A", "B" })
             {
@@ -229,7 +229,7 @@ public class ServicesTests : IDisposable
         TestBoot.ToMainMenu();
         HomePanel home = Build<HomePanel>(h => h.cardPanel = Build<HomeCardPanel>(prefab: true));
 
-        string log = Logged(() =>
+        string log = TestWorld.Logged(() =>
         {
             home.helpButton.onClick.Invoke();
             EngineHost.RunFrames(5);
@@ -250,7 +250,7 @@ public class ServicesTests : IDisposable
         VideoPlayer();
         VideoDisplayItemUI item = VideoItem();
 
-        string log = Logged(() =>
+        string log = TestWorld.Logged(() =>
         {
             Get<Button>(item, "playButton").onClick.Invoke();
             TestWorld.RunUntil(() => UnityEngine.Object.FindObjectOfType<MediaPlayerCtrl>() != null, 60, "the video player");
@@ -272,7 +272,7 @@ public class ServicesTests : IDisposable
         VideoPlayer();
         VideoDisplayItemUI item = VideoItem();
 
-        string log = Logged(() =>
+        string log = TestWorld.Logged(() =>
         {
             Get<Button>(item, "playButton").onClick.Invoke();
             EngineHost.RunFrames(10);
@@ -281,6 +281,7 @@ public class ServicesTests : IDisposable
         Assert.Contains("Error getting video download url: FileNotFound", log);
         Assert.Null(UnityEngine.Object.FindObjectOfType<MediaPlayerCtrl>());
         Assert.False(item.isLoadingVideo);
+        Assert.False(Get<GameObject>(SingletonBehaviour<GenericLoadingOverlay>.rawInstanceReference, "contentRoot").activeSelf);
     }
 
     public void Dispose()
@@ -416,16 +417,5 @@ public class ServicesTests : IDisposable
     {
         UserDataRecord record;
         return Ask<GetUserDataResult>((ok, fail) => PlayFabClientAPI.GetUserData(new GetUserDataRequest(), ok, fail)).Data.TryGetValue(key, out record) ? record.Value : null;
-    }
-
-    /// <summary>What the engine logged while run() and the frames it runs went on.</summary>
-    static string Logged(Action run)
-    {
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try { run(); }
-        finally { Console.SetOut(console); }
-        return log.ToString();
     }
 }

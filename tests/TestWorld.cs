@@ -28,6 +28,7 @@ static class TestWorld
     {
         EngineHost.Reset();
         PlayFab.PlayFabServer.Reset();
+        PlayFab.PlayFabSettings.TitleId = null;
         if (!foldersAdded)
         {
             // The tests' saved prefs go to a folder of their own, never the player's.
@@ -61,6 +62,17 @@ static class TestWorld
     public static void RunUntil(Func<bool> done, int maxFrames = 3000, string what = "the condition")
     {
         Assert.True(EngineHost.RunUntil(done, maxFrames), "not reached within " + maxFrames + " frames: " + what);
+    }
+
+    /// <summary>What the engine log printed while run ran.</summary>
+    public static string Logged(Action run)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { run(); }
+        finally { Console.SetOut(console); }
+        return log.ToString();
     }
 
     /// <summary>Runs a coroutine on a fresh host object until it ends.</summary>

@@ -132,10 +132,11 @@ public class VideoDisplayItemUI : MonoBehaviour
             yield return null;
         }
 
-        // An error callback leaves the URL null, so this path ends the coroutine; the loading
-        // overlay stays shown.
+        // An error callback leaves the URL null, so this path hides the loading overlay and ends
+        // the coroutine.
         if (string.IsNullOrEmpty(videoURL))
         {
+            SimpleSingletonBehaviour<GenericLoadingOverlay>.Instance.Hide(null);
             isLoadingVideo = false;
             yield break;
         }

@@ -1,6 +1,6 @@
 // Part of the engine stand-in (no engine type): the player loop the start program and the tests drive. A frame runs
-// the actions queued with Later, pending Starts, FixedUpdate, Update, coroutines, LateUpdate, end-of-frame waits,
-// then the destroys; time advances 1/30 s a frame (game time scaled by Time.timeScale).
+// the actions queued with Later, pending Starts, FixedUpdate, Update, coroutines, LateUpdate, OnGUI, end-of-frame
+// waits, then the destroys; time advances 1/30 s a frame (game time scaled by Time.timeScale).
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -42,6 +42,10 @@ namespace UnityEngine
                 Broadcast("Update");
                 CoroutineScheduler.Resume(CoroutineScheduler.Phase.Update);
                 Broadcast("LateUpdate");
+                GUI.s_InPass = true;
+                Broadcast("OnGUI");
+                GUI.s_InPass = false;
+                GUI.s_Pressed.Clear();
                 CoroutineScheduler.Resume(CoroutineScheduler.Phase.EndOfFrame);
                 ProcessDestroys();
             }
@@ -64,6 +68,13 @@ namespace UnityEngine
                 RunFrame();
             }
             return done();
+        }
+
+        /// <summary>The host presses an immediate-mode button: in the next frame's OnGUI pass, GUI.Button with this
+        /// label returns true.</summary>
+        public static void PressGUIButton(string label)
+        {
+            GUI.s_Pressed.Add(label);
         }
 
         public static void Later(Action action)
@@ -125,6 +136,7 @@ namespace UnityEngine
             foreach (Object o in s_PendingDestroy) o.m_Destroyed = true;
             s_PendingDestroy.Clear();
             s_Later.Clear();
+            GUI.s_Pressed.Clear();
             CoroutineScheduler.s_Running.Clear();
             s_FrameCount = 0;
             Time.ResetClock();
