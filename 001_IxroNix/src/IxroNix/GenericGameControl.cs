@@ -37,8 +37,13 @@ namespace IxroNix
             {
                 // When the new delegate has more entries than the current one, it is treated as a
                 // subscription and only the newest listener is called at once with the current
-                // state. A null value throws here, so unsubscribing the last listener is not
-                // possible through this setter.
+                // state. A null value clears the delegate, so the last listener can be
+                // unsubscribed through this setter.
+                if (value == null)
+                {
+                    onChangedState = null;
+                    return;
+                }
                 var invocations = value.GetInvocationList();
                 if (onChangedState == null || invocations.Length > onChangedState.GetInvocationList().Length)
                 {
