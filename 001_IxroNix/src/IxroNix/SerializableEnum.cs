@@ -31,10 +31,12 @@ namespace IxroNix
                 }
                 return enumValue;
             }
-            // Setting updates only the cached value, not the serialized name, so it is not saved.
+            // Setting updates both the cached value and the serialized name.
             set
             {
                 enumValue = value;
+                enumValueString = value.ToString();
+                enumValueParsed = true;
             }
         }
     }
