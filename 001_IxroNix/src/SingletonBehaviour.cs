@@ -36,7 +36,7 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
     /// </summary>
     protected virtual void Awake()
     {
-        if (SingletonBehaviour<T>._instance == null)
+        if (SingletonBehaviour<T>._instance == null || SingletonBehaviour<T>._instance == this)
         {
             SingletonBehaviour<T>._instance = this as T;
             initializable = true;
