@@ -206,12 +206,14 @@ public class AchievementsManager : SingletonBehaviour<AchievementsManager> {
 
     achievements.Clear();
 
+    bool fetchFailed = false;
     yield return PlayFabDataManager.Instance.EnsureCatalog((items) => {
       Dictionary<string, List<Achievement>> groups = new Dictionary<string, List<Achievement>>();
       for (int i = 0; i < items.Count; ++i) {
         Achievement achievement = ParseAchievementData(items[i]);
         if (achievement != null) {
           achievements.Add(achievement);
+          if (achievement.Group == null) { continue; }
           if (!groups.ContainsKey(achievement.Group)) {
             groups.Add(achievement.Group, new List<Achievement>());
           }
@@ -224,7 +226,7 @@ public class AchievementsManager : SingletonBehaviour<AchievementsManager> {
         }
       }
 
-    }, playFabCatalog);
+    }, playFabCatalog, (e) => { fetchFailed = true; });
     
     achievements.Sort((a, b) => {
       return a.Order.CompareTo(b.Order);
@@ -244,13 +246,20 @@ public class AchievementsManager : SingletonBehaviour<AchievementsManager> {
       },
       (e) => {
         LogObj.LogError("Error fetching user achievement progress data: ({0}) {1}", e.Error, e.ErrorMessage);
+        fetchFailed = true;
       });       
 
     isFetchingData = false;
+    if (fetchFailed) { yield break; }
     hasFetchedData = true;
   }
 
   private IEnumerator SendProgressData() {
+    if (!hasFetchedData) {
+      // Progress not yet read from the server would be sent as zeros.
+      yield break;
+    }
+
     if (queuedSendRequest) {
       // Another one queued, discard.
       yield break;
@@ -371,8 +380,11 @@ public class AchievementsManager : SingletonBehaviour<AchievementsManager> {
     }
 
     // Retrieve category from item class name, if any
-    Achievement.Categories parsedCategory = (Achievement.Categories)System.Enum.Parse(typeof(Achievement.Categories), item.ItemClass.Replace(" ", string.Empty), true);
-    if (System.Enum.IsDefined(typeof(Achievement.Categories), parsedCategory)) { category = parsedCategory; }
+    try {
+      Achievement.Categories parsedCategory = (Achievement.Categories)System.Enum.Parse(typeof(Achievement.Categories), item.ItemClass.Replace(" ", string.Empty), true);
+      if (System.Enum.IsDefined(typeof(Achievement.Categories), parsedCategory)) { category = parsedCategory; }
+    } catch (System.ArgumentException) {
+    }
 
     return new Achievement(order,
       item.ItemId, item.DisplayName, points, item.Description, category,
