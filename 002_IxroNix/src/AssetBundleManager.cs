@@ -776,6 +776,13 @@ public class AssetBundleManager : SingletonBehaviour<AssetBundleManager>
             UnityEngine.Debug.Log("CleanCache");
         }
 
+        for (int i = 0; i < assetBundelList.Count; i++)
+        {
+            if (assetBundelList[i] != null)
+            {
+                assetBundelList[i].Unload(true);
+            }
+        }
         assetBundelPlayfabData = null;
         assetBundelList.Clear();
         assetBundleContentDatabase.Clear();
