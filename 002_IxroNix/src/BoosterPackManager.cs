@@ -175,6 +175,7 @@ public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, B
 			if (catalogCard == null)
 			{
 				Debug.LogError("CatalogCard == null, itemsclass: " + items[i].ItemClass + " itemID " + items[i].ItemId);
+				continue;
 			}
 			// RemainingUses is reduced by the catalog entry's count, and one card is made for each
 			// use left; with 5 uses and a count of 1, four cards are built.
