@@ -83,7 +83,7 @@ public class BullFireUI : BasePanelUI
                     { iY++; }
                     iX = 0;
 
-                    if ((iY / tilesY) == 1)
+                    if (iY > tilesY)
                     { iY = 1f; }
                 }
 
