@@ -235,6 +235,7 @@ public class BullMovement
         // Zero out y axis rotation
         Quaternion targetRot = rootBone.localRotation;
         targetRot = Quaternion.Euler(targetRot.eulerAngles.x, 0f, targetRot.eulerAngles.z);
+        rootBone.localRotation = targetRot;
 
         gizmoRootPosition = transform.position;
         gizmoRootPivotPosition = Vector3.Scale(rootBone.position, (Vector3.one - Vector3.up));
