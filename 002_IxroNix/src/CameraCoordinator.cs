@@ -90,11 +90,12 @@ public class CameraCoordinator : MonoBehaviour
         
         activeCamera = newCamera;
 
-        // Cameras are not null-checked here, unlike AddCamera; a missing camera field throws.
+        // Only the optional intro camera is null-checked here; any other missing camera field throws.
         penCamera.SetActiveAndStartCamera(newCamera == penCamera);
         groundCamera.SetActiveAndStartCamera(newCamera == groundCamera);
         farCamera.SetActiveAndStartCamera(newCamera == farCamera);
-        introCamera.SetActiveAndStartCamera(newCamera == introCamera);
+        if (introCamera != null)
+            introCamera.SetActiveAndStartCamera(newCamera == introCamera);
     }
 
     /// <summary>
