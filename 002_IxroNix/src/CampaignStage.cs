@@ -162,7 +162,7 @@ public class CampaignStage : TournamentSession {
         if (pgress == this.sessionCount) {
             return GetPlayerPosInScoreboard() < 3;
         } else {
-            return GetPlayerPosInScoreboard() < GetScoreboardThresholdPosition(progress);
+            return GetPlayerPosInScoreboard() < GetScoreboardThresholdPosition(pgress);
         }
     }
 
