@@ -85,6 +85,7 @@ public class CardSetElement : MonoBehaviour
 
         if(activeSet.GotReward() != lastRewardStatus)
         {
+            lastRewardStatus = activeSet.GotReward();
             BigBounce();
         }
     }
@@ -102,11 +103,13 @@ public class CardSetElement : MonoBehaviour
         cards.Reverse();
         int numOwned = 0;
 
-        // Stops at the shorter of the two lists; with 5 preview slots and 8 cards, only 5 are
-        // counted toward owned, yet the total shows 8.
-        for (int i = 0; i < cardElements.Count && i < cards.Count; i++)
+        // Counts every card toward owned; only the first cards fill the preview slots.
+        for (int i = 0; i < cards.Count; i++)
         {
-            cardElements[i].SetCardData(cards[i], false);
+            if (i < cardElements.Count)
+            {
+                cardElements[i].SetCardData(cards[i], false);
+            }
 
             numOwned += cards[i].count > 0 ? 1 : 0;
         }
@@ -120,7 +123,7 @@ public class CardSetElement : MonoBehaviour
 
         for (int i = 0; i < cardElements.Count; i++)
         {
-            cardElements[i].gameObject.SetActive(true);
+            cardElements[i].gameObject.SetActive(i < cards.Count);
         }
     }
 
