@@ -59,8 +59,9 @@ public class ClockUI : MonoBehaviour
 
   void Start()
   {
-    // Init runs even if SetValue already initialised, so the digits are destroyed and rebuilt.
-    Init();
+    // Init runs only if SetValue has not already initialised, so digits set earlier are kept.
+    if(!hasInited)
+      Init();
   }
 
   void Update()
