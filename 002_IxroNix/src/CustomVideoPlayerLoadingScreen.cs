@@ -14,6 +14,7 @@ public class CustomVideoPlayerLoadingScreen : MonoBehaviour
 
     float animT;
     float usedT;
+    Coroutine fadeRoutine;
 
     [SerializeField] UnityEngine.Events.UnityEvent onShowDone = new UnityEngine.Events.UnityEvent();
     [SerializeField] UnityEngine.Events.UnityEvent onHideDone = new UnityEngine.Events.UnityEvent();
@@ -28,16 +29,18 @@ public class CustomVideoPlayerLoadingScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// A running fade isn't stopped. Fades running together share animT and the alpha.
+    /// A running fade is stopped when a new one starts, so only one fade drives animT and the alpha.
     /// </summary>
     public void ShowLoading()
     {
-        StartCoroutine(FadeAnimRoutine(true));
+        if (fadeRoutine != null) StopCoroutine(fadeRoutine);
+        fadeRoutine = StartCoroutine(FadeAnimRoutine(true));
     }
 
     public void HideLoading()
     {
-        StartCoroutine(FadeAnimRoutine(false));
+        if (fadeRoutine != null) StopCoroutine(fadeRoutine);
+        fadeRoutine = StartCoroutine(FadeAnimRoutine(false));
     }
 
     /// <summary>
