@@ -191,9 +191,10 @@ public class CustomVideoPlayerManager : SingletonBehaviour<CustomVideoPlayerMana
 
             // The end handler runs half a second after playback ends; StopVideo skips this delay
             // and ends at once.
+            CustomVideoPlayerInstance endedInstance = videoPlayerInstance;
             videoPlayerInstance.MediaPlayerScript.OnEnd.AddListener(() =>
             {
-                StartCoroutine(IxroNix.UtilityTG.DelayedInvoke(0.5f, () => { OnVideoEnd(); }));
+                StartCoroutine(IxroNix.UtilityTG.DelayedInvoke(0.5f, () => { if (videoPlayerInstance == endedInstance) { OnVideoEnd(); } }));
             });
 
             // store control type for later use
@@ -286,12 +287,11 @@ public class CustomVideoPlayerManager : SingletonBehaviour<CustomVideoPlayerMana
     // sets the audio volume
     public void SetVolume(float VolumeLevel)
     {
+        // The volume is always stored, so a later instance receives it once it is ready.
+        AudioVolume = VolumeLevel;
+
         if (videoPlayerInstance != null)
         {
-            // The volume is only stored while an instance exists; with no instance the value is
-            // dropped.
-            AudioVolume = VolumeLevel;
-
             // Muting sends zero to the player but keeps AudioVolume, so unmuting restores the
             // earlier level.
             videoPlayerInstance.MediaPlayerScript.SetVolume(IsAudioEnabled ? AudioVolume : 0f);
@@ -513,6 +513,8 @@ public class CustomVideoPlayerManager : SingletonBehaviour<CustomVideoPlayerMana
             hasQueuedFirstFrameEvent = false;
 
             Debug.Log("Video ready, creating controls.");
+
+            SetVolume(AudioVolume);
 
             ShowVideoInstance();
 
