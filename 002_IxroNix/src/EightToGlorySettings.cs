@@ -29,7 +29,7 @@ internal class EightToGlorySettings : SingletonBehaviour<EightToGlorySettings> {
 		NotificationSettings.AddField("EnableGALBEVIANotifications", EnableGALBEVIANotifications);
 		// All four flags are saved together under one key, so each toggle rewrites the whole
 		// record.
-		IxroNix.PlayerPrefs.SetString(playerPrefsKey, NotificationSettings.stringValue);
+		IxroNix.PlayerPrefs.SetString(playerPrefsKey, NotificationSettings.ToString());
 	}
 	void LoadSavedData() {
 		string NotificationSettingsString = IxroNix.PlayerPrefs.GetString(playerPrefsKey);
