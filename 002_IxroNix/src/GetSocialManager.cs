@@ -92,8 +92,9 @@ public class GetSocialManager : SingletonBehaviour<GetSocialManager>
 
 		//	Check UserData for referral data
 		List<List<Dictionary<string, string>>> allReferralData = null;
-		// If the fetch fails, its error handler is null, so the wait flag is never cleared and
-		// this coroutine stays suspended.
+		// If the fetch fails, the error handler logs it and the coroutine stops without
+		// overwriting the stored history.
+		bool fetchFailed = false;
 		yield return PlayFabDataManager.Instance.FetchUserDataValue(new string[] { PlayFabDataManager.USERDATAKEY_REFERRALDATA },
 			delegate (Dictionary<string, string> userDataResponse)
 			{
@@ -103,7 +104,12 @@ public class GetSocialManager : SingletonBehaviour<GetSocialManager>
 					allReferralData = JsonWrapper.DeserializeObject<List<List<Dictionary<string, string>>>>(referralDataDataString);
 				}
 			},
-			null);
+			delegate
+			{
+				LogObj.LogError("Failed to fetch referral data from PlayFab");
+				fetchFailed = true;
+			});
+		if (fetchFailed) yield break;
 		// With no stored value, the history starts empty instead of being null.
 		if (allReferralData == null) allReferralData = new List<List<Dictionary<string, string>>>();
 		Dictionary<string, string> metadata = new Dictionary<string, string>();
