@@ -28,6 +28,8 @@ public class IAPSelectable : MonoBehaviour {
     [NonSerialized]
     public IAPData data;
 
+    private int adListenerVersion;
+
     private void Awake()
     {
         if (button == null) {
@@ -44,6 +46,8 @@ public class IAPSelectable : MonoBehaviour {
 
     public void SetStats(IAPData data) {
         this.data = data;
+        adListenerVersion++;
+        int listenerVersion = adListenerVersion;
 
         titleText.text = data.name.ToUpper();
         descriptionText.text = data.description.ToUpper();
@@ -81,6 +85,9 @@ public class IAPSelectable : MonoBehaviour {
             // A listener is added on every SetStats call and is never removed here, so rebuilding
             // the list adds another callback for the same row.
             SingletonBehaviour<AdManager>.Instance.AddOnAvailableIAPAdViewsUpdatedListener(views => {
+                if (this == null || listenerVersion != adListenerVersion) {
+                    return;
+                }
                 if (SingletonBehaviour<AdManager>.Instance.AvailableIAPAdViews > 0) {
                     if (noAdViewsLeftOverlay != null) {
                         noAdViewsLeftOverlay.SetActive(false);
