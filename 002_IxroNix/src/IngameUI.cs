@@ -206,9 +206,6 @@ public class IngameUI : SimpleSingletonBehaviour<IngameUI>, ISetupable
 		{
 			arcadeResultsUI.OnRideSuccess(riderScore, bullScore);
 		}
-
-        // In arcade stages arcadeResultsUI receives OnRideSuccess twice per ride.
-        arcadeResultsUI.OnRideSuccess(riderScore, bullScore);
 	}
 
 	private void OnRideFail(float time, float bullScore)
