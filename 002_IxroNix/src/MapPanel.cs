@@ -95,13 +95,13 @@ public class MapPanel : BasePanelUI
         });
 
         // These defaults apply when a key is absent from the results, since TryGetValue writes 0
-        // on a miss. A missing progress key therefore ends up as 0, not 1.
+        // on a miss. A missing progress key is therefore set back to 1 after the lookup.
         int campaignProgress = 1;
         int campaignSubProgress = 0;
         yield return SingletonBehaviour<PlayFabDataManager>.Instance.FetchUserDataValue_Int(
             new string[] { PlayFabDataManager.USERDATAKEY_CAMPAIGNPROGRESS, PlayFabDataManager.USERDATAKEY_CAMPAIGNSTAGEPROGRESS }, (Dictionary<string, int> results) => 
           {
-            results.TryGetValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNPROGRESS, out campaignProgress);
+            if (!results.TryGetValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNPROGRESS, out campaignProgress)) campaignProgress = 1;
             results.TryGetValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNSTAGEPROGRESS, out campaignSubProgress);
         });
 
