@@ -599,10 +599,11 @@ public class CampaignStage : TournamentSession {
 
         // update player progress
         int currentStat = 0;
+        bool fetchFailed = false;
         yield return SingletonBehaviour<PlayFabDataManager>.Instance.FetchUserDataValue_Int(new string[] { PlayFabDataManager.USERDATAKEY_CAMPAIGNPROGRESS }, result => {
             result.TryGetValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNPROGRESS, out currentStat);
-        });
-        if (currentStat <= stageID) {
+        }, e => fetchFailed = true);
+        if (!fetchFailed && currentStat <= stageID) {
             yield return SingletonBehaviour<PlayFabDataManager>.Instance.SetUserDataValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNPROGRESS, stageID + 1, UserDataPermission.Private);
             yield return SingletonBehaviour<PlayFabDataManager>.Instance.SetUserDataValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNSTAGEPROGRESS, 0, UserDataPermission.Private);
         }

@@ -98,12 +98,13 @@ public class MapPanel : BasePanelUI
         // on a miss. A missing progress key is therefore set back to 1 after the lookup.
         int campaignProgress = 1;
         int campaignSubProgress = 0;
+        bool progressFetchFailed = false;
         yield return SingletonBehaviour<PlayFabDataManager>.Instance.FetchUserDataValue_Int(
             new string[] { PlayFabDataManager.USERDATAKEY_CAMPAIGNPROGRESS, PlayFabDataManager.USERDATAKEY_CAMPAIGNSTAGEPROGRESS }, (Dictionary<string, int> results) => 
           {
             if (!results.TryGetValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNPROGRESS, out campaignProgress)) campaignProgress = 1;
             results.TryGetValue(PlayFabDataManager.USERDATAKEY_CAMPAIGNSTAGEPROGRESS, out campaignSubProgress);
-        });
+        }, (PlayFabError e) => { progressFetchFailed = true; });
 
         StartCoroutine(CheckCampaignAchievements(campaignProgress, campaigns.Count));
         // Reward catalog items are fetched once per panel instance. A failed fetch leaves this
@@ -131,9 +132,9 @@ public class MapPanel : BasePanelUI
             while (waitingForRewardItems)
                 yield return null;
         }
-        // Reached either on fetch failure or after an earlier failure. The coroutine stops with
-        // the error overlay shown and mapUpdated still false.
-        if (cachedRewardItems == null) {
+        // Reached on a failed progress fetch, or a failed reward fetch now or earlier. The coroutine
+        // stops with the error overlay shown and mapUpdated still false.
+        if (cachedRewardItems == null || progressFetchFailed) {
             errorLoadingText.text = "ERROR LOADING CAMPAIGN";
             errorLoadingSubText.text = "Failed to load all data. Check your connection and restart the game.";
             loadingOverlayError.gameObject.SetActive(true);

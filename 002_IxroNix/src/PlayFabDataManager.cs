@@ -136,8 +136,7 @@ class PlayFabDataManager : SingletonBehaviour<PlayFabDataManager>
     #endregion
 
     /// <summary>
-    /// On error the wait flag is never cleared, so the coroutine suspends forever and onDone is
-    /// never called.
+    /// On error the wait flag is cleared, so the coroutine ends without calling onDone.
     /// </summary>
     public IEnumerator FetchUserDataValue(string[] keys, Action<Dictionary<string, string>> onDone, ErrorCallback onError = null)
     {
@@ -160,7 +159,13 @@ class PlayFabDataManager : SingletonBehaviour<PlayFabDataManager>
             delegate (PlayFabError error)
             {
                 HandleError(error, onError);
+                waiting = false;
             });
+        },
+        delegate (PlayFabError e)
+        {
+            HandleError(e, onError);
+            waiting = false;
         });
         while (waiting) yield return null;
     }
@@ -208,17 +213,19 @@ class PlayFabDataManager : SingletonBehaviour<PlayFabDataManager>
             delegate (PlayFabError e2)
             {
                 HandleError(e2, onError);
+                waiting = false;
             });
         },
         delegate (PlayFabError e)
         {
             HandleError(e, onError);
+            waiting = false;
         });
         while (waiting) yield return null;
     }
 
     /// <summary>
-    /// Waits for the starter pack before fetching the catalog. On error the coroutine never ends.
+    /// Waits for the starter pack before fetching the catalog. On error the coroutine ends without calling deliver.
     /// </summary>
     public IEnumerator EnsureCatalog(Action<List<CatalogItem>> deliver, string catalogName, ErrorCallback onError = null)
     {
@@ -238,6 +245,7 @@ class PlayFabDataManager : SingletonBehaviour<PlayFabDataManager>
             delegate (PlayFabError error)
             {
                 HandleError(error, onError);
+                waiting = false;
             });
         });
         while (waiting) yield return 1;
@@ -305,8 +313,10 @@ class PlayFabDataManager : SingletonBehaviour<PlayFabDataManager>
                 },
                 delegate (PlayFabError error)
                 {
-                    // On failure UserInventoryUpdating stays true, so later calls never start a
-                    // new request and wait forever.
+                    // On failure the flag is cleared so later calls start a fresh request;
+                    // every subscriber stays queued for it.
+                    UserInventoryUpdating = false;
+                    waiting = false;
                     HandleError(error, onError);
                 });
             }
