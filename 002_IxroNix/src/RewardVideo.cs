@@ -125,6 +125,6 @@ public class RewardVideo : PlayFabEntityData
             expiry = DateTime.Parse(source["Expiry"].stringValue);
         }
 
-        clickURL = source["ClickUrl"].stringValue;
+        clickURL = source.HasField("ClickUrl") ? source["ClickUrl"].stringValue : null;
     }
 }
