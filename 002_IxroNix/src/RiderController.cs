@@ -270,6 +270,12 @@ public class RiderController : MonoBehaviour
 		// Wait n seconds
 		yield return new WaitForSeconds(holdTime);
 		
+		// Let go of the bull
+		ragdollHand.xMotion = ConfigurableJointMotion.Free;
+		ragdollHand.yMotion = ConfigurableJointMotion.Free;
+		ragdollHand.zMotion = ConfigurableJointMotion.Free;
+		ragdollHand.connectedBody = null;
+		
 		// Snap to end values	
 		for (int i = 0; i < rbms.Length; i++) 
 		{
