@@ -114,13 +114,14 @@ public class RiderDataManager : PlayFabEntityDataManager<RiderDataManager, Rider
                             }
                         }
                         
-                        // If the saved ID matches no entry, nothing is selected and the first
-                        // owned rider is not tried.
+                        // If the saved ID matches no entry, the first owned rider is tried
+                        // below.
                         break;
                     }
                 }
             }
-            else
+
+            if (selectedRider == null)
             {
                 for (int j = 0; j < collection.Count; j++)
                 {
