@@ -250,7 +250,7 @@ public class RiderStats : AthleteEntityData
 
     /// <summary>
     /// The callback is queued before the check, so on a cache hit it is delivered through the
-    /// queue, and the queue is not cleared afterwards.
+    /// queue, and the queue is cleared afterwards.
     /// </summary>
     public bool GetLineupAsset(System.Action<UnityEngine.GameObject> deliverAsset)
     {
@@ -258,6 +258,7 @@ public class RiderStats : AthleteEntityData
         if (lineUpAsset != null)
         {
             deliverLineupAsset(lineUpAsset);
+            deliverLineupAsset = null;
 
             return true;
         }
@@ -298,12 +299,12 @@ public class RiderStats : AthleteEntityData
         {
             lineUpAsset = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(g);
 
-            // Textures are applied to the source prefab g, not to the instantiated copy in
-            // lineUpAsset.
+            // Textures are applied to the instantiated copy in lineUpAsset, not to the source
+            // prefab g.
             if (SingletonBehaviour<AssetBundleManager>.Instance.dontLoadTextureFromAssetbundel && SingletonBehaviour<AssetBundleManager>.Instance.FindAssetInBundel((graphicAssetName + "_body").ToLower()) )
             {
                 
-                RiderMaterial material = g.GetComponent<RiderMaterial>();
+                RiderMaterial material = lineUpAsset.GetComponent<RiderMaterial>();
                 if (material != null)
                 {
                     material.SetBodyTexture(SingletonBehaviour<AssetBundleManager>.Instance.GetRiderTexture(graphicAssetName + "_body"));
