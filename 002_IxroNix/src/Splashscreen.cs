@@ -23,6 +23,7 @@ public class Splashscreen : MonoBehaviour {
 		if(!shownSplashScreenBefore) {
 			// Kept across scene loads so the coroutine can finish and destroy the object itself.
 			DontDestroyOnLoad(gameObject);
+			shownSplashScreenBefore = true;
 			StartCoroutine(SplashScreenProcess());
 		} else {
 			Destroy(gameObject);
