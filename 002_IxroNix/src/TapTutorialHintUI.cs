@@ -28,10 +28,13 @@ public class TapTutorialHintUI : TutorialHintUI {
 			// Integer division: fingers must not be empty, and any leftover circles are never
 			// animated.
 			var hitCirclesPerFinger = hitCircles.Length / fingers.Length;
+			if (hitCirclesPerFinger == 0) {
+				yield return null;
+			}
 			for (int j = 0; j < hitCirclesPerFinger; j++) {
 				yield return new WaitForRealSeconds(clickTime);
 				SetSprite(fingerDownSprite);
-				for (int i = j*2; i < j*2 + hitCirclesPerFinger; i++) {
+				for (int i = j*fingers.Length; i < j*fingers.Length + fingers.Length; i++) {
 					// The circle tweens take 2 × hitCirclesPerFinger click times, so they outlast
 					// the press. With clickTime 0.2 and 2 circles per finger that is 0.8.
 					hitCirclesTween.Add(TweenTG.Tween(hitCircles[i].Image, Channel.alpha, 0.125f, 0, -clickTime * (2*hitCirclesPerFinger)));
