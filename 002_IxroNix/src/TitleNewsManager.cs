@@ -51,7 +51,7 @@ public class TitleNewsManager : SingletonBehaviour<TitleNewsManager>
 		JSONObject jsonAsset = new JSONObject(item.Body);
 		string typeString = jsonAsset["Type"].stringValue;
 
-		if (GetANT (item.NewsId) != null) 
+		if (GetANT (item.NewsId) == null) 
 		{
 			NewsItemType nit = NewsItemType.unknown;
 			// Tries the first five enum values in order; if none matches, nit stays at the last
