@@ -7,12 +7,17 @@ public class UIConnectionLineRenderer : UILineRenderer {
     [SerializeField]
     protected float straightLength = 100;
 
+    private Coroutine rebuildCoroutine;
+
     /// <summary>
     /// Points are rebuilt in a coroutine; with async set, one segment is added per frame so the
     /// line grows visibly.
     /// </summary>
     public void SetConnectionPoints(List<Vector2> positions, bool async = false) {
-        StartCoroutine(SetConnectionPointsCoroutine(positions, async));
+        if (rebuildCoroutine != null) {
+            StopCoroutine(rebuildCoroutine);
+        }
+        rebuildCoroutine = StartCoroutine(SetConnectionPointsCoroutine(positions, async));
     }
 
     private IEnumerator SetConnectionPointsCoroutine(List<Vector2> positions, bool async) {
