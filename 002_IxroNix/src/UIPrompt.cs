@@ -42,6 +42,7 @@ public class UIPrompt : SimpleSingletonBehaviour<UIPrompt>
     private UnityEvent onOkPressed = new UnityEvent();
     private UnityEvent onXPressed = new UnityEvent();
     private UnityEvent onFacebookButtonPressed = new UnityEvent();
+    private int showCount;
     protected override void Init()
     {
         base.Init();
@@ -57,20 +58,23 @@ public class UIPrompt : SimpleSingletonBehaviour<UIPrompt>
         // the box is still visible.
         buttonX.onClick.AddListener(() =>
         {
+            int shownBefore = showCount;
             onXPressed.Invoke();
-            StartCoroutine(HideAnim());
+            if (showCount == shownBefore) StartCoroutine(HideAnim());
         });
 
         standardButtonOk.onClick.AddListener(() =>
         {
+            int shownBefore = showCount;
             onOkPressed.Invoke();
-            StartCoroutine(HideAnim());
+            if (showCount == shownBefore) StartCoroutine(HideAnim());
         });
 
         facebookButton.onClick.AddListener(() =>
         {
+            int shownBefore = showCount;
             onFacebookButtonPressed.Invoke();
-            StartCoroutine(HideAnim());
+            if (showCount == shownBefore) StartCoroutine(HideAnim());
         });
     }
 
@@ -138,6 +142,7 @@ public class UIPrompt : SimpleSingletonBehaviour<UIPrompt>
     private IEnumerator ShowAnim()
     {
         
+        showCount++;
         topCanvas.alpha = 1f;
         topCanvas.blocksRaycasts = true;
         bgCanvasGroup.alpha = 0f;
@@ -158,6 +163,7 @@ public class UIPrompt : SimpleSingletonBehaviour<UIPrompt>
 
     private IEnumerator HideAnim()
     {
+        int shownBefore = showCount;
         buttonX.interactable = false;
         standardButtonOk.interactable = false;
         facebookButton.interactable = false;
@@ -168,6 +174,8 @@ public class UIPrompt : SimpleSingletonBehaviour<UIPrompt>
                 Vector3.one, Vector3.zero, 
                 -promptShowTime, promptBoxEasingModeHide)
             );
+        // A prompt shown meanwhile stays up.
+        if (showCount != shownBefore) yield break;
         // Raycasts are blocked again only after the box has fully scaled out.
         topCanvas.alpha = 0f;
         topCanvas.blocksRaycasts = false;
