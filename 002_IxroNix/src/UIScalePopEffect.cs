@@ -14,6 +14,8 @@ public class UIScalePopEffect : MonoBehaviour
     public Vector3 deltaScale = Vector3.zero;
     public float effectTime = 0.5f;
     private RectTransform transformRef;
+    private Coroutine popRoutine;
+    private Vector3 popBaseScale;
     private void Start()
     {
         transformRef = transform as RectTransform;
@@ -25,12 +27,18 @@ public class UIScalePopEffect : MonoBehaviour
 
     public void Do()
     {
-        StartCoroutine(DoRoutine());
+        if (popRoutine != null)
+        {
+            StopCoroutine(popRoutine);
+            transformRef.localScale = popBaseScale;
+        }
+        popRoutine = StartCoroutine(DoRoutine());
     }
 
     private IEnumerator DoRoutine()
     {
-        Vector3 baseScale = transformRef.localScale;
+        popBaseScale = transformRef.localScale;
+        Vector3 baseScale = popBaseScale;
         var timer = 0f;
         // Half the time grows and half shrinks, e.g. effectTime 0.5 gives 0.25 seconds each way.
         var halfTime = effectTime * 0.5f;
@@ -60,5 +68,6 @@ public class UIScalePopEffect : MonoBehaviour
         // Snaps back to the exact starting scale, since the last frame of the loop stops short of
         // t = 1.
         transformRef.localScale = baseScale;
+        popRoutine = null;
     }
 }
