@@ -27,6 +27,7 @@ public class UtilityLoadingPanel : MonoBehaviour
     public static UtilityLoadingPanel StartLoadingPanel(string description, Transform target)
     {
         UtilityLoadingPanel textPopUp = null;
+        if (disabledLoadingPanels != null) disabledLoadingPanels.RemoveAll(p => p == null);
         if (disabledLoadingPanels != null && disabledLoadingPanels.Count >= 1)
         {
             textPopUp = disabledLoadingPanels[0];
