@@ -21,8 +21,13 @@ class WalletManager : SingletonBehaviour<WalletManager>
 		set
 		{
 		
-			// value is dereferenced without a null check, so assigning null throws; a newly added
+			// Assigning null clears all handlers; a newly added
 			// handler receives the current prize money at once.
+			if (value == null)
+			{
+				onPrizeMoneyChanged = null;
+				return;
+			}
 			System.Delegate[] delegates = value.GetInvocationList();
 			if (onPrizeMoneyChanged == null || delegates.Length > onPrizeMoneyChanged.GetInvocationList().Length)
 			{
