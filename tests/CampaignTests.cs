@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -196,6 +197,16 @@ public class CampaignTests
 
         Assert.Equal(new[] { 1, 2 }, points.Select(p => p.CampaignStage.stageID));
         Assert.Equal(states, points.Select(p => Get<MapPoint.StageState>(p, "stageState")));
+    }
+
+    [Fact]
+    public void WithNoSavedCampaignProgressTheFirstStageIsOpen()
+    {
+        TestWorld.WithTitle(title => title["DefaultUserData"] = new JObject(), TestBoot.ToMainMenu);
+
+        List<MapPoint> points = BuildMap();
+
+        Assert.Equal(new[] { MapPoint.StageState.Latest, MapPoint.StageState.Locked }, points.Select(p => Get<MapPoint.StageState>(p, "stageState")));
     }
 
     [Fact]

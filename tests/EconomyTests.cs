@@ -449,13 +449,11 @@ public class EconomyTests
     [Fact]
     public void APlayerWithNothingOnTheServerStillReachesTheMenu()
     {
-        JObject title = JObject.Parse(File.ReadAllText(PlayFabServer.TitleFilePath));
-        title["StarterPack"] = new JArray();
-        title["VirtualCurrencies"] = new JObject();
-        string path = Path.Combine(Path.GetTempPath(), "economy-empty-title.json");
-        File.WriteAllText(path, title.ToString());
-        PlayFabServer.TitleFilePath = path;
-        try
+        TestWorld.WithTitle(title =>
+        {
+            title["StarterPack"] = new JArray();
+            title["VirtualCurrencies"] = new JObject();
+        }, () =>
         {
             TestBoot.ToMainMenu();
             Assert.Empty(Inventory().Inventory);
@@ -464,10 +462,6 @@ public class EconomyTests
             var opener = Opener();
             TestWorld.RunUntil(() => !opener.IsCheckingBoosterPacks, 300, "the opener's check");
             Assert.False(opener.boosterOpeningPanelGameObject.activeSelf);
-        }
-        finally
-        {
-            PlayFabServer.TitleFilePath = null;
-        }
+        });
     }
 }

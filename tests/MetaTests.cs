@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -111,6 +112,16 @@ public class MetaTests
     }
 
     [Fact]
+    public void ASavedRiderNoLongerInTheCatalogFallsBackToTheFirstOwnedRider()
+    {
+        TestBoot.ToMainMenu();
+        IxroNix.PlayerPrefs.SetString("CurrentSelectedRider", "Rider_Retired");
+        Set(RiderDataManager.Instance, "selectedRider", null);  // as on the next launch
+
+        Assert.Equal("Rider_JordanReyes", RiderDataManager.Instance.GetSelectedRider().playfabID);
+    }
+
+    [Fact]
     public void AnUnownedRiderCanNeitherBeSelectedNorGivenCards()
     {
         TestBoot.ToMainMenu();
@@ -182,6 +193,7 @@ public class MetaTests
         CardSetElement legends = cards.cardSetsPanel.elements.Single();
         Assert.Equal("LEGENDS", legends.titleText.text);
         Assert.Equal("1/2", legends.totalCountText.text);
+        Assert.False(legends.cardElements[2].gameObject.activeSelf);  // a preview slot with no card of the set
         Kit.Click(legends.elementButton);
         Assert.Equal(2, cards.cardSetsPanel.cardSelector.cardElements.Count);
         Assert.Equal("card_collectible_legends_reward", cards.cardSetsPanel.rewardCardElement.activeCard.playfabID);
@@ -209,6 +221,22 @@ public class MetaTests
         Assert.Equal(1, (int)progress["ride_1"].numericValue);
         Assert.Equal(1, (int)progress["ride_10"].numericValue);
         Assert.Equal(10, Kit.MyRank("GamePoints").StatValue);
+    }
+
+    [Fact]
+    public void ABuckleWithNoGroupAndAnUnknownClassLoadsWithTheOthers()
+    {
+        TestWorld.WithTitle(title =>
+        {
+            var facebook = (JObject)title["Catalogs"]["Achievements"].Single(a => (string)a["ItemId"] == "connected_facebook");
+            ((JObject)facebook["CustomData"]).Remove("Group");
+            facebook["ItemClass"] = "Social";
+        }, TestBoot.ToMainMenu);
+
+        Assert.Equal(8, AchievementsManager.Instance.Achievements.Count);
+        var facebookBuckle = AchievementsManager.Instance.Achievements.Single(a => a.ID == "connected_facebook");
+        Assert.Null(facebookBuckle.Group);
+        Assert.Equal(AchievementsManager.Achievement.Categories.Misc, facebookBuckle.Category);
     }
 
     [Fact]

@@ -91,6 +91,30 @@ public class Part001Tests
         Assert.Single(UnityEngine.Object.FindObjectsOfType<TweenTGManager>());
     }
 
+    class Keeper : SingletonBehaviour<Keeper> { public int inits; protected override void Init() { inits++; } }
+    class ReadsKeeperOnAwake : MonoBehaviour { void Awake() { Assert.NotNull(Keeper.Instance); } }
+
+    [Fact]
+    public void ASingletonReadBeforeItsOwnAwakeKeepsItsObject()
+    {
+        TestWorld.Fresh();
+        var scene = new GameObject("scene");
+        scene.SetActive(false);
+        var reader = new GameObject("reader");
+        var holder = new GameObject("keeper");
+        reader.transform.SetParent(scene.transform);
+        holder.transform.SetParent(scene.transform);
+        reader.AddComponent<ReadsKeeperOnAwake>();
+        Keeper keeper = holder.AddComponent<Keeper>();
+
+        scene.SetActive(true);
+        EngineHost.RunFrame();
+
+        Assert.False(keeper == null);
+        Assert.Same(keeper, Keeper.Instance);
+        Assert.Equal(1, keeper.inits);
+    }
+
     [Fact]
     public void GameControlSwitchesStateTellsSubscribersAndGoesBack()
     {

@@ -163,6 +163,20 @@ public class RideTests
     }
 
     [Fact]
+    public void WithoutAnIntroCameraTheArenaCamerasStillFollowTheRide()
+    {
+        Arena.Boot();
+        var arena = new Arena(Arena.Arcade());
+        var cameras = Build<CameraCoordinator>(adjust: c => c.introCamera = null);
+        EngineHost.RunFrame();
+
+        arena.Ride().Play(() => arena.Session.CurrentSessionState == State.ResultPage);
+
+        Assert.True(cameras.farCamera.gameObject.activeSelf);
+        Assert.False(cameras.groundCamera.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void PowerupPressedDuringARideSpursTheBullAndUsesUpTheCard()
     {
         Arena.Boot();

@@ -202,6 +202,25 @@ public class ServicesTests : IDisposable
         Assert.DoesNotContain("[Facebook] ShareLink", log);
     }
 
+    [Fact]
+    public void APromptOpenedFromAnotherPromptsButtonStaysShown()
+    {
+        TestWorld.Fresh();
+        UIPrompt prompt = Scene();
+        var shown = Get<CanvasGroup>(prompt, "topCanvas");
+        // Opened by the button's own callback, and a frame later, as a server's answer comes.
+        foreach (Action<UnityEngine.Events.UnityAction> later in new Action<UnityEngine.Events.UnityAction>[] { a => a(), a => EngineHost.Later(() => a()) })
+        {
+            prompt.ShowGeneric("Error", "first", () => later(() => prompt.ShowGeneric("Error", "second")));
+            EngineHost.RunFrames(10);
+            Get<Button>(prompt, "standardButtonOk").onClick.Invoke();
+            EngineHost.RunFrames(30);
+
+            Assert.Equal("second", PromptText(prompt));
+            Assert.Equal(1f, shown.alpha);
+        }
+    }
+
     // ---- Referrals (P32), help (P33) ----
 
     [Fact]
@@ -282,6 +301,27 @@ public class ServicesTests : IDisposable
         Assert.Null(UnityEngine.Object.FindObjectOfType<MediaPlayerCtrl>());
         Assert.False(item.isLoadingVideo);
         Assert.False(Get<GameObject>(SingletonBehaviour<GenericLoadingOverlay>.rawInstanceReference, "contentRoot").activeSelf);
+    }
+
+    [Fact]
+    public void AVideoStartedJustAfterAnotherEndedPlaysOn()
+    {
+        TestBoot.ToMainMenu();
+        Scene();
+        VideoPlayer();
+        var manager = SingletonBehaviour<CustomVideoPlayerManager>.Instance;
+        Get<CustomVideoPlayerInstance>(manager, "videoPlayerPrefab").MediaPlayerScript.durationMs = 1000;
+        int secondEnded = 0;
+        manager.PlayFullscreenVideo("Videos/first.mp4", true, CustomVideoPlayerManager.EVideoType.Reward, null, null, null, null);
+        MediaPlayerCtrl first = UnityEngine.Object.FindObjectOfType<MediaPlayerCtrl>();
+        TestWorld.RunUntil(() => first.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.END, 90, "the first video's end");
+
+        manager.PlayFullscreenVideo("Videos/second.mp4", true, CustomVideoPlayerManager.EVideoType.Reward, null, () => secondEnded++, null, null);
+        EngineHost.RunFrames(20);  // past the first video's half-second end delay
+
+        Assert.Equal(0, secondEnded);
+        MediaPlayerCtrl second = UnityEngine.Object.FindObjectsOfType<MediaPlayerCtrl>().Single(p => p != first);
+        Assert.Equal(MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, second.GetCurrentState());
     }
 
     public void Dispose()

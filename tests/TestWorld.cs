@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -73,6 +74,18 @@ static class TestWorld
         try { run(); }
         finally { Console.SetOut(console); }
         return log.ToString();
+    }
+
+    /// <summary>Runs with the PlayFab stand-in reading a copy of its title file, changed.</summary>
+    public static void WithTitle(Action<JObject> change, Action run)
+    {
+        JObject title = JObject.Parse(File.ReadAllText(PlayFab.PlayFabServer.TitleFilePath));
+        change(title);
+        string path = Path.Combine(Path.GetTempPath(), "ixronix-tests-title-" + Environment.ProcessId + ".json");
+        File.WriteAllText(path, title.ToString());
+        PlayFab.PlayFabServer.TitleFilePath = path;
+        try { run(); }
+        finally { PlayFab.PlayFabServer.TitleFilePath = null; }
     }
 
     /// <summary>Runs a coroutine on a fresh host object until it ends.</summary>
