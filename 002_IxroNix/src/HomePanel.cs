@@ -58,8 +58,12 @@ public class HomePanel : BasePanelUI {
         set {
             // The setter sees the whole combined delegate after each +=, so when the list has
             // grown it runs only the newly added handler once with the current state, letting a
-            // late subscriber sync immediately. Assigning null here would throw, since
-            // GetInvocationList is called on the value.
+            // late subscriber sync immediately. Assigning null clears the delegate, so the last
+            // handler can be removed.
+            if (value == null) {
+                onChangedState = null;
+                return;
+            }
             var awaiters = value.GetInvocationList();
             // Replacing the delegate with one of equal or smaller length (for example a -=) fires
             // nothing.

@@ -36,6 +36,11 @@ public class PlayFabEntityDataManager<T, K> : EntityDataManager<T, K>
         }
         set
         {
+            if (value == null)
+            {
+                onLoadedPlayfabData = null;
+                return;
+            }
             var invocationList = value.GetInvocationList();
 
 			// A setter that grows the invocation list while data is already loaded calls only the
@@ -62,6 +67,11 @@ public class PlayFabEntityDataManager<T, K> : EntityDataManager<T, K>
         }
         set
         {
+            if (value == null)
+            {
+                onLoadedPlayfabCatalog = null;
+                return;
+            }
             var invocationList = value.GetInvocationList();
 
             if (onLoadedPlayfabCatalog == null || invocationList.Length > onLoadedPlayfabCatalog.GetInvocationList().Length)
