@@ -18,7 +18,7 @@ using static SceneKit;
 
 public class CampaignTests
 {
-    // ---- S1: content bundles ----
+    // ---- content bundles ----
 
     [Fact]
     public void ContentCheckWithNothingToDownloadLoadsTheMainScene()
@@ -63,7 +63,7 @@ public class CampaignTests
         }
     }
 
-    // ---- S2: splash logos and music; S6: diagnostics ----
+    // ---- splash logos and music; diagnostics ----
 
     [Fact]
     public void SplashLogosFadeInAndOutThenTheSplashIsGone()
@@ -125,7 +125,7 @@ public class CampaignTests
         TestWorld.RunUntil(() => { if (watch != null) watch(); return GameControl.CurrentState == GameState.MainMenu; }, 3000, "the main menu");
     }
 
-    // ---- S4: back to the menu after a session ----
+    // ---- back to the menu after a session ----
 
     [Fact]
     public void SessionCompletedReloadsTheMainSceneAndReturnsToTheMenu()
@@ -147,7 +147,7 @@ public class CampaignTests
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<EighttoGloryInitializer>());
     }
 
-    // ---- P3: the hub ----
+    // ---- the hub ----
 
     [Fact]
     public void HubTabsShowTheirPanelsAndBackReturnsToTheLastMainTab()
@@ -179,7 +179,7 @@ public class CampaignTests
         Assert.True(menu.selectionPanel.gameObject.activeSelf);
     }
 
-    // ---- P4: the campaign map, P2: its hints ----
+    // ---- the campaign map, its hints ----
 
     [Theory]
     [InlineData(1, new[] { MapPoint.StageState.Latest, MapPoint.StageState.Locked })]
@@ -245,7 +245,7 @@ public class CampaignTests
         Assert.False(initial.gameObject.activeSelf);
     }
 
-    // ---- P5: play a campaign stage, P7: retry a round ----
+    // ---- play a campaign stage, retry a round ----
 
     [Fact]
     public void WinningEveryRoundOfAStageGrantsTheRewardsAndAdvancesTheCampaign()
@@ -317,7 +317,7 @@ public class CampaignTests
         Assert.Equal("NO CARDS LEFT", Get<Text>(Results, "retryUseCardDisabledOverlayText").text);
     }
 
-    // ---- P8: arcade free ride ----
+    // ---- arcade free ride ----
 
     [Fact]
     public void ArcadeRideStartsASessionWithThePickedAthletesAndTellsTheServer()

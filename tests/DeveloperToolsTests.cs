@@ -1,4 +1,4 @@
-// The developer tools (jobs D2, D3, D9): each run through its own code, as a developer would use it.
+// The developer tools: each run through its own code, as a developer would use it.
 using UnityEngine;
 using Xunit;
 

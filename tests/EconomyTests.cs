@@ -1,4 +1,4 @@
-// The PlayFab login glue and the economy (issue 3 item 5; jobs S5, P15, P17, P18, P19, P22, P23):
+// The PlayFab login glue and the economy:
 // each test starts from the game's own call or a panel's button and asserts the result on the
 // PlayFab stand-in (read back through PlayFabClientAPI) or in the game.
 using System;
@@ -113,7 +113,7 @@ public class EconomyTests
         TestWorld.RunUntil(() => opener.optionsObject.activeInHierarchy, 600, "the opened cards");
     }
 
-    // ---------------------------------------------------------------- login and data (issue 3)
+    // ---------------------------------------------------------------- login and data
 
     [Fact]
     public void EnsureLoginRunsEveryCallerQueuedBeforeTheLoginOnceItSucceeds()
@@ -223,7 +223,7 @@ public class EconomyTests
         }
     }
 
-    // ---------------------------------------------------------------- P15 athletes
+    // ---------------------------------------------------------------- athletes
 
     static StableViewBuyPanel BuyPanel(AthleteEntityData athlete)
     {
@@ -266,7 +266,7 @@ public class EconomyTests
         Assert.False(rider.isAthleteOwned());
     }
 
-    // ---------------------------------------------------------------- P19 card packs
+    // ---------------------------------------------------------------- card packs
 
     static CardShopPanel Shop(params string[] storeItemIds)
     {
@@ -317,7 +317,7 @@ public class EconomyTests
         Assert.Equal(1, Owned("booster_basic"));
     }
 
-    // ---------------------------------------------------------------- P18 boosters
+    // ---------------------------------------------------------------- boosters
 
     [Fact]
     public void OpeningABoosterGrantsItsCardsAndKeepingAllReportsThem()
@@ -375,7 +375,7 @@ public class EconomyTests
         Assert.Equal(1, Owned("card_action_composure"));
     }
 
-    // ---------------------------------------------------------------- P17 card sets
+    // ---------------------------------------------------------------- card sets
 
     [Fact]
     public void ACompleteCardSetEarnsItsRewardCardOnce()
@@ -403,7 +403,7 @@ public class EconomyTests
         Assert.Equal(1, Owned("card_collectible_legends_reward"));
     }
 
-    // ---------------------------------------------------------------- P22 coupons
+    // ---------------------------------------------------------------- coupons
 
     static RedeemPanel Redeem(RedeemPanel panel, string code)
     {

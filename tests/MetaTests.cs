@@ -1,5 +1,5 @@
-// Loadout and meta progression: the Versus loadout (P6), the rider and bull stables (P12-P14),
-// the card collection (P16), buckles (P24, P25) and leaderboards (P28), each reached through
+// Loadout and meta progression: the Versus loadout, the rider and bull stables,
+// the card collection, buckles and leaderboards, each reached through
 // the panel or manager the player's action reaches, on panels built as a scene holds them.
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ using static SceneKit;
 
 public class MetaTests
 {
-    // ---- P6: the Versus loadout ----
+    // ---- the Versus loadout ----
     [Fact]
     public void VersusLoadoutEquipsATemporaryCardThatTheRoundThenConsumes()
     {
@@ -92,7 +92,7 @@ public class MetaTests
         }
     }
 
-    // ---- P12-P14: the stables ----
+    // ---- the stables ----
     [Fact]
     public void SelectingAnOwnedRiderInTheStableMakesItTheActiveRider()
     {
@@ -179,7 +179,7 @@ public class MetaTests
         Assert.Equal("100", stable.totalPointsText.text);
     }
 
-    // ---- P16: the card collection ----
+    // ---- the card collection ----
     [Fact]
     public void CardCollectionShowsSetProgressAndOwnedCardsFirst()
     {
@@ -204,7 +204,7 @@ public class MetaTests
         Assert.All(shown, e => Assert.False(e.interactable));
     }
 
-    // ---- P24, P25: buckles ----
+    // ---- buckles ----
     [Fact]
     public void ClearingABuckleCreditsItsPrizeMoneyReportsGamePointsAndSavesProgress()
     {
@@ -258,7 +258,7 @@ public class MetaTests
         Assert.Equal("3/10", Get<Text>(panel, "detailsProgressText").text);
     }
 
-    // ---- P28: leaderboards ----
+    // ---- leaderboards ----
     [Fact]
     public void LeaderboardRanksNamedPlayersAndMarksThePlayersOwnRow()
     {

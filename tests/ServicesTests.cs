@@ -17,7 +17,7 @@ using static SceneKit;
 
 public class ServicesTests : IDisposable
 {
-    // ---- IAP (P20) ----
+    // ---- IAP ----
 
     [Fact]
     public void BuyingPrizeMoneyInTheShopIsUnpaidAndGrantsNothing()
@@ -39,7 +39,7 @@ public class ServicesTests : IDisposable
         Assert.False(AdManager.Instance.UserHasEverPurchasedIAP);
     }
 
-    // ---- Rewarded ads (P21) ----
+    // ---- Rewarded ads ----
 
     [Fact]
     public void WatchingAnAdInTheShopCreditsItsPrizeMoneyAndUsesAnAdView()
@@ -95,7 +95,7 @@ public class ServicesTests : IDisposable
         Assert.Equal(0, Balance("AV"));
     }
 
-    // ---- Interstitial ads (P11) ----
+    // ---- Interstitial ads ----
 
     [Fact]
     public void InterstitialAdsPlayAtMostOnceEveryThreeMinutes()
@@ -122,7 +122,7 @@ public class ServicesTests : IDisposable
         Assert.Equal(views, Balance("AV"));
     }
 
-    // ---- Facebook (P29), invites (P30), sharing (P31) ----
+    // ---- Facebook, invites, sharing ----
 
     [Fact]
     public void LoggingInWithFacebookLinksThePlayFabAccountAndNamesThePlayer()
@@ -221,7 +221,7 @@ public class ServicesTests : IDisposable
         }
     }
 
-    // ---- Referrals (P32), help (P33) ----
+    // ---- Referrals, help ----
 
     [Fact]
     public void ReferralDataFromInvitesIsReportedAndKeptInUserData()
@@ -258,7 +258,7 @@ public class ServicesTests : IDisposable
         Assert.Contains("[PlayFab] event helpshift_press_faq", log);
     }
 
-    // ---- Reward videos (P26) ----
+    // ---- Reward videos ----
 
     [Fact]
     public void AnUnlockedRewardVideoPlaysFromContentStorageToItsEnd()
