@@ -210,9 +210,9 @@ public class ArcadePanel : BasePanelUI
         bullStatsPanel.SetInitial();
         riderStatsPanel.SetInitial();
 
-        // Each check returns true only once every entity in its pool has finished loading, despite
-        // the name. The loops below wait while it is false.
-        System.Func<bool> isWaitingForBullAssets = () =>
+        // Each check returns true once every entity in its pool has finished loading. The loops
+        // below wait while it is false.
+        System.Func<bool> areBullAssetsLoaded = () =>
         {
             List<BullStats> possibleBulls = arcadeSession.bullPool;
             for(int i = 0; i < possibleBulls.Count; i++)
@@ -224,7 +224,7 @@ public class ArcadePanel : BasePanelUI
             return true;
         };
 
-        System.Func<bool> isWaitingForRidingAssets = () =>
+        System.Func<bool> areRiderAssetsLoaded = () =>
         {
             List<RiderStats> possibleRiders = arcadeSession.riderPool;
             for(int i = 0; i < possibleRiders.Count; i++)
@@ -236,12 +236,12 @@ public class ArcadePanel : BasePanelUI
             return true;
         };
 
-        while(!isWaitingForBullAssets())
+        while(!areBullAssetsLoaded())
         {
             yield return 1;
         }
 
-        while(!isWaitingForRidingAssets())
+        while(!areRiderAssetsLoaded())
         {
             yield return 1;
         }

@@ -63,10 +63,10 @@ public class ArenaCamera : MonoBehaviour
         // d is depth along the camera's forward axis, not straight-line distance. An object behind
         // the camera gives a negative angle, which ends up clamped to 10.
         float d = Vector3.Dot(distFromObjToCam, transform.forward);
-        float albertaAngle = Mathf.Atan(objectHeight * 0.5f / d);
+        float halfAngleRad = Mathf.Atan(objectHeight * 0.5f / d);
         // Example: height 2 at depth 5 gives atan(0.2) = 0.197 rad, which is 22.6 degrees. The
         // margin makes it 32.6, and the noise scales that to about 29 to 36.
-        float fov = albertaAngle * 2f * Mathf.Rad2Deg;
+        float fov = halfAngleRad * 2f * Mathf.Rad2Deg;
         fov += 10f; //MARGIN
         fov *= 0.9f + Mathf.PerlinNoise(Time.time, 1f) * 0.2f;
         fov = Mathf.Clamp(fov, 10f, 45f);

@@ -694,29 +694,28 @@ public class AssetBundleManager : SingletonBehaviour<AssetBundleManager>
             // first.
             for (int d = 0; d < assetBundelList[i].GetAllAssetNames().Length; d++)
             {
-                string asp3 = string.Empty;
-                asp3 = assetBundelList[i].GetAllAssetNames()[d];
-                if (asp3.Contains("textures/bulls"))
+                string assetKey = assetBundelList[i].GetAllAssetNames()[d];
+                if (assetKey.Contains("textures/bulls"))
                 {
-                    asp3 = Path.GetFileNameWithoutExtension(asp3);
-                    asp3 = asp3.Replace("tex_", "bull_");
-                    asp3 = asp3.Replace("_4k", string.Empty);
+                    assetKey = Path.GetFileNameWithoutExtension(assetKey);
+                    assetKey = assetKey.Replace("tex_", "bull_");
+                    assetKey = assetKey.Replace("_4k", string.Empty);
                     if (showDebugoutput) {
-	                        UnityEngine.Debug.Log("trimassetpath :" + asp3);
+	                        UnityEngine.Debug.Log("trimassetpath :" + assetKey);
                     }
                 }
-                else if (asp3.Contains("textures/rider"))
+                else if (assetKey.Contains("textures/rider"))
                 {
-                    asp3 = Path.GetFileNameWithoutExtension(asp3);
-                    asp3 = asp3.Replace("tex_", "rider_");
+                    assetKey = Path.GetFileNameWithoutExtension(assetKey);
+                    assetKey = assetKey.Replace("tex_", "rider_");
                     if (showDebugoutput) {
-	                        UnityEngine.Debug.Log("trimassetpath :" + asp3);
+	                        UnityEngine.Debug.Log("trimassetpath :" + assetKey);
                     }
                 }
                 else
                 {
-                    asp3 = asp3.Replace("assets/assetbundle/resources/", string.Empty);
-                    asp3 = Path.ChangeExtension(asp3, null);
+                    assetKey = assetKey.Replace("assets/assetbundle/resources/", string.Empty);
+                    assetKey = Path.ChangeExtension(assetKey, null);
                 }
 
                 AssetBundelPathData abd = new AssetBundelPathData();
@@ -724,10 +723,10 @@ public class AssetBundleManager : SingletonBehaviour<AssetBundleManager>
                 abd.assetBundle = assetBundelList[i];
                 // Add throws when two assets give the same key, which stops indexing and skips
                 // InitComplete.
-                assetBundleContentDatabase.Add(asp3, abd);
+                assetBundleContentDatabase.Add(assetKey, abd);
                 if (showDebugoutput)
                 {
-                    UnityEngine.Debug.Log("Added to AssetBundleDatabase : " + asp3);
+                    UnityEngine.Debug.Log("Added to AssetBundleDatabase : " + assetKey);
                 }
             }
         }

@@ -13,7 +13,7 @@ public class AssetbundleDownloadWindowUI : MonoBehaviour {
 	public GameObject startBtn;
 	public GameObject errorWindow;
 	public GameObject spinning;
-	private string fooCache=string.Empty;
+	private string progressLabelText=string.Empty;
 	public bool cleanCacheOnStart;
 
 	// Use this for initialization
@@ -35,11 +35,11 @@ public class AssetbundleDownloadWindowUI : MonoBehaviour {
 	void Update () {
 		assetBundleText.text = SingletonBehaviour<AssetBundleManager> .Instance.GetDownloadText.ToUpper ();
 		// Progress is 0 to 1 and is shown with no decimals, e.g. 0.456 becomes "46%".
-		fooCache=(SingletonBehaviour<AssetBundleManager>.Instance.GetDownloadProcent * 100).ToString ("F0") + "%   <color=#c0c0c0ff>" + SingletonBehaviour<AssetBundleManager>.Instance.GetDownloadText.ToUpper () + "</color>";
+		progressLabelText=(SingletonBehaviour<AssetBundleManager>.Instance.GetDownloadProcent * 100).ToString ("F0") + "%   <color=#c0c0c0ff>" + SingletonBehaviour<AssetBundleManager>.Instance.GetDownloadText.ToUpper () + "</color>";
 		// Once the download text holds ERROR, the percentage label keeps its last text; errorText
 		// still shows the message.
-		if(!fooCache.Contains("ERROR")){
-			assetBundleDownloadProcent.text = fooCache;
+		if(!progressLabelText.Contains("ERROR")){
+			assetBundleDownloadProcent.text = progressLabelText;
 		}
 		assetBundleDownloadProcentBar.value = SingletonBehaviour<AssetBundleManager>.Instance.GetDownloadProcent;
 		errorText.text=SingletonBehaviour<AssetBundleManager>.Instance.GetDownloadText.ToUpper();

@@ -205,85 +205,84 @@ internal class BucklesPanel : BasePanelUI
         }
         this.totalPointsText.text = string.Format("{0}/{1}", AchievementsManager.Instance.GetScoreSum(), AchievementsManager.Instance.GetScoreMax());
         List<AchievementsManager.Achievement> achievements = AchievementsManager.Instance.Achievements;
-        List<AchievementsManager.Achievement> list = new List<AchievementsManager.Achievement>();
+        List<AchievementsManager.Achievement> groupMembers = new List<AchievementsManager.Achievement>();
         AchievementsManager.Achievement achievement = null;
-        List<int> list2 = new List<int>();
-        int num = 0;
-        int num2 = 0;
+        List<int> placedIndices = new List<int>();
+        int row1Count = 0;
+        int row2Count = 0;
         for (int i = 0; i < achievements.Count; i++)
         {
             // Skips indexes already placed as later members of an earlier group, so each
             // achievement is shown once.
-            if (!list2.Contains(i))
+            if (!placedIndices.Contains(i))
             {
-                list.Clear();
+                groupMembers.Clear();
                 achievement = achievements[i];
-                list2.Add(i);
+                placedIndices.Add(i);
                 if (!string.IsNullOrEmpty(achievement.Group))
                 {
-                    list.Add(achievement);
+                    groupMembers.Add(achievement);
                     for (int j = i + 1; j < achievements.Count; j++)
                     {
                         if (achievements[j].Group == achievement.Group)
                         {
-                            list.Add(achievements[j]);
-                            list2.Add(j);
+                            groupMembers.Add(achievements[j]);
+                            placedIndices.Add(j);
                         }
                     }
                     RectTransform parent;
                     // Ties go to row 1, so the first item always lands there.
-                    if (num <= num2)
+                    if (row1Count <= row2Count)
                     {
                         parent = this.bucklesRow1;
-                        num += list.Count;
+                        row1Count += groupMembers.Count;
                     }
                     else
                     {
                         parent = this.bucklesRow2;
-                        num2 += list.Count;
+                        row2Count += groupMembers.Count;
                     }
-                    for (int k = 0; k < list.Count; k++)
+                    for (int k = 0; k < groupMembers.Count; k++)
                     {
-                        AchievementsManager.Achievement achievement2 = list[k];
-                        bool flag = achievement2.IsCleared;
+                        AchievementsManager.Achievement member = groupMembers[k];
                         // Only the last buckle in a group is built without the connecting arrow.
-                        bool showArrow = k == list.Count - 1;
-                        bool isLatestCleared = achievement2.IsLatestClearedInGroup;
+                        bool isLastInGroup = k == groupMembers.Count - 1;
+                        bool isLatestCleared = member.IsLatestClearedInGroup;
                         BuckleObjectUI buckleObjectUI = UnityEngine.Object.Instantiate<BuckleObjectUI>(this.buckleObjectPrefab);
                         buckleObjectUI.transform.SetParent(parent);
                         buckleObjectUI.transform.localScale = Vector3.one;
                         // Grouped buckles always pass true as the second argument, while a single
                         // buckle passes it only when it needs more than one step.
-                        buckleObjectUI.SetData(achievement2, true, !showArrow, isLatestCleared);
-                        // achievement2 is declared inside the loop body, so each listener captures
+                        buckleObjectUI.SetData(member, true, !isLastInGroup, isLatestCleared);
+                        // member is declared inside the loop body, so each listener captures
                         // its own achievement.
                         buckleObjectUI.Clickable.onClick.AddListener(delegate
                         {
-                            this.ShowBuckleDetails(achievement2);
+                            this.ShowBuckleDetails(member);
                         });
                     }
                 }
                 else
                 {
-                    RectTransform parent2;
-                    if (num <= num2)
+                    RectTransform parent;
+                    if (row1Count <= row2Count)
                     {
-                        parent2 = this.bucklesRow1;
-                        num++;
+                        parent = this.bucklesRow1;
+                        row1Count++;
                     }
                     else
                     {
-                        parent2 = this.bucklesRow2;
-                        num2++;
+                        parent = this.bucklesRow2;
+                        row2Count++;
                     }
-                    BuckleObjectUI buckleObjectUI2 = UnityEngine.Object.Instantiate<BuckleObjectUI>(this.buckleObjectPrefab);
-                    buckleObjectUI2.transform.SetParent(parent2);
-                    buckleObjectUI2.transform.localScale = Vector3.one;
-                    buckleObjectUI2.SetData(achievement, achievement.Incremental > 1, false, false);
+                    BuckleObjectUI buckleObjectUI = UnityEngine.Object.Instantiate<BuckleObjectUI>(this.buckleObjectPrefab);
+                    buckleObjectUI.transform.SetParent(parent);
+                    buckleObjectUI.transform.localScale = Vector3.one;
+                    buckleObjectUI.SetData(achievement, achievement.Incremental > 1, false, false);
                     // achievement is declared outside the loop and reassigned on each pass; this
                     // per-pass copy keeps each listener bound to its own buckle.
                     AchievementsManager.Achievement achievementCopy = achievement;
-                    buckleObjectUI2.Clickable.onClick.AddListener(delegate
+                    buckleObjectUI.Clickable.onClick.AddListener(delegate
                     {
                         this.ShowBuckleDetails(achievementCopy);
                     });
