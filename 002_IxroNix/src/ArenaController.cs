@@ -125,7 +125,7 @@ public class ArenaController : MonoBehaviour, ISetupable
 
     private BullController SpawnBull (GameObject prefab, BullStats bull)
     {
-        GameObject bullObject = Instantiate(prefab, activeBullRack.Spawn.position, activeBullRack.Spawn.rotation) as GameObject;
+        GameObject bullObject = Instantiate(prefab, activeBullRack.Spawn.position, activeBullRack.Spawn.rotation);
         BullController bc = bullObject.GetComponent<BullController>();
         bc.Init(bull, SingletonBehaviour<ResourceManager>.Instance.LoadAsset<BullAnimationsSettings>(ResourceManager.PredefinedAsset.SETTINGS_BULLANIMATIONS), activeBullRack.GetJumpoutPosition(), boundsInner, cameraCoordinater, activeBullRack.IsLeft);
         return bc;

@@ -40,7 +40,7 @@ public class BullMovementOverride
         this.transform = transform;
         // Adds a new component on every Init, so calling Init twice subscribes a second
         // controller.
-        boundsBehaviour = ((Component)this.transform).gameObject.AddComponent<BullBoundsController>();
+        boundsBehaviour = this.transform.gameObject.AddComponent<BullBoundsController>();
         boundsBehaviour.onExitedBullbounds += delegate (Collider other)
         {
             isOutOfBounds = true;

@@ -76,10 +76,10 @@ public class CollectibleCardElementUI : CardElementUI
 			this.numberText.gameObject.SetActive(false);
 		}
         
-		((UIStaticImage)(object)frame).ForceRebuild = true;
-		((UIStaticImage)(object)baseGraphic).ForceRebuild = true;
-		((UIStaticImage)(object)flagImage).ForceRebuild = true;
-		((UIStaticText)(object)flavorText).ForceRebuild = true;
-		((UIStaticText)(object)displayText).ForceRebuild = true;
+		((UIStaticImage)frame).ForceRebuild = true;
+		((UIStaticImage)baseGraphic).ForceRebuild = true;
+		((UIStaticImage)flagImage).ForceRebuild = true;
+		((UIStaticText)flavorText).ForceRebuild = true;
+		((UIStaticText)displayText).ForceRebuild = true;
 	}
 }

@@ -600,10 +600,10 @@ public class SimulationController : MonoBehaviour {
     SimulationType GetRandomSignatureMove(BullStats bull) {
         minigamesSelectionCache.Clear();
 
-        minigamesSelectionCache.Add((GameplaySettings.Minigame) gameplaySettings.Tapping);
-        minigamesSelectionCache.Add((GameplaySettings.Minigame) gameplaySettings.Timing);
+        minigamesSelectionCache.Add(gameplaySettings.Tapping);
+        minigamesSelectionCache.Add(gameplaySettings.Timing);
         if (allowAllMinigames)
-            minigamesSelectionCache.Add((GameplaySettings.Minigame) gameplaySettings.TimingDual);
+            minigamesSelectionCache.Add(gameplaySettings.TimingDual);
 
         // Sorting fixes the order, so the same random draw always picks the same move for a given
         // set of weights.

@@ -75,7 +75,7 @@ public class TapSimulation : GameplaySimulation {
                 break;
             }
 
-            tapUI.UIProgress(progress, (Time.unscaledTime - startTime) / (float) duration);
+            tapUI.UIProgress(progress, (Time.unscaledTime - startTime) / duration);
             tapUI.UITimeLeft(Mathf.Max((startTime + duration) - Time.unscaledTime, 0f));
 
             yield return null;

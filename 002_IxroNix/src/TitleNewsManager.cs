@@ -96,7 +96,7 @@ public class TitleNewsManager : SingletonBehaviour<TitleNewsManager>
 		{
 			if (advancedNewsItems[i].uniqueID == UniqueID) 
 			{ 
-				return advancedNewsItems[i] as AdvancedNewsItem;
+				return advancedNewsItems[i];
 			}
 		}
 		return null;

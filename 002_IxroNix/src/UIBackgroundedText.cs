@@ -147,15 +147,15 @@ public class UIBackgroundedText : MaskableGraphic {
             } else {
                 lastCharIdx = verts.Count - 5; // -5 so that any non-character stuff is left out
             }
-            var lineMinX = (float)verts[startCharIdx].position.x * unitsPerPixel;
-            var lineMaxX = (float)verts[startCharIdx].position.x * unitsPerPixel;
-            var lineMinY = (float)verts[startCharIdx].position.y * unitsPerPixel;
-            var lineMaxY = (float)verts[startCharIdx].position.y * unitsPerPixel;
+            var lineMinX = verts[startCharIdx].position.x * unitsPerPixel;
+            var lineMaxX = verts[startCharIdx].position.x * unitsPerPixel;
+            var lineMinY = verts[startCharIdx].position.y * unitsPerPixel;
+            var lineMaxY = verts[startCharIdx].position.y * unitsPerPixel;
             for (int j = startCharIdx + 1; j < lastCharIdx; j++) {
-                lineMinX = Mathf.Min(lineMinX, (float)verts[j].position.x * unitsPerPixel);
-                lineMaxX = Mathf.Max(lineMaxX, (float)verts[j].position.x * unitsPerPixel);
-                lineMinY = Mathf.Min(lineMinY, (float)verts[j].position.y * unitsPerPixel);
-                lineMaxY = Mathf.Max(lineMaxY, (float)verts[j].position.y * unitsPerPixel);
+                lineMinX = Mathf.Min(lineMinX, verts[j].position.x * unitsPerPixel);
+                lineMaxX = Mathf.Max(lineMaxX, verts[j].position.x * unitsPerPixel);
+                lineMinY = Mathf.Min(lineMinY, verts[j].position.y * unitsPerPixel);
+                lineMaxY = Mathf.Max(lineMaxY, verts[j].position.y * unitsPerPixel);
             }
 
             var topLeft = new Vector3(lineMinX, lineMaxY, 0);

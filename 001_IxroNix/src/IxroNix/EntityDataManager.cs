@@ -69,7 +69,7 @@ namespace IxroNix
         public K GetEntityByID(int entityID)
         {
             if (collection == null)
-                return (K)null;
+                return null;
 
             // If ids repeat, the first match wins. Returns null when none matches.
             for (int index = 0; index < collection.Count; index++)
@@ -77,13 +77,13 @@ namespace IxroNix
                 if (collection[index].uniqueID == entityID)
                     return collection[index];
             }
-            return (K)null;
+            return null;
         }
 
         public K GetEntityByName (string name) {
             if (collection == null)
             {
-                return (K)null;
+                return null;
             }
 
             for (int i = 0; i < collection.Count; i++) {
@@ -92,7 +92,7 @@ namespace IxroNix
                 }
             }
 
-            return (K)null;
+            return null;
         }
 
         public K GetRandom()
