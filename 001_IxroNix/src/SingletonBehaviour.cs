@@ -114,7 +114,6 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 
     public void RemoveDuplicateObject()
     {
-        var components = gameObject.GetComponents<MonoBehaviour>();
         // Destroys the whole GameObject, including any other components on it.
         Destroy(gameObject);
     }

@@ -238,8 +238,7 @@ class PlayFabDataManager : SingletonBehaviour<PlayFabDataManager>
             },
             delegate (GetCatalogItemsResult catalogItemsResult)
             {
-                List<CatalogItem> catalog = catalogItemsResult.Catalog;
-                deliver(catalog);
+                deliver(catalogItemsResult.Catalog);
                 waiting = false;
             },
             delegate (PlayFabError error)

@@ -23,7 +23,7 @@ public class RewardVideoDataManager : PlayFabEntityDataManager<RewardVideoDataMa
     protected override void Init()
     {
         base.Init();
-        AudioManager asudioManager = SingletonBehaviour<AudioManager>.Instance;
+        _ = SingletonBehaviour<AudioManager>.Instance;
     }
 
     protected override void PostPlayFabLoad()

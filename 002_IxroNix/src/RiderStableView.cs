@@ -339,7 +339,7 @@ public class RiderStableView : BaseStableView
 
     protected override void RefreshSelectionButtons()
     {
-        RiderStats selectedRider = RiderDataManager.Instance.GetSelectedRider();
+        RiderDataManager.Instance.GetSelectedRider();
         // call refresh stats on the selection buttons
         for (int i = 0; i < riderSelectionButtons.Count; i++)
         {

@@ -130,8 +130,7 @@ public class RiderStats : AthleteEntityData
 		if (consumableCards == null)
             consumableCards = new CardConsumable[2];
 
-        CardConsumable consumable = (CardConsumable)card;
-        consumableCards[slot] = consumable;
+        consumableCards[slot] = (CardConsumable)card;
 
 		SaveSetup();
     }

@@ -120,7 +120,6 @@ internal class UserLeaderBoardPanel : BasePanelUI
         {
             ChangeTimePeriod(LeaderBoardPeriod.lifetime);
         });
-        List<TotalCardLeaderBoardData> test = new List<TotalCardLeaderBoardData>();
         // Holding the flag true makes the three Change calls below skip their refresh, so setting
         // the defaults doesn't start three fetches; clearing it afterwards means nothing is
         // fetched here, and UpdateLeaderboardIfFirstTime does the first load.
