@@ -287,11 +287,11 @@ public class EquippableCardButton: MonoBehaviour
 
                    SetupActionImage();
 
-                   Sprite path = AssetBundleManager.Instance.GetSpriteAsset("ActionCards/" + card.baseGraphic);
-                   if (path != null)
+                   Sprite actionSprite = AssetBundleManager.Instance.GetSpriteAsset("ActionCards/" + card.baseGraphic);
+                   if (actionSprite != null)
                    {
                        actionImage.gameObject.SetActive(true);
-                       actionImage.sprite = path;
+                       actionImage.sprite = actionSprite;
                    }
                    else
                    {

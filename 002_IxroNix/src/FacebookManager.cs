@@ -705,7 +705,7 @@ public class FacebookManager : SingletonBehaviour<FacebookManager>
         if (!FB.IsLoggedIn || !HasPermission(PERMISSION_FRIENDS))
         {
             LogObj.LogError("Failed to get Friends List; not logged in or missing permission");
-            onDone((List<FriendData>)null);
+            onDone(null);
             return;
         }
 
@@ -713,7 +713,7 @@ public class FacebookManager : SingletonBehaviour<FacebookManager>
         {
             if (ResultHasError(result))     // If there was a problem
             {
-                onDone((List<FriendData>)null);
+                onDone(null);
             }
             else        // If everything went OK
             {
@@ -757,19 +757,19 @@ public class FacebookManager : SingletonBehaviour<FacebookManager>
                         else
                         {
                             LogObj.LogError("Failed to parse result data as list ({0})", result.ResultDictionary["data"]);
-                            onDone((List<FriendData>)null);
+                            onDone(null);
                         }
                     }
                     else
                     {
                         LogObj.LogError("Failed to parse results (no data given in dictionary)");
-                        onDone((List<FriendData>)null);
+                        onDone(null);
                     }
                 }
                 else
                 {
                     LogObj.LogError("Failed to parse results (no dictionary given)");
-                    onDone((List<FriendData>)null);
+                    onDone(null);
                 }
             }
         });
