@@ -609,14 +609,14 @@ public class SimulationController : MonoBehaviour {
         // set of weights.
         minigamesSelectionCache.Sort((x, y) => x.Weight.CompareTo(y.Weight));
 
-        float min = 0f;
+        float totalWeight = 0f;
         for (int i = 0; i < minigamesSelectionCache.Count; i++) {
-            min += minigamesSelectionCache[i].Weight;
+            totalWeight += minigamesSelectionCache[i].Weight;
         }
 
         // The Epsilon keeps the draw below the total weight; the final return covers float
         // rounding past the last bucket.
-        float f = Random.Range(0f, min - Mathf.Epsilon);
+        float f = Random.Range(0f, totalWeight - Mathf.Epsilon);
 
         for (int i = 0; i < minigamesSelectionCache.Count; i++) {
             // Weighted pick: with weights 1 and 3, a draw of 2.5 skips the first (2.5 >= 1),

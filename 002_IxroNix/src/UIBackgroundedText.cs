@@ -128,7 +128,7 @@ public class UIBackgroundedText : MaskableGraphic {
         var unitsPerPixel = 1 / textElement.pixelsPerUnit;
         var lineCount = result.lines.Count;
         var lineVerts = new UIVertex[lineCount, 4];
-        var lineHeights = new float[lineCount];
+        var lineCenters = new float[lineCount];
         float minX = 0, minY = 0, maxX = 0, maxY = 0;
         float maxHeight = 0;
         // A single rect is only used when every multiline option agrees, since only then would
@@ -184,8 +184,8 @@ public class UIBackgroundedText : MaskableGraphic {
             }
             // Tallest padded line height, used to give every line the same height in uniform mode.
             maxHeight = Mathf.Max(maxHeight, lineMaxY + padding.z - (lineMinY - padding.w));
-            // Stores the vertical centre of each line, not its height.
-            lineHeights[i] = lineMinY + (lineMaxY - lineMinY) * 0.5f;
+            // Stores the vertical centre of each line.
+            lineCenters[i] = lineMinY + (lineMaxY - lineMinY) * 0.5f;
         }
 
         if (singleRect) {
@@ -213,20 +213,20 @@ public class UIBackgroundedText : MaskableGraphic {
                     if (i < length - 1) {
                         // Example: centres at 0 and -30 give delta 30, so this bottom and the next
                         // top both land at -15.
-                        var delta = Mathf.Abs(lineHeights[i + 1] - lineHeights[i]);
-                        var bottom = lineHeights[i] - delta * 0.5f;
+                        var delta = Mathf.Abs(lineCenters[i + 1] - lineCenters[i]);
+                        var bottom = lineCenters[i] - delta * 0.5f;
                         lineVerts[i, 2].position.y = bottom;
                         lineVerts[i, 3].position.y = bottom;
                     }
                     if (i > 0) {
-                        var delta = Mathf.Abs(lineHeights[i] - lineHeights[i - 1]);
-                        var top = lineHeights[i] + delta * 0.5f;
+                        var delta = Mathf.Abs(lineCenters[i] - lineCenters[i - 1]);
+                        var top = lineCenters[i] + delta * 0.5f;
                         lineVerts[i, 0].position.y = top;
                         lineVerts[i, 1].position.y = top;
                     }
                 } else if (multilineUniformHeight) {
-                    var top = lineHeights[i] + maxHeight * 0.5f;
-                    var bottom = lineHeights[i] - maxHeight * 0.5f;
+                    var top = lineCenters[i] + maxHeight * 0.5f;
+                    var bottom = lineCenters[i] - maxHeight * 0.5f;
                     lineVerts[i, 0].position.y = top;
                     lineVerts[i, 1].position.y = top;
                     lineVerts[i, 2].position.y = bottom;

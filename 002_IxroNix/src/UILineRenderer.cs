@@ -137,10 +137,10 @@ public class UILineRenderer : MaskableGraphic {
         }
 
         // Each point adds two vertices; n pairs make 2n-2 triangles in a strip.
-        var indicesCount = (vertices.Count - 2);
-        var indices = new List<int>(indicesCount * 3);
+        var triangleCount = (vertices.Count - 2);
+        var indices = new List<int>(triangleCount * 3);
 
-        for (int i = 0; i < indicesCount; i++) {
+        for (int i = 0; i < triangleCount; i++) {
             // Odd triangles swap the last two indices so every triangle keeps the same winding and
             // faces the same way.
             if (i % 2 == 0) {

@@ -26,27 +26,27 @@ public class UtilityLoadingPanel : MonoBehaviour
     /// </summary>
     public static UtilityLoadingPanel StartLoadingPanel(string description, Transform target)
     {
-        UtilityLoadingPanel textPopUp = null;
+        UtilityLoadingPanel panel = null;
         if (disabledLoadingPanels != null) disabledLoadingPanels.RemoveAll(p => p == null);
         if (disabledLoadingPanels != null && disabledLoadingPanels.Count >= 1)
         {
-            textPopUp = disabledLoadingPanels[0];
+            panel = disabledLoadingPanels[0];
             disabledLoadingPanels.RemoveAt(0);
             // false keeps the panel's local layout rather than its world position.
-            textPopUp.transform.SetParent(target, false);
-            textPopUp.gameObject.SetActive(true);
-            textPopUp.transform.SetAsLastSibling();
-            textPopUp.loadingDescription.text = description;
-            textPopUp.StartCoroutine(textPopUp.Fade(1f));
-            return textPopUp;
+            panel.transform.SetParent(target, false);
+            panel.gameObject.SetActive(true);
+            panel.transform.SetAsLastSibling();
+            panel.loadingDescription.text = description;
+            panel.StartCoroutine(panel.Fade(1f));
+            return panel;
         }
         GameObject go = Instantiate(AssetBundleManager.Instance.GetGameObjectAsset("Prefabs/UtilityPanels/UtilityLoadingPanel"));
-        textPopUp = go.GetComponent<UtilityLoadingPanel>();
-        textPopUp.transform.SetParent(target, false);
-        textPopUp.transform.SetAsLastSibling();
-        textPopUp.loadingDescription.text = description;
-        textPopUp.StartCoroutine(textPopUp.Fade(1f));
-        return textPopUp;
+        panel = go.GetComponent<UtilityLoadingPanel>();
+        panel.transform.SetParent(target, false);
+        panel.transform.SetAsLastSibling();
+        panel.loadingDescription.text = description;
+        panel.StartCoroutine(panel.Fade(1f));
+        return panel;
     }
 
     public void Awake()
