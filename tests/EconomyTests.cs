@@ -3,7 +3,6 @@
 // PlayFab stand-in (read back through PlayFabClientAPI) or in the game.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;

@@ -384,6 +384,7 @@ public class AchievementsManager : SingletonBehaviour<AchievementsManager> {
       Achievement.Categories parsedCategory = (Achievement.Categories)System.Enum.Parse(typeof(Achievement.Categories), item.ItemClass.Replace(" ", string.Empty), true);
       if (System.Enum.IsDefined(typeof(Achievement.Categories), parsedCategory)) { category = parsedCategory; }
     } catch (System.ArgumentException) {
+      // An item class that names no category keeps the Misc default.
     }
 
     return new Achievement(order,
