@@ -338,6 +338,36 @@ public class EconomyTests
     }
 
     [Fact]
+    public void AnOpenerStartedWithItsPacksAlreadyKnownShowsTheLastOne()
+    {
+        TestBoot.ToMainMenu();
+        Buy("booster_bull", 1000, "cardpack_store");
+        var packs = BoosterPackManager.Instance;
+        packs.UpdateInventory();
+        TestWorld.RunUntil(() => !packs.WaitingForPlayfab() && !packs.IsUpdatingInventory(), 300, "the packs");
+        Assert.False(string.IsNullOrEmpty(packs.Collection.Last().instanceID));
+
+        TapOpen(Opener());
+    }
+
+    [Fact]
+    public void APackTheServerWillNotOpenStopsShakingAndCanBeTappedAgain()
+    {
+        TestBoot.ToMainMenu();
+        var opener = Opener();
+        TestWorld.RunUntil(() => opener.boosterButton.gameObject.activeInHierarchy, 600, "a booster pack to open");
+        string pack = Inventory().Inventory.Single(i => i.ItemId == "booster_basic").ItemInstanceId;
+        Call<ConsumeItemResult>((ok, fail) => PlayFabClientAPI.ConsumeItem(new ConsumeItemRequest { ItemInstanceId = pack, ConsumeCount = 1 }, ok, fail));
+
+        Press(opener.boosterButton);
+        TestWorld.RunUntil(() => opener.boosterButton.interactable, 300, "the pack to be offered again");
+        Vector3 shown = opener.boosterButton.transform.localPosition;
+        EngineHost.RunFrames(10);
+        Assert.Equal(shown, opener.boosterButton.transform.localPosition);
+        Assert.Equal("TAP ON THE BOOSTER PACK TO OPEN IT", opener.tapText.text);
+    }
+
+    [Fact]
     public void AStackOfPacksIsOpenedOneAfterTheOther()
     {
         TestBoot.ToMainMenu();

@@ -49,10 +49,10 @@ public class BoosterOpener : MonoBehaviour
         // hidden and unlocked.
         Reset();
         boosterButton.onClick.AddListener(OnBoosterbuttonClicked);
-        // The check is started here; the booster button stays hidden until OpenBoosterPack
-        // activates it for a pack.
-        StartCoroutine(CheckForBoosterPacks());
+        // The booster button is hidden before the check starts, as the check may reach
+        // OpenBoosterPack, which activates it for a pack, before StartCoroutine returns.
         boosterButton.gameObject.SetActive(false);
+        StartCoroutine(CheckForBoosterPacks());
         backButton.onClick.AddListener(OnBackButton);
         keepButton.onClick.AddListener(() =>
         {
@@ -391,15 +391,20 @@ public class BoosterOpener : MonoBehaviour
             var shake = StartCoroutine(ShakeBoosterCard());
             var boosterUnWrapperSound = SingletonBehaviour<AudioManager>.Instance.PlayStoppable(AudioManager.UI.RideBalanceCounter);
 
-            // The shake and the looping sound keep running until the backend returns cards; if the
-            // open fails this callback never runs.
+            // The shake and the looping sound keep running until the backend answers. A refused
+            // open ends this pack's opening with the pack still held, so the check shows it again.
             System.Action<List<Card>> cardsOpened = (list) => {
                 boosterUnWrapperSound.Stop();
                 StopCoroutine(shake);
                 OnOpenedCards(list);
             };
+            System.Action openFailed = () => {
+                boosterUnWrapperSound.Stop();
+                StopCoroutine(shake);
+                OnCompletePackOpening();
+            };
 
-            SingletonBehaviour<BoosterPackManager>.Instance.OpenBooster(activeBooster, cardsOpened);
+            SingletonBehaviour<BoosterPackManager>.Instance.OpenBooster(activeBooster, cardsOpened, openFailed);
             // Cleared after the request is sent; BoosterPackManager keeps its own reference to the
             // pack for the result.
             activeBooster = null;
@@ -438,7 +443,7 @@ public class BoosterOpener : MonoBehaviour
     IEnumerator ShakeBoosterCard()
     {
         tapText.gameObject.SetActive(false);
-        // Loops forever and is stopped only by StopCoroutine in the cards-opened callback.
+        // Loops forever and is stopped only by StopCoroutine in the open request's callbacks.
         while (true)
         {
             boosterButton.transform.localScale = Vector3.one * (0.95f + Mathf.PerlinNoise((Time.time * 15f), 0f) * 0.1f);

@@ -12,6 +12,7 @@ using UnityEngine.Events;
 public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, BoosterPack>
 {
 	private System.Action<List<Card>> onOpenedContainer;
+	private System.Action onOpenFailed;
 	private UnlockContainerInstanceRequest unlockBoosterRequest;
 	private BoosterPack pendingBoosterPackToUnlock;
 	/// <summary>
@@ -30,9 +31,10 @@ public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, B
 		get { return "Main"; }
 	}
 
-	public void OpenBooster(BoosterPack booster, System.Action<List<Card>> onOpened)
+	public void OpenBooster(BoosterPack booster, System.Action<List<Card>> onOpened, System.Action onFailed = null)
 	{
 		onOpenedContainer = onOpened;
+		onOpenFailed = onFailed;
 		unlockBoosterRequest = new UnlockContainerInstanceRequest();
 		unlockBoosterRequest.ContainerItemInstanceId = booster.instanceID;
 		unlockBoosterRequest.CatalogVersion = playfabCatalog;
@@ -44,7 +46,8 @@ public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, B
 	void OnUnlockError(PlayFabError error)
 	{
 		// Only internal server errors are retried, with a 0.5 second pause between tries; after
-		// that a prompt offers a manual retry, and other errors are only logged.
+		// that a prompt offers a manual retry, and other errors are logged and reported to the
+		// caller's failure callback.
 		if (error.Error == PlayFabErrorCode.InternalServerError)
 		{
 			if (playFabAttempts > 0)
@@ -56,6 +59,8 @@ public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, B
 			SimpleSingletonBehaviour<UIPrompt>.Instance.ShowGeneric("Connection Error", "There was a issue when opening your boosterpack, please try again", 
 				() => PlayFabClientAPI.UnlockContainerInstance(unlockBoosterRequest, ProcessUnlockContainer, OnUnlockError));
 		}
+		else if (onOpenFailed != null)
+			onOpenFailed();
 		Debug.LogError("Something awful happened when trying to open booster pack:| :| " + error.HttpCode + " status: " + error.ErrorMessage);
 	}
 
