@@ -193,6 +193,21 @@ public class EconomyTests
     }
 
     [Fact]
+    public void AStarterPackCheckThatFailsStillLetsTheCatalogBeFetched()
+    {
+        TestWorld.Fresh();
+        var data = PlayFabDataManager.Instance;
+        TestWorld.RunUntil(PlayFabClientAPI.IsClientLoggedIn, 60, "the login");
+        PlayFabServer.Reset();  // the session ends before the check's answer, which fails
+        EngineHost.RunFrames(3);
+        LogIn();
+
+        List<CatalogItem> catalog = null;
+        TestWorld.RunCoroutine(data.EnsureCatalog(c => catalog = c, "Main"), 60);
+        Assert.Contains(catalog, i => i.ItemId == "booster_basic");
+    }
+
+    [Fact]
     public void WalletFollowsThePrizeMoneyOnTheServer()
     {
         TestWorld.Fresh();

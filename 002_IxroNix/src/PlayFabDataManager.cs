@@ -34,8 +34,8 @@ class PlayFabDataManager : SingletonBehaviour<PlayFabDataManager>
 
     #region StarterPack Data
     /// <summary>
-    /// Callers wait until the CheckStarterPack cloud script succeeds; a failure leaves them queued
-    /// for good.
+    /// Callers wait until the CheckStarterPack cloud script has answered; a failed login or call is
+    /// logged and lets them go on, and the next session checks again.
     /// </summary>
     private bool ensuredStarterPack = false;
     private Action OnEnsureStarterPack;
@@ -65,8 +65,13 @@ class PlayFabDataManager : SingletonBehaviour<PlayFabDataManager>
                 },
                 delegate (PlayFabError error)
                 {
-					
+                    HandleError(error, null);
+                    OnSuccess();
                 });
+        },
+        delegate (PlayFabError error)
+        {
+            OnSuccess();
         });
     }
 
