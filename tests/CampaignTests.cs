@@ -63,6 +63,22 @@ public class CampaignTests
         }
     }
 
+    [Fact]
+    public void ContentCheckWithABundleMissingFromContentStorageShowsTheErrorWindow()
+    {
+        TestWorld.Fresh();
+        TestWorld.WithTitle(title => title["TitleData"]["Android100"] = "[{'name':'cards','publicName':'Cards','contentKey':'no-such-bundle','version':1,'hashCode':'0123456789abcdef0123456789abcdef'}]".Replace('\'', '"'), () =>
+        {
+            AssetbundleDownloadWindowUI window = null;
+            EngineHost.RegisterScene("LoadAssetbundle", () => window = Build<AssetbundleDownloadWindowUI>(adjust: ui => ui.errorWindow.SetActive(false)));
+            SceneManager.LoadScene("LoadAssetbundle");
+
+            TestWorld.RunUntil(() => window.errorWindow.activeSelf, 600, "the error window");
+            EngineHost.RunFrames(5);
+            Assert.StartsWith("ERROR: ", window.errorText.text);
+        });
+    }
+
     // ---- splash logos and music; diagnostics ----
 
     [Fact]

@@ -305,8 +305,8 @@ public class AssetBundleManager : SingletonBehaviour<AssetBundleManager>
     }
 
     /// <summary>
-    /// Polls once per frame until every entry has a URL. It has no timeout, so one request whose
-    /// callback never fires keeps loading here forever.
+    /// Polls once per frame until every entry has a URL. It has no timeout; a failed request shows
+    /// the error window and stops it.
     /// </summary>
     IEnumerator waitForAllURLFromPlayfab()
     {
@@ -349,6 +349,11 @@ public class AssetBundleManager : SingletonBehaviour<AssetBundleManager>
 
             assetBundelPlayfabData[nr].url = s.ToString();
             done = true;
+        }, (error) =>
+        {
+            // Ends the wait for every URL; the error window's retry starts the check again.
+            ShowErrorScreen(error.ErrorMessage);
+            StopAllCoroutines();
         });
 
         while (!done)
