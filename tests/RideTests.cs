@@ -462,6 +462,18 @@ public class RideTests
     }
 
     [Fact]
+    public void TheBullsFireHidesSoonAfterItFadesOutEvenWithTimeStopped()
+    {
+        TestWorld.Fresh();
+        var fire = Build<BullFireUI>();
+        fire.SetActive(true);
+        TestWorld.RunUntil(() => !fire.IsTweening, 300, "the fire's explosion");
+        Time.timeScale = 0f;
+        fire.SetActive(false);
+        TestWorld.RunUntil(() => !fire.gameObject.activeSelf, 60, "the fire to hide");
+    }
+
+    [Fact]
     public void HealAtFullLivesIsCappedSoTheNextMissStillCostsHalf()
     {
         Arena.Boot();

@@ -177,7 +177,7 @@ public class BullFireUI : BasePanelUI
     {
         // Fades the idle fire alpha from 1 to 0 before the panel hides it.
         yield return new WaitForTween(TweenTG.Tween(idleFire.ImageComponent, Channel.alpha, 1f, 0f, -0.25f, Mode.Linear));
-        yield return new WaitForSeconds(200f);
+        yield return new WaitForRealSeconds(0.2f);
 
         idleFire.ImageComponent.gameObject.SetActive(false);
     }
