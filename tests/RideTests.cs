@@ -438,6 +438,7 @@ public class RideTests
         Assert.True(card.TryEquip("Rider_A"));  // again: still one copy
         Assert.True(card.TryEquip("Rider_B"));
         Assert.False(card.TryEquip("Rider_C"));  // both copies in use
+        Assert.True(card.TryEquip("Rider_B"));  // a rider who holds a copy keeps it
         Assert.Equal(2, card.equippedCards);
         card.UnEquip("Rider_A");
         Assert.True(card.TryEquip("Rider_C"));

@@ -28,7 +28,7 @@ public class CardAction : Card {
             this.ridersWithItemEquipped = new List<string>();
         }
 
-        if (this.ridersWithItemEquipped.Count < this.count) {
+        if (this.ridersWithItemEquipped.Count < this.count || this.ridersWithItemEquipped.Contains(riderPlayfabID)) {
             for(int i = 0; i < this.ridersWithItemEquipped.Count; ++i) {
                 if (this.ridersWithItemEquipped[i] == riderPlayfabID) {
                     return true;
