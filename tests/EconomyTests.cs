@@ -419,6 +419,22 @@ public class EconomyTests
         Assert.Equal(1, Owned("card_action_composure"));
     }
 
+    [Fact]
+    public void ASaleThatFailsLiftsTheLoadingOverlayAndKeepsTheCards()
+    {
+        TestBoot.ToMainMenu();
+        IxroNix.PlayerPrefs.SetBool("CompletedTutorialStep_40", true);
+        var opener = Opener(40);
+        TapOpen(opener);
+        PlayFabServer.Reset();  // the session ends, so the sale fails
+
+        Press(opener.sellAllButton);
+        Press(opener.confirmButton);
+        TestWorld.RunUntil(() => !opener.loadingOverlay.blocksRaycasts, 60, "the overlay to lift");
+        Assert.Equal(3, opener.selector.GetAllElements().Count);
+        Assert.True(opener.IsCheckingBoosterPacks);
+    }
+
     // ---------------------------------------------------------------- card sets
 
     [Fact]

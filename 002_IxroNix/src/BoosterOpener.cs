@@ -286,7 +286,7 @@ public class BoosterOpener : MonoBehaviour
 
     /// <summary>
     /// Cards are destroyed and the callback run only inside the sell success callback, so if the
-    /// request fails the cards stay and the loading overlay stays up.
+    /// request fails the cards stay and the loading overlay is lifted for another try.
     /// </summary>
     void Sell(List<CardElementUI> selected, System.Action onFinish = null)
     {
@@ -312,7 +312,7 @@ public class BoosterOpener : MonoBehaviour
             FinishLoadingPanel();
             if(onFinish != null)
                 onFinish();
-        });
+        }, FinishLoadingPanel);
     }
 
     /// <summary>

@@ -216,7 +216,7 @@ public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, B
 		return list;
 	}
 
-	public void SellBackItems(List<Card> selected, System.Action onSuccess)
+	public void SellBackItems(List<Card> selected, System.Action onSuccess, System.Action onFailed = null)
 	{
 		string[] instances = new string[selected.Count];
 		string[] playfabIDs = new string[selected.Count];
@@ -238,7 +238,7 @@ public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, B
 		{
 			JSONObject pm = new JSONObject(PlayFab.SimpleJson.SerializeObject(result.FunctionResult));
 			// Currency is delivered and onSuccess called only when the result has a PM field;
-			// without it the caller is never told and its cards stay on screen.
+			// without it, as after a failed request, onFailed is called.
 			if (pm.HasField("PM"))
 			{
 				Dictionary<string, int> dict = new Dictionary<string, int>();
@@ -246,8 +246,12 @@ public class BoosterPackManager : PlayFabEntityDataManager<BoosterPackManager, B
 				SingletonBehaviour<WalletManager>.Instance.DeliverVirtualCurrency(dict);
 				onSuccess();
 			}
+			else if (onFailed != null)
+				onFailed();
 		}, (PlayFabError error) => {
 			Debug.LogError(error.HttpCode + " status " + error.HttpStatus);
+			if (onFailed != null)
+				onFailed();
 		});
 	}
 
